@@ -1,0 +1,33 @@
+using core.ui;
+using logic.inventories.building;
+using logic.inventories.drones;
+using logic.inventories.storage;
+using logic.math;
+using logic.sceneControllers;
+using NavMeshPlus.Components;
+using UnityEngine;
+using UnityEngine.AI;
+using Utilities;
+using static core.ui.VirtualBackpackUI;
+using static logic.data.DataRaw.EnumDataHolder;
+using static systems.OnStart.WorldSettings;
+using static Utilities.Ext;
+using static UnityEngine.Object;
+using Transform = UnityEngine.Transform;
+using static core.scene.ScenesController;
+using world.land;
+
+namespace general
+{
+    /// <summary>
+    /// Static entry point for world-level UI actions; holds no state of its own.
+    /// </summary>
+    public static class GameWorldController
+    {
+        /// <summary>
+        /// Currently has an empty body, so calling it with any tile, including null, has no effect.
+        /// </summary>
+        public static void ShowTileMenu(BaseTile baseTile) {
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using logic;
+using ui.trackers.nodes;
+using UnityEngine;
+using UnityEngine.Events;
+using world.data;
+using world.land.environment.enums;
+
+
+namespace world.land.environment
+{
+    /// <summary>
+    /// Placeholder object with no pin contents and no action, used for testing.
+    /// </summary>
+    public class GenericInterObject :  InterObject
+    {
+        protected override void Init()
+        {
+            
+        }
+
+        public override InterObjectType GetInterType()
+        {
+            return InterObjectType.Generic;
+        }
+
+        protected override PinPointNodeBase PinPointNode()
+        {
+            var go = new GameObject();
+            // Creates a new empty GameObject with a base pin node attached, and CreatePinNode then
+            // instantiates a copy of it.
+            return go.AddComponent<PinPointNodeBase>();
+        }
+
+        protected override UnityAction InterObjectAction(InterDataPack dataPack)
+        {
+            return () =>
+            {
+                
+            };
+        }
+
+        public override VirtualBackpackBase[] GetBackpacsStorages()
+        {
+            Debug.LogError("Tried to access to backpack of Generic Object. " +
+                           "Generic objects are only for testing");
+
+            // Returns an empty array, so callers can loop over it without a null check.
+            VirtualBackpackBase[] vps = new VirtualBackpack[0];
+
+            return vps;
+        }
+
+        public override string GetObjName()
+        {
+            return "Generic Object";
+        }
+
+        protected override InterObject GetObject()
+        {
+            return this;
+        }
+    }
+}
