@@ -1,20 +1,11 @@
 using core.ui;
-using logic.inventories.building;
-using logic.inventories.drones;
-using logic.inventories.storage;
-using logic.math;
-using logic.sceneControllers;
 using NavMeshPlus.Components;
 using UnityEngine;
 using UnityEngine.AI;
 using Utilities;
-using static core.ui.VirtualBackpackUI;
-using static logic.data.DataRaw.EnumDataHolder;
-using static systems.OnStart.WorldSettings;
 using static Utilities.Ext;
 using static UnityEngine.Object;
 using Transform = UnityEngine.Transform;
-using static core.scene.ScenesController;
 using world.land;
 
 namespace general

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using system.timeline;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -114,7 +114,7 @@ namespace logic
 		public abstract string GetName();
 		public void ParseContent(VirtualBackpackContent vbpc)
 		{
-			Debug.Log("Parse backpack " + _tag.Col(Color.Coral) + " content:\n"
+			Debug.Log("Parse backpack " + _tag.Col(System.Drawing.Color.Coral) + " content:\n"
 			          + vbpc.resAmounts.Print("\n"));
 			// Null or empty saved amounts keep the current contents instead of clearing them, but
 			// listeners are still refreshed.

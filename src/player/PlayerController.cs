@@ -369,9 +369,9 @@ namespace player
             // The pin point is refreshed with the remaining objects, but the data pack still
             // describes the object that left.
             GameCanvasScript.instance.SetInterPinPoint(
-                objects: _interObjects,
-                offsetPos: boundsOffset,
-                interDataPack: GenInterDataPack(interObj));
+                interObjects: _interObjects,
+                offset: boundsOffset,
+                dataPack: GenInterDataPack(interObj));
 
             // Leaving range ends whatever action that type started: the animation flag, mining, or
             // the object's connection.

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using general.common;
 using sound.data;
 using UnityEngine;
 using UnityEngine.Serialization;

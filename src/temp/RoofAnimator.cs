@@ -1,6 +1,5 @@
 using System.Threading;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Utility.Tools;
 using Utility.Tools.Easing;
 using Utilities;

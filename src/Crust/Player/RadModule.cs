@@ -1,8 +1,5 @@
 using System;
-using Crust.Player.GaugeAddon;
-using Lib.DStructures;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Utilities;
 using Random = UnityEngine.Random;
 

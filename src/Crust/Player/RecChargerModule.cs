@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using world.common.crafting.data_source;
 
 namespace Crust.Player
 {
@@ -57,7 +56,7 @@ namespace Crust.Player
             _powerReserve += pwr * _powerGainMult;
             _powerReserve = Mathf.Clamp(_powerReserve, 0, POWER_CAPACITY);
             // The display shows a whole number, for example 42.6 is shown as 43 out of 100.
-            _recPowerSwitch.SetValues((Mathf.RoundToInt(_powerReserve), POWER_CAPACITY));
+            _recPowerSwitch.SetValues((Mathf.RoundToInt(_powerReserve), POWER_CAPACITY), IsActive);
         }
 
         public float TakePowerAndReset()

@@ -4,7 +4,6 @@ using UnityEngine;
 using Utility.Lockers;
 using Utility.Tools;
 using Utilities;
-using world.common.crafting.data_source;
 using world.data;
 using world.land.environment;
 using Random = UnityEngine.Random;

@@ -43,13 +43,13 @@ namespace Utilities.random {
             return ids.ToArray();
         }
 
-        public static IEnumerable<T> GetRandomElements<T>(IEnumerable<T> array, int elements = 1) => 
+        public static IEnumerable<T> GetRandomElements<T>(this IEnumerable<T> array, int elements = 1) => 
                 array.ShuffleToArray().Take(elements);
 
         /// <summary>
         /// Picks one element; an empty sequence still reaches GetRandomIds, where maxValue is zero.
         /// </summary>
-        public static T GetRandomElement<T>(IEnumerable<T> array) {
+        public static T GetRandomElement<T>(this IEnumerable<T> array) {
             var arr = array.ToList();
             if (arr.Count == 1) 
                 return arr[0];

@@ -1,5 +1,4 @@
 using System;
-using CreatorUtility.time;
 using core.x.prop;
 using UnityEngine;
 using Utilities;

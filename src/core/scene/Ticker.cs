@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using core.x.prop;
+using Utilities;
 using UnityEngine;
 using utils;
 

@@ -10,7 +10,6 @@ using TMPro;
 using ui.crafting;
 using ui.gameInterface;
 using ui.gameInterface.inventory;
-using ui.popables;
 using ui.trackers;
 using UnityEngine;
 using Utilities;
@@ -93,7 +92,7 @@ namespace core.ui
             HideHeaderItems();
             // Headers are hidden first, and the backpack then goes back to its plain transaction
             // view.
-            _playerBackPack.OpenTransactions();
+            _playerBackPack.OpenTransactions(null, null, false);
         }
 
         private void HideHeaderItems()
@@ -200,7 +199,7 @@ namespace core.ui
         protected override UnityEngine.MonoBehaviour InstantiateConcrete(VirtualBackpackBase receiver,
             VirtualBackpackBase emitter, InterDataPack interDataPack)
         {
-            playerBackPack.OpenTransactions(receiver, emitter);
+            playerBackPack.OpenTransactions(receiver, emitter, true);
             var inter = interDataPack.interObj;
             var interUi = GetCraftMachineUi(inter);
             interUi.SetupBackPack(receiver, emitter, interDataPack);
@@ -393,7 +392,7 @@ namespace core.ui
         {
             // The backpack must be switched to this receiver and emitter before the storage panel
             // is set up.
-            playerBackPack.OpenTransactions(receiver, emitter);
+            playerBackPack.OpenTransactions(receiver, emitter, true);
             var sUi = UnityEngine.Object.Instantiate(PrefabManager.I.storageUi, uiCanvas);
             sUi.Offset(UiManager.I.PadT);
             sUi.SetupBackPack(receiver);

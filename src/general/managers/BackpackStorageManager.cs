@@ -2,9 +2,7 @@ using System.Linq;
 using core.scene;
 using general.managers.saves;
 using logic;
-using logic.inventories.storage;
 using UnityEngine;
-using Vars;
 
 namespace general.managers {
     /// <summary>

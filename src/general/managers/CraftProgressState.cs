@@ -1,8 +1,6 @@
 using System;
-using Core.Building;
 using core.scene;
 using general.managers;
-using general.managers.gameSystems.crafting;
 using UnityEngine;
 using Utilities.tools;
 using world.land.environment.craft;

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using general.managers.prefabs;
 using logic;
-using UI.hud_windows;
 using UnityEngine;
 using Utilities;
 using world.land.environment;
-using world.supplies.production;
 
 
 namespace general.managers

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using logic;
-using UI;
-using UI.hud_windows;
 using UnityEngine;
 using Utilities;
 using world.land.environment;
-using world.supplies.production;
 
 
 namespace general.managers

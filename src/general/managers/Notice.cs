@@ -1,8 +1,6 @@
-using Configs;
 using data.scriptable;
 using general.managers.prefabs;
 using ui.notice;
-using UI.offers;
 using UnityEngine;
 using UnityEngine.Events;
 using Utilities;

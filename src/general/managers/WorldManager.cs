@@ -1,10 +1,8 @@
 using System;
-using UI.search;
 using UnityEngine;
 using Utilities.tools;
 using world;
 using world.land;
-using world.requisition;
 /*
  now it is managing the little game space switch 
  */

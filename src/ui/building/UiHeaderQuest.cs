@@ -1,7 +1,6 @@
 using System;
 using core.ui;
 using Crust.Player;
-using Crust.Player.DataStorage;
 using general.managers.prefabs;
 using ui.building;
 using ui.common;

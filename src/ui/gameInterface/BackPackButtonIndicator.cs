@@ -1,15 +1,10 @@
 using System;
 using logic;
 using TMPro;
-using UI.tools.button;
-using UI.Tools.button;
 using ui.gameInterface.inventory;
 using UnityEngine;
 using UnityEngine.UI;
-using Crust.Items.Component;
 using Cysharp.Threading.Tasks;
-using UI.tools;
-using UI.Tools.animate;
 using UnityEngine.Events;
 using Utilities;
 using Utilities.tools;

@@ -1,3 +1,4 @@
+using logic;
 using System;
 using world.building.ui;
 

@@ -1,8 +1,6 @@
 using System;
 using general.managers;
 using logic;
-using general.log;
-using logic.character.player.save;
 using TMPro;
 using ui.common;
 using UnityEngine;

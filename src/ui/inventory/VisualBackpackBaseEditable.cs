@@ -3,7 +3,6 @@ using general.managers;
 using logic;
 using ui.inventory.ani;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Utilities;
 using world.data;

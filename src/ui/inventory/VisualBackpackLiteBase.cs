@@ -5,8 +5,6 @@ using TMPro;
 using general.managers.prefabs;
 using logic;
 using logic.crafting.data;
-using logic.crafting.stations.station;
-using logic.production;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -14,7 +12,6 @@ using Utilities;
 using world.data;
 using System;
 using System.Collections.Generic;
-using system.action;
 
 namespace ui.inventory {
     /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 using Utilities;
 using world.building.scene;
 using world.data;
-using world.interior.QuestObj;
 using world.land.environment;
 
 namespace ui.trackers {

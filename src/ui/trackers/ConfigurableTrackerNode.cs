@@ -1,9 +1,9 @@
+using world.data;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;
-using world.interior.QuestObj;
 using world.land.environment;
 
 namespace ui.trackers {

@@ -1,5 +1,4 @@
 using System;
-using world.power.bus;
 
 namespace world.power
 {

@@ -21,6 +21,11 @@ namespace general.managers.saves
     /// </summary>
     public static class SaveSystem
     {
+        public enum WarningToggleAction
+        {
+            DropItemOnGround
+        }
+
         private static char _sep = Path.DirectorySeparatorChar;
         /// <summary>
         /// Built once per run from the platform's persistent data folder, so every save file lands
@@ -78,7 +83,7 @@ namespace general.managers.saves
 
         public static void SetCraftState(CraftingMachine craftingMachine)
         {
-            SetVRoutine(craftingMachine.tag, craftingMachine.GetState(), craftingMachine.SaveKey());
+            SetVRoutine(craftingMachine.tag, craftingMachine.GetState(), craftingMachine.SaveKey().ToString());
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace ui.crafting.ani
 
         public override IEnumerator Appear_C(bool isShown = true)
         {
-            onStartShowing?.Invoke(isShown);
+            onStartShow?.Invoke(isShown);
 
             var value = 0f;
             // A step of 0.1 per frame makes 10 frames for the whole animation, whatever the frame

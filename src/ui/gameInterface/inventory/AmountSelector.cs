@@ -108,7 +108,7 @@ namespace ui.gameInterface.inventory
 				const string actionKey = nameof(SaveSystem.WarningToggleAction.DropItemOnGround);
 				if (!SaveSystem.warningToggles.Contains(actionKey))
 				{
-					Notice.Warning(nameof(LocalizationKey.t_drop), ThrowItems, warningTag: actionKey);
+					Notice.Warning(nameof(LocalizationKey.t_drop), ThrowItems, toggleKey: actionKey);
 				}
 				else
 				{
@@ -168,7 +168,7 @@ namespace ui.gameInterface.inventory
 			_grid.Clear();
 			var element = UnityEngine.Object.Instantiate(PrefabManager.I.resourceUiItem,
 				_grid.position, _grid.rotation, _grid);
-			element.SetElement((matType, _maxAmount));
+			element.SetElement((matType, _maxAmount), () => { });
 			_onAmtChange = v => { element.SetAmount(v); };
 			SetActionText(tfActType);
 		}

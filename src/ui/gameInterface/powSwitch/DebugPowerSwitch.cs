@@ -4,11 +4,9 @@ using TMPro;
 using ui.gameInterface.tools;
 using Utilities;
 using Utilities.tools;
-using Utilities.tools.Protocols;
 using Utility.Tools;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities.Tools.Coroutines;
 
 namespace ui.gameInterface.powSwitch
 {

@@ -2,9 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.tools;
 using Utilities;
-using UI.tools.button;
 
 namespace ui.gameInterface.powSwitch
 {

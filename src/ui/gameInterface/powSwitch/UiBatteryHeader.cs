@@ -1,12 +1,9 @@
 using System.Security.Cryptography;
 using Crust;
-using Crust.Items;
-using Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Crust.UI;
 using TMPro;
-using UI.tools.button;
 using UnityEngine.Serialization;
 using Utilities;
 using Utilities.tools;
@@ -19,7 +16,6 @@ namespace ui.gameInterface.powSwitch
     using System.Collections.Generic;
     using System.Threading;
     using Cysharp.Threading.Tasks;
-    using UI.tools;
     using Utility.Tools.Easing;
     using ui.inventory;
     using ui.crafting;

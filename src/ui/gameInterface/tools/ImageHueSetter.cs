@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UI.tools;
 using Utilities;
 using UnityEngine;
 using UnityEngine.UI;

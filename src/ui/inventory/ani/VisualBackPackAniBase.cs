@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using UI.tools.button;
-using UI.tools.screens;
-using UI.Tools.animate;
 using UnityEngine;
 
 namespace ui.inventory.ani

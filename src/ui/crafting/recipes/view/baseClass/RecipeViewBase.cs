@@ -1,4 +1,3 @@
-using logic.crafting.ActiveRecipe;
 using logic.crafting.data;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
-using general.common;
 using general.managers.prefabs;
-using logic.crafting.ActiveRecipe;
 using logic.crafting.data;
 using ui.crafting.recipes.view.baseClass;
 using ui.crafting.recipes.view.res;

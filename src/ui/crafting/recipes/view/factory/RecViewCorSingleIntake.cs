@@ -1,4 +1,3 @@
-using logic.crafting.ActiveRecipe;
 using logic.crafting.data;
 using ui.crafting.recipes.view.baseClass;
 using ui.crafting.recipes.view.res;

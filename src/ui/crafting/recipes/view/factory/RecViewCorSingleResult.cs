@@ -1,5 +1,3 @@
-using general.common;
-using logic.crafting.ActiveRecipe;
 using logic.crafting.data;
 using ui.crafting.recipes.view.baseClass;
 using RecipeViewIntakeSingleRow = ui.crafting.recipes.view.res.RecipeViewIntakeSingleRow;

@@ -5,6 +5,7 @@ using logic.crafting.data;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.Localization;
+using Utilities.tools.web;
 using Debug = UnityEngine.Debug;
 using Color = System.Drawing.Color;
 
@@ -122,5 +123,49 @@ namespace world.land.environment.build.data
         /// </summary>
         public static BuildingPlan Copy(this BuildingPlan plan) => new BuildingPlan(plan.name, plan.nameLocale, plan.icon, plan.subName,
             plan.size, plan.researchNeeded, plan.buildTimePerItem, plan.BuildComponents, plan.id,plan.prefab);
+    }
+
+    [CreateAssetMenu(fileName = "Building_Plan_Storage", menuName = "ScriptableObjects/Storage/Building Plan",
+        order = 2)]
+    public class BuildingPlanStorageScr : ScriptableObject
+    {
+        [SerializeField] 
+        private BuildingPlan[] buildingPlans;
+        public BuildingPlan[] BuildingPlans => buildingPlans;
+
+        [ContextMenu("Generate random IDs")]
+        public void GenerateIds() => RandIdGen.Do(SetIdsToBuildingPlans, buildingPlans.Length);
+
+        [ContextMenu("REPLACE random IDs")]
+        public void GenerateIdsReplace() => RandIdGen.Do(SetReplaceIdsToBuildingPlans, buildingPlans.Length);
+        
+        /// <summary>
+        /// Fills only plans with an empty id and keeps the ids already set.
+        /// </summary>
+        private void SetIdsToBuildingPlans(string[] ids)
+        {
+            for (var i = 0; i < Mathf.Min(ids.Length, buildingPlans.Length); i++)
+            {
+                var plan = buildingPlans[i];
+                if (plan.id.IsNullOrEmpty())
+                    plan.id = ids[i];
+
+                buildingPlans[i] = plan;
+            }
+        }
+
+        /// <summary>
+        /// Overwrites every id, so any saved references to the old ids stop matching.
+        /// </summary>
+        private void SetReplaceIdsToBuildingPlans(string[] ids)
+        {
+            for (var i = 0; i < ids.Length; i++)
+            {
+                var plan = buildingPlans[i];
+                plan.id = ids[i];
+
+                buildingPlans[i] = plan;
+            }
+        }
     }
 }

@@ -28,7 +28,7 @@ public class RecipeViewCompositeCatalogue : RecipeViewComposite
     }
     public override RectTransform GetView(RectTransform parent)
     {
-        var root = Ext.AdjustHdiv(parent , "CompositeIntake_Root", padding: 0);
+        var root = Ext.AdjustHdiv(parent , "CompositeIntake_Root", spacing: 0);
 
         // Each child builds itself under the root and is marked so the layout recalculates its
         // size.

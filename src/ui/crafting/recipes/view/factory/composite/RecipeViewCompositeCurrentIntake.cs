@@ -22,7 +22,7 @@ public class RecipeViewCompositeCurrentIntake : RecipeViewComposite
     }
     public override RectTransform GetView(RectTransform parent)
     {
-        var root = Ext.AdjustHdiv(parent , "CompositeIntake_Root", padding: 0);
+        var root = Ext.AdjustHdiv(parent , "CompositeIntake_Root", spacing: 0);
 
         foreach (var bases in recipeViewBases)
             LayoutRebuilder.MarkLayoutForRebuild(bases.GetView(root));
