@@ -60,28 +60,25 @@ namespace Game.Tests
         [Fact]
         public void TickerCountsDownAndUp()
         {
-            Ticker.InitTicker();
-            Ticker.SceneTick();
+            TestGame.Boot();
+            EngineLoop.Frame();
             var countdown = Ticker.CreateCountdown(10);
             var end = new AVar<int>(Ticker.ServerClock.Get() + 3);
             var timer = Ticker.GetTimer(this, end, true);
             Assert.Same(timer, Ticker.GetTimer(this, new AVar<int>(0)));
-            BaseProp.Tick();
+            EngineLoop.Frame();
             Assert.Equal(10, countdown.Get());
             Assert.Equal(3, timer.Get());
 
             var since = Ticker.TimeSinceStart;
             UnixTime.AddShift(5);
             EngineLoop.Frame(0.25f);
-            Ticker.SceneTick();
-            BaseProp.Tick();
             Assert.InRange(countdown.Get(), 4, 5);
             Assert.InRange(timer.Get(), -3, -2);
-            Assert.True(Ticker.TimeSinceStart > since);
+            Assert.Equal(since + 0.25, Ticker.TimeSinceStart, 3);
 
             UnixTime.AddShift(20);
-            Ticker.SceneTick();
-            BaseProp.Tick();
+            EngineLoop.Frame();
             Assert.Equal(0, countdown.Get());
         }
 

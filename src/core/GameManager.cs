@@ -49,6 +49,7 @@ namespace core
             ForcedQualitySettings();
 
             Run.Init();
+            core.scene.Ticker.InitTicker();
             StartCoroutine(Preparations());
 
             SceneManager.sceneLoaded += (_, _) => { };

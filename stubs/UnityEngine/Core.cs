@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -172,6 +173,26 @@ namespace UnityEngine.SceneManagement
             _active = new Scene { name = name, buildIndex = Names.IndexOf(name) };
             loadTime = Time.time;
             sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>The scene file's part: sets a serialized field as the inspector would, before the object wakes.</summary>
+    public static class Inspector
+    {
+        public static T Set<T>(T target, string field, object value) where T : class
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
+                                          System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f == null) continue;
+                f.SetValue(target, value);
+                return target;
+            }
+            throw new MissingFieldException(target.GetType().FullName, field);
         }
     }
 }
