@@ -83,6 +83,7 @@ namespace UnityEngine
 
                 FlushDestroyed();
                 SceneManagement.SceneManager.LoadPending();
+                Input.EndFrame();
             }
             finally
             {

@@ -122,6 +122,14 @@ namespace UnityEngine
 
         public bool CompareTag(string t) => tag == t;
 
+        /// <summary>Calls the named method on every script of this object, as the engine delivers messages
+        /// (OnTriggerEnter, OnMouseUp, ...); the tests and the host raise physics and mouse callbacks through it.</summary>
+        public void SendMessage(string methodName, object value = null)
+        {
+            foreach (var c in components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed) Lifecycle.Send(mb, methodName, value);
+        }
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)
@@ -221,6 +229,7 @@ namespace UnityEngine
         }
 
         public bool CompareTag(string t) => gameObject.tag == t;
+        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
@@ -322,19 +331,34 @@ namespace UnityEngine
         internal static bool Has(object target, string method) => Find(target.GetType(), method) != null;
 
         /// <summary>Calls the message if the script has it; an exception is logged and the frame goes on, as in the engine.</summary>
-        internal static void Send(object target, string method)
+        internal static void Send(object target, string method, object arg = null)
         {
             var m = Find(target.GetType(), method);
+            object[] args = null;
+            if (m == null && arg != null)
+            {
+                m = FindWithArg(target.GetType(), method, arg.GetType());
+                args = new[] { arg };
+            }
             if (m == null) return;
             try
             {
-                var result = m.Invoke(target, null);
+                var result = m.Invoke(target, args);
                 if (result is IEnumerator e && target is MonoBehaviour mb && method == "Start") EngineLoop.StartCoroutine(mb, e);
             }
             catch (TargetInvocationException ex)
             {
                 EngineLoop.ReportException(ex.InnerException ?? ex);
             }
+        }
+
+        private static MethodInfo FindWithArg(Type type, string method, Type argType)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(argType))
+                        return m;
+            return null;
         }
 
         /// <summary>Awake (once) and OnEnable for a component on an active object.</summary>
