@@ -1,5 +1,5 @@
 // Engine stand-in: the parts of UniTask (Cysharp.Threading.Tasks) that the game's scripts use: async UniTask
-// methods, NextFrame, WaitForSeconds with cancellation, and Forget. Continuations resume inside the frame
+// methods, NextFrame, WaitForSeconds with cancellation, Forget and GetCancellationTokenOnDestroy. Continuations resume inside the frame
 // driver (EngineLoop.Frame), after Update, as the engine's player loop would run them.
 using System;
 using System.Collections.Generic;
@@ -140,5 +140,23 @@ namespace Cysharp.Threading.Tasks
     {
         /// <summary>Runs the task on without awaiting it; a fault is reported when it happens.</summary>
         public static void Forget(this UniTask task) { }
+    }
+
+    public static class UniTaskCancellationExtensions
+    {
+        /// <summary>A token cancelled when the component's object is destroyed (UniTask adds a trigger component for it).</summary>
+        public static CancellationToken GetCancellationTokenOnDestroy(this Component component)
+        {
+            var trigger = component.GetComponent<AsyncDestroyTrigger>();
+            if (!trigger) trigger = component.gameObject.AddComponent<AsyncDestroyTrigger>();
+            return trigger.CancellationToken;
+        }
+    }
+
+    public sealed class AsyncDestroyTrigger : MonoBehaviour
+    {
+        private readonly CancellationTokenSource _source = new();
+        public CancellationToken CancellationToken => _source.Token;
+        private void OnDestroy() => _source.Cancel();
     }
 }
