@@ -68,7 +68,7 @@ namespace Crust
 
         private void Start()
         {
-            
+            _ = StartAnim(this.GetCancellationTokenOnDestroy());
         }
         
         /// <summary>
