@@ -76,9 +76,12 @@ public class ThemePlayer : MonoBehaviour
     // Stop current theme and play selected
     private void Play(int themeKey)
     {
+        // The previous fade-in or wait stops here, so only one theme loop runs.
+        if (_themeLoop != null) StopCoroutine(_themeLoop);
         // Fade out and fade in run at the same time, so the two themes cross-fade.
         StartCoroutine(StopFadeOut_C(_currentKey));
-        StartCoroutine(PlayFadeIn_C(themeKey));
+        _themeLoop = PlayFadeIn_C(themeKey);
+        StartCoroutine(_themeLoop);
     }
 
     // Smoothly fade out current theme and stop it
