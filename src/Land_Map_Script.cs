@@ -88,10 +88,8 @@ public class Land_Map_Script : MonoBehaviour
 
                 for (int k = -x; k <= x; k++)
                 {
-                    // centerPosition is added on top of locCentPos, so the centre tile added
-                    // earlier is offset differently from the ring tiles.
-                    int posX = centerPosition.x + k + locCentPos.x;
-                    int PosY = centerPosition.y + j + locCentPos.y;
+                    int posX = k + locCentPos.x;
+                    int PosY = j + locCentPos.y;
                     Vector2Int loc = new Vector2Int(posX, PosY);
 
                     bool allowed = true;
