@@ -223,8 +223,7 @@ public class CorridorLinkScript : MonoBehaviour
                 GameObject newArc = Instantiate(hallwayArc, hawIndTransform.FindTransform("Hallway_Anchor"));
                 newArc.transform.localEulerAngles = Vector3.forward * arcRot;
 
-                // This rotates the first element's anchor, not the last one's.
-                _hallEl.transform.FindTransform("Rotation_Anchor").localEulerAngles = new Vector3(0, 0, endRot);
+                hawIndTransform.FindTransform("Rotation_Anchor").localEulerAngles = new Vector3(0, 0, endRot);
             }
 
             // Each new element is attached to this element's own anchor, which chains the segments
