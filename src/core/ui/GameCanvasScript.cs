@@ -31,6 +31,7 @@ namespace core.ui
         [SerializeField] private Transform noticeCanvas;
         [HideInInspector] public Camera cam;
         private legacy.GameCanvasLegacy _gameCanvasLegacy;
+        private bool _legacyUi;
         private Transform _tf;
         private float _doubleClickTs1;
         public static GameCanvasScript instance;
@@ -61,6 +62,20 @@ namespace core.ui
             _footer = new PlayerFooterUi(uiCanvas.FindTransform("Footer"));
             _interNodeInstancer = new InterNodeInstancer(trackerCanvas);
             Notice.SetGameCanvas(noticeCanvas);
+        }
+
+        /// <summary>
+        /// The legacy tile and habitat UI runs only on a canvas that holds its popup.
+        /// </summary>
+        private void Start()
+        {
+            _legacyUi = _tf.FindTransform("Tile_Popup_Menu");
+            if (_legacyUi) _gameCanvasLegacy.LegacyInit();
+        }
+
+        private void Update()
+        {
+            if (_legacyUi) _gameCanvasLegacy.LegacyUpdate();
         }
 
         /// <summary>

@@ -137,6 +137,7 @@ namespace core.ui.legacy
 		{
 			_selectedObject = lRef;
 			_selectedObject.GetComponent<RoundHabitatScript>().HideOverMesh(true);
+			_showBuildEdit(opn);
 			// The counter starts at 0 and wraps through 0..4; calls that land on the active part
 			// or hit the animation lock still advance it.
 			_switchBoundBoxes(_boxSwitchCount++ % 5);
