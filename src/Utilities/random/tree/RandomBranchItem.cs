@@ -24,12 +24,10 @@ namespace Utilities.random.tree {
         }
 
         public void RandomizeEnable() {
-            // This marks one random branch as selected, while the loop below enables an index
-            // drawn separately, so the two can differ.
-            RandomUtilities.GetRandomElement(branches).selected = true;
+            var v = Random.Range(0, _bCount);
+            branches[v].selected = true;
             
             //Disable other branches
-            var v = Random.Range(0, _bCount);
             for (var i = 0; i < _bCount; i++) {
                 branches[i].enable(i == v);
             }
