@@ -130,9 +130,10 @@ namespace UnityEngine
                 case GameObject go:
                     var all = new List<GameObject>();
                     Lifecycle.Walk(go, g => all.Add(g));
-                    foreach (var g in all)
-                        foreach (var c in g.components.ToArray())
-                            DestroyComponent(c, g.activeInHierarchy);
+                    // As the engine does, every script of the hierarchy gets its callbacks before any of them is gone.
+                    var comps = all.SelectMany(g => g.components.Select(c => (c, g.activeInHierarchy))).ToList();
+                    foreach (var (c, active) in comps) DestroyComponent(c, active, false);
+                    foreach (var (c, _) in comps) c.destroyed = true;
                     foreach (var g in all) g.destroyed = true;
                     go.transform.parentField?.children.Remove(go.transform);
                     go.transform.parentField = null;
@@ -152,7 +153,7 @@ namespace UnityEngine
             }
         }
 
-        private static void DestroyComponent(Component c, bool active)
+        private static void DestroyComponent(Component c, bool active, bool mark = true)
         {
             if (c.destroyed) return;
             if (active && c is Behaviour b && b.enabled) Lifecycle.Send(b, "OnDisable");
@@ -161,7 +162,7 @@ namespace UnityEngine
                 StopAll(mb);
                 if (mb.awoken) Lifecycle.Send(mb, "OnDestroy");
             }
-            c.destroyed = true;
+            if (mark) c.destroyed = true;
         }
 
         /// <summary>Destroys every root object that is not kept across scene loads (a scene load does this).</summary>
