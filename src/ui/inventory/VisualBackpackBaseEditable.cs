@@ -32,9 +32,8 @@ namespace ui.inventory {
                 _aniRoot = rectTransform.FindComponentChild<RectTransform>(aniRoot);
             }
             
-            // Passes the delegate values as they are now; handlers added to OnShown or
-            // OnDoneShowing later are never called by this animation.
-            _aniLogic = new VisualBackPackAni(OnShown.Invoke, _aniRoot, 410, 0, OnDoneShowing.Invoke);
+            // Calls whatever OnShown and OnDoneShowing hold when the animation reaches them.
+            _aniLogic = new VisualBackPackAni(b => OnShown?.Invoke(b), _aniRoot, 410, 0, b => OnDoneShowing?.Invoke(b));
                 
 
             _colorBtn = rectTransform.FindComponentChild<Button>("Colouring_Btn");
@@ -47,8 +46,6 @@ namespace ui.inventory {
             
             if(_chNameBtn) _chNameBtn.onClick.AddListener(ChangeName);
             
-            // Too late to reach the animation above, which already holds the earlier OnDoneShowing
-            // value.
             OnDoneShowingSub(DestroyOnHide);
         }
 
