@@ -1,0 +1,266 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using core.ui;
+using general.managers;
+using general.managers.prefabs;
+using general.managers.saves;
+using logic;
+using logic.crafting.data;
+using TMPro;
+using ui.gameInterface;
+using ui.gameInterface.inventory;
+using ui.inventory;
+using ui.trackers.nodes;
+using Unity.Mathematics;
+using UnityEngine;
+using UnityEngine.UI;
+using Utilities;
+using Utilities.tools;
+using world.building.data;
+using world.data;
+using world.land.environment;
+using world.land.environment.craft;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>Backpacks, the storage chest and its transfers, the footer's backpack button, and the saved game.</summary>
+    [Collection("Game")]
+    public class BackpackTests
+    {
+        [Fact]
+        public void BackpacksTakeItemsInAndOutAndReportThem()
+        {
+            TestGame.Boot();
+            var bp = new VirtualBackpack(10, 1f);
+            int total = -1;
+            float fill = -1;
+            var values = new List<(ResMatType, int)>();
+            var deltas = new List<(ResMatType, int)>();
+            bp.events.OnAmountSub(v => total = v);
+            bp.events.OnFillSub(v => fill = v);
+            bp.events.OnValueSub(values.Add);
+            bp.events.OnDeltaSub(deltas.Add);
+
+            bp.AddItem(ResMatType.BasicMetal, 3);
+            bp.AddItem(ResMatType.Glass, 5);
+            bp.RemoveItem(ResMatType.BasicMetal, 3);
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.Glass] = 5 }, bp.resItems);
+            Assert.Equal((5, 5, 0.5f), (bp.CurrentAmount(), bp.GetFreeSpace(ResMatType.Cement), bp.CurrentFill()));
+            Assert.Equal((5, 0.5f), (total, fill));
+            Assert.Equal(new[] { (ResMatType.BasicMetal, 3), (ResMatType.Glass, 5), (ResMatType.BasicMetal, 0) }, values);
+            Assert.Equal(new[] { (ResMatType.BasicMetal, 3), (ResMatType.Glass, 5), (ResMatType.BasicMetal, -3) }, deltas);
+            Assert.True(bp.CanAcquire());
+            bp.AddItem(ResMatType.Glass, 5);
+            Assert.False(bp.CanAcquire());
+
+            // A construction site's backpack takes only the recipe's materials, as many as are not built in yet.
+            var site = new VirtualBackpackTypeLimited(new[] { new RecipeComponent(ResMatType.Cement, 4) }, 4, 0f, "Issue5_Site");
+            Assert.Equal((4, 0), (site.GetFreeSpace(ResMatType.Cement), site.GetFreeSpace(ResMatType.Glass)));
+            site.AddItem(ResMatType.Cement, 4);
+            site.RemoveItem(ResMatType.Cement);
+            Assert.Equal(3, site.GetFreeSpace(ResMatType.Cement));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ASecondStartRestoresTheSavedGame()
+        {
+            TestGame.Boot();
+            SaveSystem.playerBackpackContent = "";
+            var chest = new VirtualBackpackWithName(20, 0, "Chest", "Issue5_SavedChest");
+            chest.AddItem(ResMatType.Glass, 4);
+            var panel = Object.Instantiate(PrefabManager.I.backpackUi);
+            var player = new VirtualBackpack(10, 1f);
+            panel.SetBackPack(player);
+            player.AddItem(ResMatType.BasicMetal, 2);
+
+            SaveSystem.testMap = "{\"map\":5}";
+            SaveSystem.SetResNodeValues(new int2(1, 2), new int2(3, 4), 7, "Issue5_Res");
+            SaveSystem.levelResourceList = SaveSystem.levelResourceList.Append("Issue5_Res").ToList();
+            var forgeGo = new GameObject("Issue5 Forge");
+            forgeGo.SetActive(false);
+            var forge = Inspector.Set(forgeGo.AddComponent<SmelterCraftingMachine>(), "machineTag", "Issue5_Forge");
+            forgeGo.SetActive(true);
+            forge.SwitchMachine(true);
+            SaveSystem.levelBuildingList = SaveSystem.levelBuildingList.Append("Issue5_Build").ToList();
+            var at = new Pair<int2, int2>(new int2(5, 5), new int2(0, 1));
+            SaveSystem.SetConstructionState("Issue5_Build",
+                new ConstructionState("site", at.a, at.b, false, 0.5f, new RecipeComponent(ResMatType.Cement, 2)), at);
+            EngineLoop.Frame();
+            string Saved(string key) => File.ReadAllText(Path.Combine(TestGame.SaveFolder, "saveData", $"TestSave_{key}.json"));
+            Assert.Contains("Issue5_SavedChest", Saved("Backpacks"));
+            Assert.Contains("PlayerBackpackContent1", Saved("General"));
+
+            // A second start over the same folder: the save system reads its containers anew, no backpack is registered.
+            ((IDictionary)typeof(BackpackStorageManager).GetField("_vbpDict", BindingFlags.NonPublic | BindingFlags.Static)
+                .GetValue(null)).Remove("Issue5_SavedChest");
+            ReloadSaves();
+
+            chest = new VirtualBackpackWithName(20, 0, "Chest", "Issue5_SavedChest");
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.Glass] = 4 }, chest.resItems);
+            var panel2 = Object.Instantiate(PrefabManager.I.backpackUi);
+            player = new VirtualBackpack(10, 1f);
+            panel2.SetBackPack(player);
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 2 }, player.resItems);
+            Assert.Equal(1, panel2.transform.FindTransform("Grid").childCount);
+
+            Assert.Equal("{\"map\":5}", SaveSystem.testMap);
+            var layer = typeof(SaveSystem).GetMethod("GetResNodeValues", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { "Issue5_Res", "ZeroLevel" });
+            var node = ((Array)layer.GetType().GetField("nodeAmounts").GetValue(layer)).GetValue(0);
+            Assert.Equal(7, node.GetType().GetField("currAmt").GetValue(node));
+            var craft = SaveSystem.GetInterItemState<CraftMachineState>("Issue5_Forge", SaveSystemKeys.CraftForges);
+            Assert.True(craft.isOn);
+            Assert.Equal(forge.currRecipe.id, craft.curRecipeId);
+            var site = SaveSystem.GetConstructionState("Issue5_Build", at);
+            Assert.Equal(("site", 0.5f, 2), (site.id, site.currentItemProgress, site.builtInResources[0].amount));
+
+            Object.Destroy(panel.gameObject);
+            Object.Destroy(panel2.gameObject);
+            Object.Destroy(forgeGo);
+            EngineLoop.Frame();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheStorageChestGivesTakesAndThrows()
+        {
+            TestGame.Boot();
+            SaveSystem.playerBackpackContent = "";
+            SaveSystem.warningToggles.Remove(nameof(SaveSystem.WarningToggleAction.DropItemOnGround));
+            var (hud, player, panel) = Hud();
+            player.AddItem(ResMatType.BasicMetal, 5);
+            var chestGo = new GameObject("Chest");
+            chestGo.SetActive(false);
+            var chest = chestGo.AddComponent<StorageInterPredefined>();
+            Inspector.Set(chest, "storageName", "Issue5 chest");
+            Inspector.Set(chest, "_predefinedContent", new[] { new Pair<ResMatType, int>(ResMatType.Glass, 3) });
+            chestGo.SetActive(true);
+
+            // The chest's pin, as the interaction tracker sets it, pressed.
+            chest.AddButtonToPivot(hud.transform.Find("TrackerCanvas"), new InterDataPack(null, player, null));
+            var pin = hud.GetComponentInChildren<StoragePinPointNode>();
+            pin.GetComponent<Button>().OnPointerClick(null);
+            EngineLoop.Frames(30);
+            var storage = hud.GetComponentInChildren<StorageBackPack>();
+            Assert.Equal("Issue5 chest", storage.transform.FindComponentChild<TMP_Text>("StorageText").text);
+            Assert.Equal("3/10", storage.transform.FindComponentChild<TMP_Text>("Amount_Linit_Txt").text);
+            Assert.True(panel.transactionOpen);
+            Assert.Equal(75, panel.GetComponent<RectTransform>().anchoredPosition.y);
+
+            Transfer(storage, ResMatType.Glass, 2, panel);
+            Transfer(panel, ResMatType.BasicMetal, 4, panel);
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.Glass] = 1, [ResMatType.BasicMetal] = 4 }, chest.StorageBackpack.resItems);
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 1, [ResMatType.Glass] = 2 }, player.resItems);
+            Assert.Equal("5/10", storage.transform.FindComponentChild<TMP_Text>("Amount_Linit_Txt").text);
+
+            // Leaving the chest removes its pin: the panels close and the transfer ends.
+            Object.Destroy(pin.gameObject);
+            EngineLoop.Frames(30);
+            Assert.True(storage == null);
+            Assert.False(panel.transactionOpen);
+
+            // With the backpack opened from the footer, a chosen amount is thrown after the warning.
+            var noticeCanvas = hud.transform.Find("NoticeCanvas");
+            hud.transform.FindComponentChild<Toggle>("BackpackBtn_Act").OnPointerClick(null);
+            EngineLoop.Frames(30);
+            Transfer(panel, ResMatType.BasicMetal, 1, panel);
+            var notice = noticeCanvas.GetChild(0);
+            Assert.Equal("t_drop", notice.FindComponentChild<TMP_Text>("Info Text").text);
+            Assert.Equal(1, player.resItems[ResMatType.BasicMetal]);
+            notice.FindComponentChild<Toggle>("DontShowAgainToggle").isOn = true;
+            notice.FindComponentChild<Button>("YesBtn").OnPointerClick(null);
+            EngineLoop.Frame();
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.Glass] = 2 }, player.resItems);
+            Transfer(panel, ResMatType.Glass, 1, panel);
+            EngineLoop.Frame();
+            Assert.Equal(0, noticeCanvas.childCount);
+            Assert.Equal(1, player.resItems[ResMatType.Glass]);
+
+            Object.Destroy(hud.gameObject);
+            Object.Destroy(chestGo);
+            EngineLoop.Frame();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheFooterButtonShowsTheFillAndOpensTheBackpack()
+        {
+            TestGame.Boot();
+            SaveSystem.playerBackpackContent = "";
+            var (hud, player, panel) = Hud();
+            var button = hud.transform.FindTransform("BackpackBtn_Act");
+            bool[] Pips() => Enumerable.Range(1, 4).Select(i => button.FindComponentChild<Image>($"F_{i}").enabled).ToArray();
+            Assert.Equal(new[] { false, false, false, false }, Pips());
+            player.AddItem(ResMatType.Glass, 6);
+            Assert.Equal(new[] { true, true, false, false }, Pips());
+            Assert.Equal(Color.HSVToRGB(Mathf.Lerp(0.36f, 0, 0.6f), 0.67f, 0.88f), button.GetComponent<Image>().color);
+
+            var toggle = button.GetComponent<Toggle>();
+            toggle.OnPointerClick(null);
+            EngineLoop.Frames(30);
+            Assert.Equal((1f, 75f), (panel.GetComponent<CanvasGroup>().alpha, panel.GetComponent<RectTransform>().anchoredPosition.y));
+            toggle.OnPointerClick(null);
+            EngineLoop.Frames(30);
+            Assert.Equal((0f, -410f), (panel.GetComponent<CanvasGroup>().alpha, panel.GetComponent<RectTransform>().anchoredPosition.y));
+
+            Object.Destroy(hud.gameObject);
+            EngineLoop.Frame();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        /// <summary>Presses the material's cell in a panel's grid, sets the amount selector and confirms.</summary>
+        private static void Transfer(Component from, ResMatType mat, int amount, PlayerBackpack selector)
+        {
+            from.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
+                .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == mat.ToString())
+                .GetComponent<Button>().OnPointerClick(null);
+            selector.transform.FindComponentChild<Slider>("AmountSlider").value = amount;
+            selector.transform.FindComponentChild<Button>("YesBtn").OnPointerClick(null);
+        }
+
+        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its
+        /// backpack button), handed the player's backpack as the player does.</summary>
+        private static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
+        {
+            var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
+            go.SetActive(false);
+            var ui = Child("UiCanvas", go.transform);
+            var button = Child("BackpackBtn_Act", Child("Footer_Screen", Child("Footer", ui)));
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Toggle>();
+            for (int i = 1; i <= 4; i++) Child($"F_{i}", button).gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<BackPackButtonIndicator>();
+            var hud = go.AddComponent<GameCanvasScript>();
+            Inspector.Set(hud, "trackerCanvas", Child("TrackerCanvas", go.transform));
+            Inspector.Set(hud, "uiCanvas", ui);
+            Inspector.Set(hud, "noticeCanvas", Child("NoticeCanvas", go.transform));
+            go.SetActive(true);
+            var player = new VirtualBackpack(10, 1f, "Player's Backpack");
+            hud.LateInit(player);
+            return (hud, player, ui.GetComponentInChildren<PlayerBackpack>());
+        }
+
+        private static Transform Child(string name, Transform parent)
+        {
+            var t = new GameObject(name, typeof(RectTransform)).transform;
+            t.SetParent(parent, false);
+            return t;
+        }
+
+        /// <summary>The save system's containers read anew from the save folder, after the save loop has written.</summary>
+        private static void ReloadSaves()
+        {
+            EngineLoop.Frame();
+            const BindingFlags s = BindingFlags.NonPublic | BindingFlags.Static;
+            ((IList)typeof(SaveSystem).GetField("_saveDatas", s).GetValue(null)).Clear();
+            typeof(SaveSystem).GetMethod("AddSaveMarkings", s).Invoke(null, null);
+        }
+    }
+}
