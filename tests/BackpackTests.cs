@@ -100,7 +100,7 @@ namespace Game.Tests
             // A second start over the same folder: the save system reads its containers anew, no backpack is registered.
             ((IDictionary)typeof(BackpackStorageManager).GetField("_vbpDict", BindingFlags.NonPublic | BindingFlags.Static)
                 .GetValue(null)).Remove("Issue5_SavedChest");
-            ReloadSaves();
+            TestGame.ReloadSaves();
 
             chest = new VirtualBackpackWithName(20, 0, "Chest", "Issue5_SavedChest");
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.Glass] = 4 }, chest.resItems);
@@ -134,7 +134,7 @@ namespace Game.Tests
             TestGame.Boot();
             SaveSystem.playerBackpackContent = "";
             SaveSystem.warningToggles.Remove(nameof(SaveSystem.WarningToggleAction.DropItemOnGround));
-            var (hud, player, panel) = Hud();
+            var (hud, player, panel) = TestGame.Hud();
             player.AddItem(ResMatType.BasicMetal, 5);
             var chestGo = new GameObject("Chest");
             chestGo.SetActive(false);
@@ -194,7 +194,7 @@ namespace Game.Tests
         {
             TestGame.Boot();
             SaveSystem.playerBackpackContent = "";
-            var (hud, player, panel) = Hud();
+            var (hud, player, panel) = TestGame.Hud();
             var button = hud.transform.FindTransform("BackpackBtn_Act");
             bool[] Pips() => Enumerable.Range(1, 4).Select(i => button.FindComponentChild<Image>($"F_{i}").enabled).ToArray();
             Assert.Equal(new[] { false, false, false, false }, Pips());
@@ -223,44 +223,6 @@ namespace Game.Tests
                 .GetComponent<Button>().OnPointerClick(null);
             selector.transform.FindComponentChild<Slider>("AmountSlider").value = amount;
             selector.transform.FindComponentChild<Button>("YesBtn").OnPointerClick(null);
-        }
-
-        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its
-        /// backpack button), handed the player's backpack as the player does.</summary>
-        private static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
-        {
-            var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
-            go.SetActive(false);
-            var ui = Child("UiCanvas", go.transform);
-            var button = Child("BackpackBtn_Act", Child("Footer_Screen", Child("Footer", ui)));
-            button.gameObject.AddComponent<Image>();
-            button.gameObject.AddComponent<Toggle>();
-            for (int i = 1; i <= 4; i++) Child($"F_{i}", button).gameObject.AddComponent<Image>();
-            button.gameObject.AddComponent<BackPackButtonIndicator>();
-            var hud = go.AddComponent<GameCanvasScript>();
-            Inspector.Set(hud, "trackerCanvas", Child("TrackerCanvas", go.transform));
-            Inspector.Set(hud, "uiCanvas", ui);
-            Inspector.Set(hud, "noticeCanvas", Child("NoticeCanvas", go.transform));
-            go.SetActive(true);
-            var player = new VirtualBackpack(10, 1f, "Player's Backpack");
-            hud.LateInit(player);
-            return (hud, player, ui.GetComponentInChildren<PlayerBackpack>());
-        }
-
-        private static Transform Child(string name, Transform parent)
-        {
-            var t = new GameObject(name, typeof(RectTransform)).transform;
-            t.SetParent(parent, false);
-            return t;
-        }
-
-        /// <summary>The save system's containers read anew from the save folder, after the save loop has written.</summary>
-        private static void ReloadSaves()
-        {
-            EngineLoop.Frame();
-            const BindingFlags s = BindingFlags.NonPublic | BindingFlags.Static;
-            ((IList)typeof(SaveSystem).GetField("_saveDatas", s).GetValue(null)).Clear();
-            typeof(SaveSystem).GetMethod("AddSaveMarkings", s).Invoke(null, null);
         }
     }
 }

@@ -1,9 +1,17 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using core;
+using core.ui;
+using general.managers.saves;
 using host;
+using logic;
+using ui.gameInterface;
+using ui.gameInterface.inventory;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Game.Tests
 {
@@ -22,6 +30,44 @@ namespace Game.Tests
             if (!EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == GlobalValues.MAIN_MENU_SCENE, 3000))
                 throw new InvalidOperationException("The boot did not reach the menu scene.");
             return _manager;
+        }
+
+        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its
+        /// backpack button), handed the player's backpack as the player does.</summary>
+        public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
+        {
+            var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
+            go.SetActive(false);
+            var ui = Child("UiCanvas", go.transform);
+            var button = Child("BackpackBtn_Act", Child("Footer_Screen", Child("Footer", ui)));
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Toggle>();
+            for (int i = 1; i <= 4; i++) Child($"F_{i}", button).gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<BackPackButtonIndicator>();
+            var hud = go.AddComponent<GameCanvasScript>();
+            Inspector.Set(hud, "trackerCanvas", Child("TrackerCanvas", go.transform));
+            Inspector.Set(hud, "uiCanvas", ui);
+            Inspector.Set(hud, "noticeCanvas", Child("NoticeCanvas", go.transform));
+            go.SetActive(true);
+            var player = new VirtualBackpack(10, 1f, "Player's Backpack");
+            hud.LateInit(player);
+            return (hud, player, ui.GetComponentInChildren<PlayerBackpack>());
+        }
+
+        public static Transform Child(string name, Transform parent)
+        {
+            var t = new GameObject(name, typeof(RectTransform)).transform;
+            t.SetParent(parent, false);
+            return t;
+        }
+
+        /// <summary>The save system's containers read anew from the save folder, after the save loop has written.</summary>
+        public static void ReloadSaves()
+        {
+            EngineLoop.Frame();
+            const BindingFlags s = BindingFlags.NonPublic | BindingFlags.Static;
+            ((IList)typeof(SaveSystem).GetField("_saveDatas", s).GetValue(null)).Clear();
+            typeof(SaveSystem).GetMethod("AddSaveMarkings", s).Invoke(null, null);
         }
     }
 }
