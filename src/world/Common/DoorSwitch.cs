@@ -24,8 +24,8 @@ namespace world.Common
         [SerializeField] private Light _airlockLight;
 
         [SerializeField] private Color _green = Color.green;
-        [SerializeField] private Color _yellow = Color.green;
-        [SerializeField] private Color _red = Color.green;
+        [SerializeField] private Color _yellow = Color.yellow;
+        [SerializeField] private Color _red = Color.red;
         [SerializeField, Space, FormerlySerializedAs("_outlide")] bool _outside = true;
 
         private CancellationTokenSource _source;
