@@ -25,6 +25,7 @@ namespace ui.trackers {
         void Awake() {
             _rtf = GetComponent<RectTransform>();
             _cg = GetComponent<CanvasGroup>();
+            _defaultWidth = _rtf.sizeDelta.x;
             _pivot = _rtf.FindComponentChild<RectTransform>("Pivot Point");
         }
 
@@ -59,7 +60,6 @@ namespace ui.trackers {
                 value = Mathf.Clamp01(value + speed);
 
                 var v = b ? value : 1 - value;
-                // _defaultWidth is never assigned, so the width is always 0.
                 _rtf.sizeDelta = new Vector2(_defaultWidth, Mathf.Lerp(0, _maxH, v));
                 _cg.alpha = v;
                 yield return null;
