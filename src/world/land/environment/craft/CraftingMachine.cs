@@ -246,12 +246,13 @@ namespace world.land.environment.craft
         }
 
         /// <summary>
-        /// Passing forced starts a new craft even while one is already running.
+        /// Starts only when the recipe conditions are met; passing forced starts a new craft even
+        /// while one is already running.
         /// </summary>
         public void StartCrafting(bool forced = false)
         {
             Debug.Log($"Start Crafting, is crafting: {isCrafting}");
-            if (!isCrafting || forced)
+            if ((!isCrafting || forced) && RecipeConditionsMet())
             {
                 CraftManager.I.StartCraft(this, events.OnProgressChangeInvoke);
             }
