@@ -95,18 +95,6 @@ namespace Crust.Player
                 {
                     _textRoot.alpha = 1 - f;
                 }, _source.Token);
-            switch (_day)
-            {
-                case 2: 
-                    Player.Storyteller.Instance.DisplayMessage("Day_2");
-                    break;
-                case 6:
-                    Player.Storyteller.Instance.DisplayMessage("Day_Zenith");
-                    break;
-                case 12: 
-                    Player.Storyteller.Instance.DisplayMessage("Day_Dusk");
-                    break;
-            }
             // Reaching day 28 ends in rescue, before the food and power checks, so a rescue still
             // happens even with empty stock.
             if (_day >= 28)
@@ -128,6 +116,20 @@ namespace Crust.Player
                     }, _source.Token);
                 Locker.UnlockAll();
                 general.Runner.Instance.Unpause();
+                // The day's story message comes once play resumes, so it holds the locks and the
+                // pause until it is read.
+                switch (_day)
+                {
+                    case 2: 
+                        Player.Storyteller.Instance.DisplayMessage("Day_2");
+                        break;
+                    case 6:
+                        Player.Storyteller.Instance.DisplayMessage("Day_Zenith");
+                        break;
+                    case 12: 
+                        Player.Storyteller.Instance.DisplayMessage("Day_Dusk");
+                        break;
+                }
             }
             else
             {
