@@ -50,6 +50,8 @@ namespace Crust.Player
             // Cancels any animation still running, so that a new Show or Hide takes over.
             _source?.Cancel();
             _source = new CancellationTokenSource();
+            // The previous message's handler is dropped, so Next does nothing until this one is in.
+            _handler = null;
 
             ShowAsync(headerText, message, handler, _source.Token);
         }
