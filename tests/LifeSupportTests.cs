@@ -9,6 +9,7 @@ using general;
 using player;
 using TMPro;
 using ui.gameInterface.powSwitch;
+using ui.trackers;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
@@ -218,11 +219,18 @@ namespace Game.Tests
         public readonly TMP_Text EndHeader, FrameHeader, ChargerText;
         public readonly Image Splash;
         public readonly Sprite OutsideDeath = Sprite.Create(null, default, default);
-        public readonly GameObject RecNode;
+        public readonly GameObject RecNode, Isotopes, FoundRec, FoundRecPort, FoundAdapter;
+        public readonly Light Sun;
+        public readonly Button Next;
+        public readonly TMP_Text Sol;
+        public readonly AudioSource Geiger;
+        public readonly AudioClip[] GeigerClips = { Resources.Load<AudioClip>("Geiger low"), Resources.Load<AudioClip>("Geiger med"), Resources.Load<AudioClip>("Geiger high") };
 
-        public Habitat(float oxygen = 100, float radiation = 0, float baseDrain = -1)
+        /// <summary>The scene with its inspector values; a given storyboard, day, or number of sun rays replaces the defaults.</summary>
+        public Habitat(float oxygen = 100, float radiation = 0, float baseDrain = -1, StoryboardStorage board = null, int day = 1, int rays = 3)
         {
-            var sun = Go("Sun", null, typeof(Light)).transform;
+            Sun = Go("Sun", null, typeof(Light)).GetComponent<Light>();
+            var sun = Sun.transform;
             sun.eulerAngles = new Vector3(15, 90, 0);
             var p = Go("Player", null, typeof(NavMeshAgent), typeof(SphereCollider));
             p.tag = "Player";
@@ -259,9 +267,9 @@ namespace Game.Tests
             var frame = Add<ScenarioFrame>(Go("StoryFrame", null, typeof(RectTransform)));
             FrameHeader = Text("Header", frame.transform);
             Set(frame, "_header", FrameHeader, "_mainText", Text("Text", frame.transform),
-                "_nextBtn", Go("Next", frame.transform, typeof(Button)).GetComponent<Button>());
+                "_nextBtn", Next = Go("Next", frame.transform, typeof(Button)).GetComponent<Button>());
             frame.gameObject.SetActive(true);
-            var board = Set(ScriptableObject.CreateInstance<StoryboardStorage>(), "_flagEvents", new StoryFlagEvents[0], "_messages",
+            board ??= Set(ScriptableObject.CreateInstance<StoryboardStorage>(), "_flagEvents", new StoryFlagEvents[0], "_messages",
                 Enumerable.Range(1, 3).Select(i => new StoryMessage { Key = $"Too_Much_Rad_{i}", Header = "Radiation", Message = "Stay in.", NextKey = "", PointerKeys = new string[0] }).ToArray());
 
             End = Add<EndgameUI>(Go("Endgame"));
@@ -272,16 +280,19 @@ namespace Game.Tests
                 "_saved", Sprite.Create(null, default, default), "_foreshadow", Go("Foreshadow", End.transform, typeof(Image)).GetComponent<Image>(),
                 "_tadaSound", Go("Tada", End.transform, typeof(AudioSource)).GetComponent<AudioSource>());
 
-            var day = Set(new DayCirculationModule(), "_lightTransform", sun, "_blackScreen", Go("Black", null, typeof(CanvasGroup)).GetComponent<CanvasGroup>(),
-                "_textRoot", Go("DayTexts", null, typeof(CanvasGroup)).GetComponent<CanvasGroup>(), "_solText", Text("Sol"), "_resLeftText", Text("Res"),
+            var days = Set(new DayCirculationModule(), "_day", day, "_lightTransform", sun, "_blackScreen", Go("Black", null, typeof(CanvasGroup)).GetComponent<CanvasGroup>(),
+                "_textRoot", Go("DayTexts", null, typeof(CanvasGroup)).GetComponent<CanvasGroup>(), "_solText", Sol = Text("Sol"), "_resLeftText", Text("Res"),
                 "_powLeftText", Text("Pow"), "_foodLeftText", Text("Food"), "_medLeftText", Text("Med"), "_shuttleText", Text("Shuttle"));
-            Scenario = Add<ScenarioManager>(Go("Scenario"), "_playerController", Player, "_circulationModule", day,
+            Scenario = Add<ScenarioManager>(Go("Scenario"), "_playerController", Player, "_circulationModule", days,
                 "_chargerModule", Set(new RecChargerModule(), "_powerGainMult", 0.25f, "_recPowerSwitch", recSwitch),
-                "_isotopeRoot", Go("Isotopes"), "_recConstructionNode", RecNode = Go("RecNode"),
+                "_isotopeRoot", Isotopes = Go("Isotopes"), "_recConstructionNode", RecNode = Go("RecNode"),
                 "_recStorage", Go("RecStorage", null, typeof(StorageInterObject)).GetComponent<StorageInterObject>(),
-                "_storyteller", Set(new Storyteller(), "_frame", frame, "_storyboard", board, "_trackerCanvas", _root.transform),
-                "_foundRec", Go("FoundRec"), "_foundRecPort", Go("FoundRecPort"), "_foundAdapter", Go("FoundAdapter"), "_endgameUi", End);
+                "_storyteller", Set(new Storyteller(), "_frame", frame, "_storyboard", board, "_trackerCanvas", _root.transform,
+                    "_pointerPrefab", Resources.Load<PoiPinPoint>("Prefabs/Ui/Poi PinPoint")),
+                "_foundRec", FoundRec = Go("FoundRec"), "_foundRecPort", FoundRecPort = Go("FoundRecPort"), "_foundAdapter", FoundAdapter = Go("FoundAdapter"), "_endgameUi", End);
             RecNode.SetActive(false);
+            Isotopes.SetActive(false);
+            foreach (var found in new[] { FoundRec, FoundRecPort, FoundAdapter }) found.SetActive(false);
             var home = Add<HabitatManager>(Go("Habitat"), "_scenarioManager", Scenario,
                 "_fridgeModule", Set(new FridgeModule(), "_playerController", Player), "_battery", Set(new BatteryModule(), "_batterySeconds", 100000));
 
@@ -291,7 +302,8 @@ namespace Game.Tests
                 "_doorSwitch", door, "_scenarioManager", Scenario, "_oxiModule", oxi,
                 "_gaugeModule", Set(new PlayerGaugeModule(), "_radGauge", RadGauge, "_oxiGauge", OxiGauge, "_powerGauge", PwrGauge, "_oxiDefault", 1f, "_pwrDefault", 1f),
                 "_radModule", Set(new RadModule(), "_lightTransform", sun, "_playerTransform", p.transform, "_radSaturation", 10f, "_currentRadValue", radiation,
-                    "_radLineOffsets", new[] { Vector3.up, Vector3.left, Vector3.right }, "_geiger", Go("Geiger", null, typeof(GeigerSoundPlayer)).GetComponent<GeigerSoundPlayer>()),
+                    "_radLineOffsets", new[] { Vector3.up, Vector3.left, Vector3.right }.Take(rays).ToArray(), "_geiger", Set(Go("Geiger", null, typeof(GeigerSoundPlayer)).GetComponent<GeigerSoundPlayer>(),
+                    "_geigerLow", GeigerClips[0], "_geigerMed", GeigerClips[1], "_geigerHigh", GeigerClips[2])),
                 "_powerModule", Set(new PowerModule(), "_powerFactors", new[]
                 {
                     Rate(BaseConsumption, baseDrain), Rate(LightCons, -2), Rate(SmallTool, -3), Rate(LargeTool, -4), Rate(RadReplenish, 0.5f), Rate(BaseReplenish, 10)
@@ -299,6 +311,7 @@ namespace Game.Tests
                 "_playerClothModule", Set(new ClothModule(), "_insideMeshes", new[] { HomeMesh }, "_outsideMeshes", new[] { SuitMesh },
                     "_recPortables", new[] { Go("RecProp", p.transform) }, "_henshinParticles", Henshin));
             Set(Scenario, "_playerSceneManager", Scene);
+            Geiger = _root.transform.Find("Geiger").GetComponent<AudioSource>();
             home.gameObject.SetActive(true);
             Scenario.gameObject.SetActive(true);
             Scene.gameObject.SetActive(true);
