@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using Utilities;
 using Utility.Lockers;
 using world.land.environment;
 using world.land.environment.enums;
@@ -69,6 +70,75 @@ namespace Game.Tests
             Locker.Movement.Lock();
             Assert.Equal(Vector3.zero, Walk(new Vector2(0, 1)));
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        /// <summary>The scene's main camera, high above the ground and looking down.</summary>
+        private static Camera Cam()
+        {
+            var cam = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            cam.transform.position = Vector3.up * 50;
+            cam.transform.eulerAngles = Vector3.right * 90;
+            return cam.GetComponent<Camera>();
+        }
+
+        [Fact]
+        public void EnteringAndLeavingTriggersKeepsThePinOverTheObjectsInReachAndLeavingADepositStopsMining()
+        {
+            SaveSystem.testMap = "";
+            var ground = GroundMiningTests.Ground();
+            var (hud, _, _) = TestGame.Hud();
+            var cam = Cam();
+            using var h = new Habitat();
+            var lamp = h.Toggle<ToggleInterObject>("Lamp", () => { });
+            lamp.transform.position = new Vector3(3, 0, 2);
+            var deposit = GroundMiningTests.Deposits(ground).OrderByDescending(d => d.CurrentAmount).First();
+            int start = deposit.CurrentAmount;
+            var backpack = h.Player.PlayerBackpack;
+            ConfigurableTracker Pin() => hud.GetComponentsInChildren<ConfigurableTracker>().SingleOrDefault();
+            string[] Nodes() => Pin().GetComponentsInChildren<PinPointNodeBase>().Select(n => n.transform.FindComponentChild<TMP_Text>("InfoText").text).ToArray();
+            void Over(params Component[] inReach)
+            {
+                var centre = inReach.Aggregate(Vector3.zero, (s, c) => s + c.transform.position) / inReach.Length;
+                Assert.True(Vector2.Distance(cam.WorldToScreenPoint(centre), Pin().GetComponent<RectTransform>().anchoredPosition) < 0.01f);
+            }
+            void Enter(Component c) => h.Player.SendMessage("OnTriggerEnter", c.GetComponent<Collider>());
+
+            // One object in reach: its node sits on the pin's pivot, the pin over it.
+            Enter(lamp);
+            EngineLoop.Frames(30);
+            Assert.Equal(new[] { "Lamp" }, Nodes());
+            Assert.Same(Pin().transform.Find("Pivot Point"), Pin().GetComponentInChildren<PinPointNodeBase>().transform.parent);
+            Over(lamp);
+
+            // Two: a new pin over both, a branch for each.
+            Enter(deposit);
+            EngineLoop.Frames(40);
+            Assert.Equal(new[] { "Lamp", start.ToString() }, Nodes());
+            Assert.Equal(2, Pin().GetComponentsInChildren<ConfigurableTrackerNode>().Length);
+            Over(lamp, deposit);
+
+            // Mining the deposit from its node, then walking away from it: mining stops, the pin is the lamp's again.
+            Pin().GetComponentInChildren<ResourcePinPointNode>().GetComponent<Button>().OnPointerClick(null);
+            EngineLoop.Frames(70);
+            Assert.True(h.Figure.GetBool("MineDrill"));
+            Assert.Equal(1, backpack.CurrentAmount());
+            h.Player.SendMessage("OnTriggerExit", deposit.GetComponent<Collider>());
+            Assert.False(h.Figure.GetBool("MineDrill"));
+            EngineLoop.Frames(120);
+            Assert.Equal((1, start - 1), (backpack.CurrentAmount(), deposit.CurrentAmount));
+            Assert.Equal(new[] { "Lamp" }, Nodes());
+            Over(lamp);
+
+            // The lamp destroyed while in reach: it leaves too, and the pin goes.
+            Object.Destroy(lamp.gameObject);
+            EngineLoop.Frames(30);
+            Assert.Null(Pin());
+            Enter(deposit);
+            EngineLoop.Frames(30);
+            Assert.Equal(new[] { (start - 1).ToString() }, Nodes());
+            Over(deposit);
+            Assert.Empty(EngineLoop.Exceptions);
+            GroundMiningTests.Clear(ground, hud, cam);
         }
     }
 }
