@@ -25,10 +25,7 @@ namespace world.land.environment
 
         protected override PinPointNodeBase PinPointNode()
         {
-            var go = new GameObject();
-            // Creates a new empty GameObject with a base pin node attached, and CreatePinNode then
-            // instantiates a copy of it.
-            return go.AddComponent<PinPointNodeBase>();
+            return general.managers.prefabs.PrefabManager.I.genericPpNode;
         }
 
         protected override UnityAction InterObjectAction(InterDataPack dataPack)
