@@ -6,7 +6,6 @@ using ui.gameInterface.powSwitch;
 using ui.trackers;
 using ui.trackers.nodes;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Utilities;
@@ -139,6 +138,63 @@ namespace Game.Tests
             Over(deposit);
             Assert.Empty(EngineLoop.Exceptions);
             GroundMiningTests.Clear(ground, hud, cam);
+        }
+
+        [Fact]
+        public void TheObjectsPinsToggleRunTimedWorkOpenTheQuestHeaderAndGiveTheGenericNode()
+        {
+            var (hud, _, _) = TestGame.Hud();
+            var cam = Cam();
+            using var h = new Habitat();
+            int lamp = 0, pump = 0;
+            var objects = new InterObject[]
+            {
+                h.Toggle<ToggleInterObject>("Lamp", () => lamp++), h.Toggle<ToggleInterObjectTimed>("Pump", () => pump++),
+                h.Toggle<QuestInterObject>("Fridge", () => { }), h.Go("Thing", null, typeof(SphereCollider)).AddComponent<GenericInterObject>()
+            };
+            Inspector.Set(objects[2], "_objectType", InterObjectType.QuestFridge);
+            foreach (var o in objects) h.Player.SendMessage("OnTriggerEnter", o.GetComponent<Collider>());
+            EngineLoop.Frames(40);
+            PinPointNodeBase Node(string caption) => hud.GetComponentsInChildren<PinPointNodeBase>().Single(n => n.transform.FindComponentChild<TMP_Text>("InfoText").text == caption);
+            Assert.Equal(4, hud.GetComponentsInChildren<ConfigurableTrackerNode>().Length);
+            Assert.IsType<GenericPinPointNode>(Node("Generic Node"));
+            void Press(string caption) => Node(caption).GetComponent<Button>().OnPointerClick(null);
+            void Leave(int i) => h.Player.SendMessage("OnTriggerExit", objects[i].GetComponent<Collider>());
+
+            Press("Lamp");
+            Assert.Equal(1, lamp);
+
+            // The timed toggle: the figure works, the node fills to 0.7 over the work's second, then it toggles once.
+            var fill = Node("Pump").transform.Find("Fill").GetComponent<Image>();
+            Press("Pump");
+            EngineLoop.Frames(30);
+            Press("Pump"); // ignored while busy
+            Assert.True(h.Figure.GetBool("WorkTool"));
+            Assert.InRange(fill.fillAmount, 0.3f, 0.4f);
+            EngineLoop.Frames(40);
+            Assert.Equal((1, 0.7f), (pump, fill.fillAmount));
+            EngineLoop.Frames(60);
+            Assert.Equal(1, pump);
+
+            // The quest object opens its header, and leaving it closes the header.
+            Press("Fridge");
+            EngineLoop.Frames(30);
+            Assert.True(hud.GetComponentInChildren<UiQuestFridgeHeader>());
+            Leave(2);
+            EngineLoop.Frames(60);
+            Assert.False(hud.GetComponentInChildren<UiQuestFridgeHeader>());
+
+            // Walking away from the pump while it works stops the work: no toggle, the figure stops.
+            Press("Pump");
+            EngineLoop.Frames(30);
+            Leave(1);
+            Assert.False(h.Figure.GetBool("WorkTool"));
+            EngineLoop.Frames(60);
+            Assert.Equal(1, pump);
+
+            Press("Generic Node");
+            Assert.Empty(EngineLoop.Exceptions);
+            GroundMiningTests.Clear(hud, cam);
         }
     }
 }
