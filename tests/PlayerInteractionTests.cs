@@ -196,5 +196,57 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
             GroundMiningTests.Clear(hud, cam);
         }
+
+        [Fact]
+        public void TheLegacyCameraScriptPansZoomsAndChangesTheView()
+        {
+            // An orthographic camera 20 up its anchor, which looks straight down.
+            var anchor = new GameObject("CamAnchor").transform;
+            anchor.eulerAngles = Vector3.right * 90;
+            var go = new GameObject("Camera", typeof(Camera));
+            go.transform.SetParent(anchor, false);
+            go.transform.localPosition = new Vector3(0, 0, -20);
+            var cam = go.GetComponent<Camera>();
+            cam.orthographic = true;
+            go.AddComponent<CameraControlScript>();
+            EngineLoop.Frame();
+
+            // Dragging keeps the grabbed ground point under the pointer; released, the pointer moves alone.
+            Input.mousePosition = new Vector3(960, 540);
+            var grabbed = cam.ScreenToWorldPoint(Input.mousePosition);
+            Input.SetMouseButton(0, true);
+            EngineLoop.Frame();
+            Input.mousePosition = new Vector3(1068, 594);
+            EngineLoop.Frames(3);
+            Assert.True(Vector3.Distance(new Vector3(-1, -0.5f, -20), go.transform.localPosition) < 1e-4f, go.transform.localPosition.ToString());
+            Assert.True(Vector3.Distance(grabbed, cam.ScreenToWorldPoint(Input.mousePosition)) < 1e-4f);
+            Input.SetMouseButton(0, false);
+            EngineLoop.Frame();
+            Input.mousePosition = new Vector3(0, 0);
+            EngineLoop.Frames(3);
+            Assert.True(Vector3.Distance(new Vector3(-1, -0.5f, -20), go.transform.localPosition) < 1e-4f);
+
+            // Scrolling zooms, within 1 to 10.
+            Input.mouseScrollDelta = new Vector2(0, 100);
+            EngineLoop.Frame();
+            Assert.Equal(4, cam.orthographicSize, 3);
+            Input.mouseScrollDelta = new Vector2(0, -1000);
+            EngineLoop.Frame();
+            Assert.Equal(10, cam.orthographicSize, 3);
+
+            // The view turns from 45 degrees down to straight down over 20 frames, and back; a request during a turn is dropped.
+            var script = go.GetComponent<CameraControlScript>();
+            script.ChangeCamView();
+            EngineLoop.Frames(10);
+            script.ChangeCamView();
+            EngineLoop.Frames(15);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(90, 45, 0), anchor.rotation) < 0.1f);
+            script.ChangeCamView();
+            EngineLoop.Frames(25);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(45, 45, 0), anchor.rotation) < 0.1f);
+            Assert.Empty(EngineLoop.Exceptions);
+            Object.Destroy(anchor.gameObject);
+            EngineLoop.Frame();
+        }
     }
 }
