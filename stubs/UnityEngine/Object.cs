@@ -142,6 +142,11 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);
+            if (type.IsAbstract)
+            {
+                Debug.LogError($"Cannot add component of type {type.Name}: it is abstract.");
+                return null;
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectField = this;
             components.Add(c);
