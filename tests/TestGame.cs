@@ -32,8 +32,8 @@ namespace Game.Tests
             return _manager;
         }
 
-        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its
-        /// backpack button), handed the player's backpack as the player does.</summary>
+        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its build and
+        /// backpack buttons), handed the player's backpack as the player does.</summary>
         public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
         {
             var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
@@ -44,6 +44,9 @@ namespace Game.Tests
             button.gameObject.AddComponent<Toggle>();
             for (int i = 1; i <= 4; i++) Child($"F_{i}", button).gameObject.AddComponent<Image>();
             button.gameObject.AddComponent<BackPackButtonIndicator>();
+            var build = Child("BuildBtn_Act", button.parent);
+            build.gameObject.AddComponent<Toggle>();
+            build.gameObject.AddComponent<FooterBuildButton>();
             var hud = go.AddComponent<GameCanvasScript>();
             Inspector.Set(hud, "trackerCanvas", Child("TrackerCanvas", go.transform));
             Inspector.Set(hud, "uiCanvas", ui);

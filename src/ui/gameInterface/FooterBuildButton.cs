@@ -79,6 +79,8 @@ namespace ui.gameInterface
 
         private readonly BackPackButtonIndicator _backPackBtn;
 
+        private readonly FooterBuildButton _buildBtn;
+
         public PlayerFooterUi(Transform tf)
         {
             _tf = tf;
@@ -89,6 +91,7 @@ namespace ui.gameInterface
             var uiManager = general.managers.UiManager.I;
             
             _backPackBtn = _tf.FindComponentChild<BackPackButtonIndicator>("BackpackBtn_Act");
+            _buildBtn = _tf.GetComponentInChildren<FooterBuildButton>();
             
             // Lifts the footer by the manager's bottom padding.
             walkingScreen.anchoredPosition += uiManager.PadB*Vector2.up;
@@ -100,16 +103,23 @@ namespace ui.gameInterface
             _backPackBtn.SetBackPack(vbp, backPack, onBackPackToggle, HideOther);
         }
 
+        /// <summary>
+        /// Showing the backpack closes the build footer.
+        /// </summary>
         private void HideOther(bool b)
         {
+            if (b)
+                _buildBtn.ForceUntoggle();
         }
 
         public void OpenBuildUI(Func<bool, BuildingFooterUi> instFooterUi)
         {
+            _buildBtn.SetButton(instFooterUi);
         }
 
         public void CloseBuildUi(core.ui.modules.BuildUiElements buildUiElements)
         {
+            _buildBtn.ForceUntoggle();
         }
     }
 
