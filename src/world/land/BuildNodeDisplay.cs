@@ -203,13 +203,13 @@ namespace world.land
         }
 
         /// <summary>
-        /// Only opens the catalogue; unlike small spots, no coordinate is stored in the building
-        /// manager.
+        /// Stores the tile with node (0,0), which stands for the whole tile, and opens the catalogue.
         /// </summary>
         private void HandlerMedium(world.land.environment.build.data.BuidlingSize medium, int2 t1CoordKey)
         {
             UnityEngine.Debug.Log($"Clicked on medium-sized node with coord {t1CoordKey}");
             GameCanvasScript.instance.buildUi.ShowBuildCatalogue();
+            BuildingManager.I.SetSelectedCoord(t1CoordKey, int2.zero);
         }
 
         private void HandlerSmall(world.land.environment.build.data.BuidlingSize small, int2 tileCoordKey, int2 sqc)
