@@ -216,7 +216,7 @@ namespace Game.Tests
         }
 
         /// <summary>Presses the material's cell in a panel's grid, sets the amount selector and confirms.</summary>
-        private static void Transfer(Component from, ResMatType mat, int amount, PlayerBackpack selector)
+        internal static void Transfer(Component from, ResMatType mat, int amount, PlayerBackpack selector)
         {
             from.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
                 .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == mat.ToString())

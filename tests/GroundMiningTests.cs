@@ -33,7 +33,7 @@ namespace Game.Tests
 
         /// <summary>The scene's GroundRoot with its inspector values: the tile, deposit and rock prefab assets (kept out
         /// of the scene, as assets are), a field size and the shipped datasheet.</summary>
-        private static GroundRoot Ground()
+        internal static GroundRoot Ground()
         {
             _assets = new GameObject("Prefab assets");
             _assets.SetActive(false);
@@ -57,7 +57,7 @@ namespace Game.Tests
             return ground;
         }
 
-        private static void Clear(params Object[] objects)
+        internal static void Clear(params Object[] objects)
         {
             foreach (var o in objects.Append(_assets)) Object.Destroy(o is Component c ? c.gameObject : o);
             EngineLoop.Frame();

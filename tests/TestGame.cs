@@ -33,8 +33,8 @@ namespace Game.Tests
         }
 
         /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its build and
-        /// backpack buttons), handed the player's backpack as the player does.</summary>
-        public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
+        /// backpack buttons), handed the player's backpack as the player does (byPlayer: left to the scene's player).</summary>
+        public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud(bool byPlayer = false)
         {
             var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
             go.SetActive(false);
@@ -52,6 +52,7 @@ namespace Game.Tests
             Inspector.Set(hud, "uiCanvas", ui);
             Inspector.Set(hud, "noticeCanvas", Child("NoticeCanvas", go.transform));
             go.SetActive(true);
+            if (byPlayer) return (hud, null, null);
             var player = new VirtualBackpack(10, 1f, "Player's Backpack");
             hud.LateInit(player);
             return (hud, player, ui.GetComponentInChildren<PlayerBackpack>());

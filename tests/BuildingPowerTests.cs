@@ -1,0 +1,134 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using core.ui;
+using general.managers;
+using general.managers.prefabs;
+using general.managers.saves;
+using logic.crafting.data;
+using player;
+using TMPro;
+using ui.building;
+using ui.gameInterface.inventory;
+using ui.inventory;
+using ui.trackers.nodes;
+using Unity.Mathematics;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using Utilities;
+using Utilities.tools;
+using world.building.data;
+using world.building.scene;
+using world.building.ui;
+using world.data;
+using world.land;
+using world.land.environment.build.data;
+using world.power;
+using Xunit;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+namespace Game.Tests
+{
+    /// <summary>Building on the ground: build spots, the catalogue, construction, restore; and the power grid.</summary>
+    [Collection("Game")]
+    public class BuildingPowerTests
+    {
+        private static BuildingPlan Plan(string name) => DataPrefabManager.I.buildingPlans1.BuildingPlans.Single(p => p.name == name);
+
+        /// <summary>A new ground on a map layer of the test's own; a free tile with one deposit on it.</summary>
+        private static (GroundRoot, BaseTile) Ground(int layer)
+        {
+            TestGame.Boot();
+            SaveSystem.testMap = "";
+            WorldManager.currentMapLayer = layer;
+            Random.InitState(8);
+            var ground = GroundMiningTests.Ground();
+            return (ground, ground.GetComponentsInChildren<BaseTile>().First(t => !t.CoordKey.Equals(int2.zero) && !t.blocked &&
+                ground.TileDb2[t.CoordKey].level == 0 && ground.TileDb2[t.CoordKey].blockedCoords.Count == 1));
+        }
+
+        /// <summary>The scene's player standing on the tile, and the HUD it hands its backpack to.</summary>
+        private static (GameCanvasScript, PlayerController, PlayerBackpack) Player(BaseTile tile)
+        {
+            var (hud, _, _) = TestGame.Hud(byPlayer: true);
+            var p = new GameObject("Player", typeof(NavMeshAgent));
+            var anchor = TestGame.Child("FigurineAnchor", p.transform);
+            new GameObject("Figure", typeof(Animator)).transform.SetParent(anchor);
+            TestGame.Child("Camera_Anchor", p.transform);
+            p.transform.position = tile.GetWorldPosition();
+            var player = p.AddComponent<PlayerController>();
+            EngineLoop.Frame();
+            return (hud, player, hud.GetComponentInChildren<PlayerBackpack>());
+        }
+
+        private static void End(params Object[] objects)
+        {
+            WorldManager.currentMapLayer = 0;
+            GroundMiningTests.Clear(objects);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        private static BuildingFooterUi OpenFooter(GameCanvasScript hud)
+        {
+            hud.transform.FindComponentChild<Toggle>("BuildBtn_Act").OnPointerClick(null);
+            EngineLoop.Frames(30);
+            return hud.GetComponentInChildren<BuildingFooterUi>();
+        }
+
+        private static ColliderSelector[] Spots()
+        {
+            EngineLoop.Frame();
+            return Object.FindObjectsOfType<ColliderSelector>();
+        }
+
+        /// <summary>The catalogue's elements, once it has come in.</summary>
+        private static Transform[] Catalogue(GameCanvasScript hud) =>
+            Assert.Single(hud.GetComponentsInChildren<BuildingCatalogueUi>()).transform.FindTransform("Grid").Cast<Transform>().ToArray();
+
+        private static string Shown(ResourceItemElement e) => e.transform.FindComponentChild<Image>("ResIcon").sprite.name + " " +
+                                                                e.transform.FindComponentChild<TMP_Text>("ResIconCount").text;
+
+        [Fact]
+        public void TheBuildFooterShowsSpotsOnThePlayersTileAndAChosenSpotOpensTheCatalogue()
+        {
+            var (ground, tile) = Ground(81);
+            var (hud, player, _) = Player(tile);
+            var footer = OpenFooter(hud);
+
+            // Small: a spot on each free node of the tile the player stands on; a click stores it and opens the catalogue.
+            footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
+            var free = BaseTile.NodeCoords.Where(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n)).ToArray();
+            Assert.Equal(15, free.Length);
+            Assert.Equal(free.Select(n => tile.GetPhysSquareCoord(n)).OrderBy(v => v.ToString()), Spots().Select(s => s.transform.position).OrderBy(v => v.ToString()));
+            var spot = Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(free[4]));
+            spot.onPointerUp.Invoke();
+            Assert.Equal((tile.CoordKey, free[4]), (BuildingManager.I.SelectedMainCoord, BuildingManager.I.SelectedNodeCoords));
+            EngineLoop.Frames(30);
+            Assert.Equal(new[] { "solar_panel" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
+
+            // Medium: one spot over the whole tile; a click stores the tile (node (0,0) stands for the whole tile).
+            footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
+            EngineLoop.Frames(30);
+            Assert.Empty(hud.GetComponentsInChildren<BuildingCatalogueUi>());
+            footer.transform.FindComponentChild<Toggle>("BtnMed").OnPointerClick(null);
+            var whole = Assert.Single(Spots());
+            Assert.Equal(((Vector3)tile.GetWorldPosition(), new Vector3(4, 1, 4)), (whole.transform.position, whole.transform.localScale));
+            whole.onPointerUp.Invoke();
+            Assert.Equal((tile.CoordKey, int2.zero), (BuildingManager.I.SelectedMainCoord, BuildingManager.I.SelectedNodeCoords));
+            EngineLoop.Frames(30);
+            Assert.Equal(new[] { "forge" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
+
+            // Showing the backpack closes the build footer.
+            footer.transform.FindComponentChild<Toggle>("BtnMed").OnPointerClick(null);
+            hud.transform.FindComponentChild<Toggle>("BackpackBtn_Act").OnPointerClick(null);
+            EngineLoop.Frames(30);
+            Assert.True(footer == null);
+            Assert.False(hud.transform.FindComponentChild<Toggle>("BuildBtn_Act").isOn);
+            Assert.Empty(Spots());
+            End(ground, hud, player);
+        }
+    }
+}
