@@ -130,5 +130,40 @@ namespace Game.Tests
             Assert.Empty(Spots());
             End(ground, hud, player);
         }
+
+        [Fact]
+        public void TheCatalogueListsThePlansAndPlacesTheChosenOnesBlueprint()
+        {
+            var (ground, tile) = Ground(82);
+            var (hud, player, _) = Player(tile);
+            var footer = OpenFooter(hud);
+            footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
+            var node = BaseTile.NodeCoords.First(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n));
+            Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(node)).onPointerUp.Invoke();
+            EngineLoop.Frames(30);
+
+            // The small plans with their icon, ingredients and total time (2 s for each of 3 items).
+            var element = Assert.Single(Catalogue(hud));
+            Assert.Equal(("solar_panel", "0:06"), (element.FindComponentChild<TMP_Text>("NameText").text, element.FindComponentChild<TMP_Text>("TimeText").text));
+            Assert.Equal("solar_panel", element.FindComponentChild<Image>("Build Icon").sprite.name);
+            Assert.Equal(new[] { "BasicMetal 2", "BasicSolarCell 1" },
+                element.FindTransform("Intake_Items_Segment").GetComponentsInChildren<ResourceItemElement>().Select(Shown));
+
+            // Chosen: its blueprint stands on the spot, the node is blocked, the state saved and the build UI closed.
+            element.GetComponent<Button>().OnPointerClick(null);
+            EngineLoop.Frames(30);
+            var site = Assert.Single(tile.GetComponentsInChildren<BuildingBlueprint>());
+            Assert.Equal(tile.GetPhysSquareCoord(node), site.transform.position);
+            Assert.Same(MaterialPrefabManager.I.blueprint, site.GetComponentInChildren<MeshRenderer>().sharedMaterial);
+            Assert.Null(site.transform.FindTransform("Behaviours"));
+            Assert.True(ground.TileDb2[tile.CoordKey].NodeBlocked(node));
+            var saved = SaveSystem.GetConstructionState(WorldManager.I.CurrentMapLayerKey, site.CoordPair());
+            Assert.Equal((Plan("Solar Panel").id, node, false, 0f, 0), (saved.id, saved.nodeCoord, saved.isComplete, saved.currentItemProgress, saved.builtInResources.Length));
+            Assert.Equal(Plan("Solar Panel").id, SaveSystem.GetConstructionStates(WorldManager.I.CurrentMapLayerKey).Single().id);
+            Assert.True(footer == null);
+            Assert.Empty(hud.GetComponentsInChildren<BuildingCatalogueUi>());
+            Assert.Empty(Spots());
+            End(ground, hud, player);
+        }
     }
 }
