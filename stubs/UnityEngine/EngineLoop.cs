@@ -130,9 +130,12 @@ namespace UnityEngine
                 case GameObject go:
                     var all = new List<GameObject>();
                     Lifecycle.Walk(go, g => all.Add(g));
-                    // As the engine does, every script of the hierarchy gets its callbacks before any of them is gone.
+                    // As the engine does, every script of the hierarchy gets its callbacks before any of them is gone,
+                    // all OnDisable calls before any OnDestroy.
                     var comps = all.SelectMany(g => g.components.Select(c => (c, g.activeInHierarchy))).ToList();
-                    foreach (var (c, active) in comps) DestroyComponent(c, active, false);
+                    foreach (var (c, active) in comps)
+                        if (active && !c.destroyed && c is Behaviour b && b.enabled) Lifecycle.Send(b, "OnDisable");
+                    foreach (var (c, _) in comps) DestroyComponent(c, false, false);
                     foreach (var (c, _) in comps) c.destroyed = true;
                     foreach (var g in all) g.destroyed = true;
                     go.transform.parentField?.children.Remove(go.transform);
