@@ -19,12 +19,12 @@ namespace ui.trackers.nodes {
         }
 
         protected override string GetInfoText(InterObject interObject, VirtualBackpackBase playerBackpack) {
-            // The object is stored here and read later by UpdateProgressPass.
-            _interObject = interObject;
             return "BUILD";
         }
 
         protected override void SetNode(InterObject interObject, UnityAction onClick, VirtualBackpackBase playerBackpack) {
+            // Stored before the progress reset, whose UpdateProgressPass reads it.
+            _interObject = interObject;
             OnProgUpd(0, interObject);
             OnFillUpd(0f);
             // Throws if the object is not a BuildingBlueprint.
