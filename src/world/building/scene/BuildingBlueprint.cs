@@ -170,7 +170,7 @@ namespace world.building.scene
 
         private void PersonHere(bool b)
         {
-            _hasPerson = true;
+            _hasPerson = b;
         }
 
         /// <summary>
