@@ -103,9 +103,9 @@ namespace general.managers {
             kvp.Key.events.OnProgressChangeInvoke(progress);
             _constructionStateDict[kvp.Key] = new ConstructionState(curCS, progress);
 
-            // Counts as complete when every built-in resource entry also appears in the plan's
-            // components, matched with the element equality of the Intersect call.
-            if (curCS.builtInResources.Intersect(plan.BuildComponents).Count() == curCS.builtInResources.Length) {
+            // Counts as complete when every one of the plan's components appears among the built-in
+            // resource entries, matched with the element equality of the Intersect call.
+            if (curCS.builtInResources.Intersect(plan.BuildComponents).Count() == plan.BuildComponents.Length) {
                 curCS.isComplete = true;
                 // Nulling this makes later reads of builtInResources on this state fail, so code
                 // that runs after completion must check isComplete first.
