@@ -109,10 +109,11 @@ namespace ui.building
                 SaveSystem.GetConstructionState(interObj.mapLayerKey, interObj.CoordPair()).currentItemProgress);
 
             // Create new disposer if there are more elements added 
+            // A finished site is destroyed before its panel and drops its events.
             OnDestroyEvent += () =>
             {
-                interObj.events.OnBuiltInChangeSub(RecipeIngredientsUpdate, false);
-                interObj.events.OnProgressChangeSub(_progFill.SetFillAmt, false);
+                interObj.events?.OnBuiltInChangeSub(RecipeIngredientsUpdate, false);
+                interObj.events?.OnProgressChangeSub(_progFill.SetFillAmt, false);
             };
  
             // Construction storage setup
