@@ -57,7 +57,8 @@ namespace Game.Tests
             var p = new GameObject("Player", typeof(NavMeshAgent));
             var anchor = TestGame.Child("FigurineAnchor", p.transform);
             new GameObject("Figure", typeof(Animator)).transform.SetParent(anchor);
-            TestGame.Child("Camera_Anchor", p.transform);
+            var cam = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            cam.transform.SetParent(TestGame.Child("Camera_Anchor", p.transform));
             p.transform.position = tile.GetWorldPosition();
             var player = p.AddComponent<PlayerController>();
             EngineLoop.Frame();
@@ -163,6 +164,76 @@ namespace Game.Tests
             Assert.True(footer == null);
             Assert.Empty(hud.GetComponentsInChildren<BuildingCatalogueUi>());
             Assert.Empty(Spots());
+            End(ground, hud, player);
+        }
+        [Fact]
+        public void MaterialsGivenToTheSiteAreBuiltInOneByOneWhileThePlayerIsThere()
+        {
+            var (ground, tile) = Ground(83);
+            var (hud, player, panel) = Player(tile);
+            var plan = Plan("Solar Panel");
+            var node = BaseTile.NodeCoords.First(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n));
+            BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, node), false);
+            var site = tile.GetComponentInChildren<BuildingBlueprint>();
+            var at = site.CoordPair();
+            ConstructionState Saved() => SaveSystem.GetConstructionState(WorldManager.I.CurrentMapLayerKey, at);
+            var progress = new List<float>();
+            site.events.OnProgressChangeSub(progress.Add);
+            BuidingConstructionHeaderMono OpenSite()
+            {
+                player.SendMessage("OnTriggerEnter", site.GetComponent<Collider>());
+                Assert.True(EngineLoop.RunUntil(() => hud.GetComponentInChildren<ConstructionPinPointNode>(), 60));
+                hud.GetComponentInChildren<ConstructionPinPointNode>().GetComponent<Button>().OnPointerClick(null);
+                EngineLoop.Frames(30);
+                return hud.GetComponentInChildren<BuidingConstructionHeaderMono>();
+            }
+
+            // The site's backpack takes only what the plan lacks.
+            player.PlayerBackpack.AddItem(ResMatType.BasicMetal, 3);
+            player.PlayerBackpack.AddItem(ResMatType.BasicSolarCell, 1);
+            var header = OpenSite();
+            BackpackTests.Transfer(panel, ResMatType.BasicMetal, 3, panel);
+            BackpackTests.Transfer(panel, ResMatType.BasicSolarCell, 1, panel);
+            var siteBackpack = site.GetBackpacsStorages()[0];
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 2, [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
+            Assert.Equal(1, player.PlayerBackpack.resItems[ResMatType.BasicMetal]);
+
+            // Build: one item taken in and built over 2 s, the rest shown as still needed.
+            header.transform.FindComponentChild<Button>("BuildBtn").OnPointerClick(null);
+            EngineLoop.Frames(60);
+            Assert.InRange(Saved().currentItemProgress, 0.3f, 0.7f);
+            Assert.Equal(new[] { new RecipeComponent(ResMatType.BasicMetal, 1) }, Saved().builtInResources);
+            Assert.Equal(2, siteBackpack.CurrentAmount());
+            Assert.Equal(new[] { "BasicMetal 1", "BasicSolarCell 1" },
+                header.transform.FindTransform("ResourceLeft_Grid").GetComponentsInChildren<ResourceItemElement>().Select(Shown));
+
+            // Closing the backpack closes the site's screen, which stops the construction; so does leaving.
+            hud.transform.FindComponentChild<Toggle>("BackpackBtn_Act").OnPointerClick(null);
+            EngineLoop.Frames(30);
+            var stopped = Saved().currentItemProgress;
+            EngineLoop.Frames(60);
+            Assert.Equal(stopped, Saved().currentItemProgress);
+            hud.GetComponentInChildren<ConstructionPinPointNode>().GetComponent<Button>().OnPointerClick(null);
+            EngineLoop.Frames(30);
+            hud.GetComponentInChildren<BuidingConstructionHeaderMono>().transform.FindComponentChild<Button>("BuildBtn").OnPointerClick(null);
+            EngineLoop.Frames(10);
+            Assert.True(Saved().currentItemProgress > stopped);
+            player.SendMessage("OnTriggerExit", site.GetComponent<Collider>());
+            EngineLoop.Frame();
+            stopped = Saved().currentItemProgress;
+            EngineLoop.Frames(60);
+            Assert.Equal(stopped, Saved().currentItemProgress);
+
+            // Back and built to the end: the finished building replaces the blueprint and holds the site's coordinates.
+            header = OpenSite();
+            header.transform.FindComponentChild<Button>("BuildBtn").OnPointerClick(null);
+            Assert.True(EngineLoop.RunUntil(() => site == null, 1000));
+            Assert.Equal(3, progress.Count(p => p == 1f));
+            Assert.True(Saved().isComplete);
+            var building = Assert.Single(tile.transform.Cast<Transform>(), t => t.name == "Solar Panel(Clone)");
+            Assert.Null(building.GetComponent<BuildingBlueprint>());
+            Assert.Equal(tile.GetPhysSquareCoord(node), building.position);
+            Assert.Equal(at.ToJson(), building.GetComponentInChildren<SolarPowerGenTest>().GetCoords().ToJson());
             End(ground, hud, player);
         }
     }
