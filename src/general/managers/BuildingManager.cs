@@ -159,12 +159,16 @@ namespace general.managers {
 
             BuildingBlueprint bpRoot = null;
             // Only small buildings are moved to a node inside the tile and can become blueprints.
-            // Larger ones stay at the tile origin and get no blueprint.
+            // Larger ones stay at the tile origin and get no blueprint. A finished one gets its
+            // coordinates, as StartBuilding hands them on.
             if (bp.size == BuidlingSize.Small) {
                 building.transform.position = targetTile.GetPhysSquareCoord(physCoord);
 
                 if (!constructionState.isComplete)
                     bpRoot = building.AddComponent<BuildingBlueprint>();
+                else
+                    building.transform.FindTransform("Behaviours").GetComponents<IBuildingCoords>()
+                        .ForEach(b => b.SetCoords(mainCoord, physCoord));
             }
             
             if (bpRoot != null && bpRoot)
