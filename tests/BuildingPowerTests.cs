@@ -166,6 +166,7 @@ namespace Game.Tests
             Assert.Empty(Spots());
             End(ground, hud, player);
         }
+
         [Fact]
         public void MaterialsGivenToTheSiteAreBuiltInOneByOneWhileThePlayerIsThere()
         {
@@ -235,6 +236,40 @@ namespace Game.Tests
             Assert.Equal(tile.GetPhysSquareCoord(node), building.position);
             Assert.Equal(at.ToJson(), building.GetComponentInChildren<SolarPowerGenTest>().GetCoords().ToJson());
             End(ground, hud, player);
+        }
+
+        [Fact]
+        public void AReloadRebuildsTheSavedBuildingsAndSites()
+        {
+            var (first, tile) = Ground(84);
+            var plan = Plan("Solar Panel");
+            var nodes = BaseTile.NodeCoords.Where(n => !first.TileDb2[tile.CoordKey].NodeBlocked(n)).Take(2).ToArray();
+            BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[0], true), false);
+            BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[1], false, 0f, new RecipeComponent(ResMatType.BasicMetal, 1)), false);
+            var site = tile.GetComponentInChildren<BuildingBlueprint>();
+            site.GetBackpacsStorages()[0].AddItem(ResMatType.BasicSolarCell);
+            var siteTag = site.GetBackpacsStorages()[0].Tag;
+            GroundMiningTests.Clear(first);
+
+            // A second start over the same folder: the save system reads its containers anew, nothing is registered.
+            ((IDictionary)typeof(BackpackStorageManager).GetField("_vbpDict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(siteTag);
+            TestGame.ReloadSaves();
+            var second = GroundMiningTests.Ground();
+            tile = second.GetComponentsInChildren<BaseTile>().Single(t => t.CoordKey.Equals(tile.CoordKey));
+            Assert.All(nodes, n => Assert.True(second.TileDb2[tile.CoordKey].NodeBlocked(n)));
+            EngineLoop.Frame();
+
+            // The finished building, with its coordinates; the site, with what was built in and what it was given.
+            var building = tile.transform.Cast<Transform>().Single(t => t.position == tile.GetPhysSquareCoord(nodes[0]));
+            Assert.Null(building.GetComponent<BuildingBlueprint>());
+            Assert.Equal(new Pair<int2, int2>(tile.CoordKey, nodes[0]).ToJson(), building.GetComponentInChildren<SolarPowerGenTest>().GetCoords().ToJson());
+            site = Assert.Single(tile.GetComponentsInChildren<BuildingBlueprint>());
+            Assert.Equal(tile.GetPhysSquareCoord(nodes[1]), site.transform.position);
+            Assert.Equal(new[] { new RecipeComponent(ResMatType.BasicMetal, 1) }, site.builtInComponents);
+            var siteBackpack = site.GetBackpacsStorages()[0];
+            Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
+            Assert.Equal((1, 1), (siteBackpack.GetFreeSpace(ResMatType.BasicMetal), siteBackpack.GetFreeSpace(ResMatType.BasicSolarCell)));
+            End(second);
         }
     }
 }
