@@ -6,7 +6,7 @@ using Utilities.tools;
 namespace world.power
 {
     /// <summary>
-    /// Base for generators: registers with the power manager on wake, removes itself on destroy,
+    /// Base for generators: registers with the power manager on start, removes itself on destroy,
     /// and reports output through OnPowerChange.
     /// </summary>
     public abstract class PowerGenerator : MonoBehaviour, IPowerGen, IBuildingCoords
@@ -33,14 +33,18 @@ namespace world.power
         public event System.Action<IPowerGen, int> OnPowerChange;
         protected abstract void Init();
 
-        /// <summary>
-        /// Subscribing runs before Init, so the manager already knows this generator when a
-        /// subclass sets its first output.
-        /// </summary>
         private void Awake()
         {
-            SubscribeToManager();
             Init();
+        }
+
+        /// <summary>
+        /// Subscribes once the building has handed over its coordinates (right after it is
+        /// placed) and before a subclass sets its first output.
+        /// </summary>
+        private void Start()
+        {
+            SubscribeToManager();
         }
 
 
