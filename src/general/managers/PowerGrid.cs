@@ -91,6 +91,7 @@ namespace general.managers
             
             _disposables.Remove(powerGenerator);
             _powerGens.Remove(powerGenerator);
+            _machineCoords.Remove(powerGenerator);
             // Recalculates after removal so the total no longer includes this generator.
             OnGeneratedPowerChange(powerGenerator,0);
         }
