@@ -271,5 +271,46 @@ namespace Game.Tests
             Assert.Equal((1, 1), (siteBackpack.GetFreeSpace(ResMatType.BasicMetal), siteBackpack.GetFreeSpace(ResMatType.BasicSolarCell)));
             End(second);
         }
+
+        [Fact]
+        public void GeneratorsJoinTheGridWithTheirCoordinatesAndLeaveIt()
+        {
+            TestGame.Boot();
+            var grid = (PowerGrid)typeof(PowerManager).GetField("_singlePowerGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PowerManager.I);
+            var neighbours = new List<string>();
+            Application.LogCallback onLog = (m, _, _) => { if (m.EndsWith("is in the grid")) neighbours.Add(m); };
+            Application.logMessageReceived += onLog;
+            // A finished solar panel, handed its coordinates as BuildingManager does.
+            SolarPowerGenTest Panel(int2 tile, int2 node, int power)
+            {
+                var gen = Object.Instantiate(Plan("Solar Panel").prefab).GetComponentInChildren<SolarPowerGenTest>();
+                gen.SetCoords(tile, node);
+                gen.currentTestPower = power;
+                return gen;
+            }
+
+            // Three panels: the second touches the first across the tiles' border, the third stands apart.
+            int before = grid.TotalPowerProvided;
+            var a = Panel(new int2(2, 2), new int2(2, 1), 10);
+            var b = Panel(new int2(3, 2), new int2(-2, 1), 15);
+            var far = Panel(new int2(6, 6), new int2(1, 1), 5);
+            EngineLoop.Frame();
+            Assert.Equal(before + 30, grid.TotalPowerProvided);
+            Assert.Equal(new[] { $"Power generator {a.GetCoords()} with coords {b.GetCoords()} is in the grid" }, neighbours);
+            b.currentTestPower = 25;
+            EngineLoop.Frame();
+            Assert.Equal(before + 40, grid.TotalPowerProvided);
+
+            // The first one removed: its power and its place are forgotten.
+            Object.Destroy(a.transform.parent.gameObject);
+            EngineLoop.Frame();
+            Assert.Equal(before + 30, grid.TotalPowerProvided);
+            var next = Panel(new int2(2, 2), new int2(1, 1), 0);
+            EngineLoop.Frame();
+            Assert.Single(neighbours);
+
+            Application.logMessageReceived -= onLog;
+            End(b.transform.parent, far.transform.parent, next.transform.parent);
+        }
     }
 }
