@@ -32,9 +32,9 @@ namespace Game.Tests
             return _manager;
         }
 
-        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its
-        /// backpack button), handed the player's backpack as the player does.</summary>
-        public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud()
+        /// <summary>The HUD canvas as the main scene holds it (tracker, UI and notice canvases, the footer with its build and
+        /// backpack buttons), handed the player's backpack as the player does (byPlayer: left to the scene's player).</summary>
+        public static (GameCanvasScript, VirtualBackpackBase, PlayerBackpack) Hud(bool byPlayer = false)
         {
             var go = new GameObject("GameCanvas", typeof(RectTransform), typeof(Canvas));
             go.SetActive(false);
@@ -44,11 +44,15 @@ namespace Game.Tests
             button.gameObject.AddComponent<Toggle>();
             for (int i = 1; i <= 4; i++) Child($"F_{i}", button).gameObject.AddComponent<Image>();
             button.gameObject.AddComponent<BackPackButtonIndicator>();
+            var build = Child("BuildBtn_Act", button.parent);
+            build.gameObject.AddComponent<Toggle>();
+            build.gameObject.AddComponent<FooterBuildButton>();
             var hud = go.AddComponent<GameCanvasScript>();
             Inspector.Set(hud, "trackerCanvas", Child("TrackerCanvas", go.transform));
             Inspector.Set(hud, "uiCanvas", ui);
             Inspector.Set(hud, "noticeCanvas", Child("NoticeCanvas", go.transform));
             go.SetActive(true);
+            if (byPlayer) return (hud, null, null);
             var player = new VirtualBackpack(10, 1f, "Player's Backpack");
             hud.LateInit(player);
             return (hud, player, ui.GetComponentInChildren<PlayerBackpack>());

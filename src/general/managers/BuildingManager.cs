@@ -103,9 +103,9 @@ namespace general.managers {
             kvp.Key.events.OnProgressChangeInvoke(progress);
             _constructionStateDict[kvp.Key] = new ConstructionState(curCS, progress);
 
-            // Counts as complete when every built-in resource entry also appears in the plan's
-            // components, matched with the element equality of the Intersect call.
-            if (curCS.builtInResources.Intersect(plan.BuildComponents).Count() == curCS.builtInResources.Length) {
+            // Counts as complete when every one of the plan's components appears among the built-in
+            // resource entries, matched with the element equality of the Intersect call.
+            if (curCS.builtInResources.Intersect(plan.BuildComponents).Count() == plan.BuildComponents.Length) {
                 curCS.isComplete = true;
                 // Nulling this makes later reads of builtInResources on this state fail, so code
                 // that runs after completion must check isComplete first.
@@ -159,12 +159,16 @@ namespace general.managers {
 
             BuildingBlueprint bpRoot = null;
             // Only small buildings are moved to a node inside the tile and can become blueprints.
-            // Larger ones stay at the tile origin and get no blueprint.
+            // Larger ones stay at the tile origin and get no blueprint. A finished one gets its
+            // coordinates, as StartBuilding hands them on.
             if (bp.size == BuidlingSize.Small) {
                 building.transform.position = targetTile.GetPhysSquareCoord(physCoord);
 
                 if (!constructionState.isComplete)
                     bpRoot = building.AddComponent<BuildingBlueprint>();
+                else
+                    building.transform.FindTransform("Behaviours").GetComponents<IBuildingCoords>()
+                        .ForEach(b => b.SetCoords(mainCoord, physCoord));
             }
             
             if (bpRoot != null && bpRoot)
