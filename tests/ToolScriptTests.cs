@@ -67,7 +67,7 @@ namespace Game.Tests
         {
             Random.InitState(7);
             var types = new GameObject("Mesh_By_Type");
-            var meshes = Enumerable.Range(0, 3).Select(i => new GameObject("Mesh_" + i, typeof(MeshFilter), typeof(MeshRenderer))).ToArray();
+            var meshes = Enumerable.Range(0, 3).Select(i => new GameObject("Mesh_" + i, typeof(MeshRenderer))).ToArray();
             foreach (var m in meshes) m.transform.SetParent(types.transform);
             types.AddComponent<MeshByType>();
             var tiles = new GameObject("Rand_Mat", typeof(MeshRenderer));

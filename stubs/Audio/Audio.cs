@@ -5,7 +5,6 @@ using UnityEngine.Audio;
 namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object { }
-    public class AudioMixer : Object { }
 }
 
 namespace UnityEngine
@@ -25,7 +24,6 @@ namespace UnityEngine
         public float pitch = 1;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public AudioMixerGroup outputAudioMixerGroup;
         private bool _playing;
         private float _startedAt;

@@ -24,7 +24,6 @@ namespace UnityEngine.InputSystem
             public InputAction Action => action;
 
             public T ReadValue<T>() where T : struct => value is T t ? t : value == null ? default : (T)Convert.ChangeType(value, typeof(T));
-            public bool ReadValueAsButton() => value is true || value is float f && f > 0.5f;
         }
 
         private object _value;
@@ -61,7 +60,6 @@ namespace UnityEngine.InputSystem
         }
 
         public T ReadValue<T>() where T : struct => new CallbackContext { value = _value }.ReadValue<T>();
-        public bool WasPerformedThisFrame() => phase == InputActionPhase.Performed;
 
         internal void Perform(object value)
         {
@@ -102,10 +100,6 @@ namespace UnityEngine.InputSystem
             return a;
         }
 
-        public InputAction FindAction(string actionName, bool throwIfNotFound = false) =>
-            _actions.FirstOrDefault(a => a.name == actionName) ??
-            (throwIfNotFound ? throw new ArgumentException($"No action '{actionName}' in map '{name}'") : null);
-
         public void Enable() { foreach (var a in _actions) a.Enable(); }
         public void Disable() { foreach (var a in _actions) a.Disable(); }
         public void Dispose() => Disable();
@@ -122,10 +116,6 @@ namespace UnityEngine.InputSystem
             _maps.Add(m);
             return m;
         }
-
-        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false) =>
-            _maps.FirstOrDefault(m => m.name == nameOrId) ??
-            (throwIfNotFound ? throw new ArgumentException($"No action map '{nameOrId}'") : null);
 
         public void Enable() { foreach (var m in _maps) m.Enable(); }
         public void Disable() { foreach (var m in _maps) m.Disable(); }
@@ -162,8 +152,5 @@ namespace UnityEngine.InputSystem.OnScreen
 {
     public class OnScreenControl : MonoBehaviour { }
 
-    public class OnScreenStick : OnScreenControl
-    {
-        public float movementRange = 50;
-    }
+    public class OnScreenStick : OnScreenControl { }
 }

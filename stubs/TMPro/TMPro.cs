@@ -20,42 +20,28 @@ namespace TMPro
         }
     }
 
-    public enum TextAlignmentOptions { TopLeft = 257, Center = 514, Left = 513, Right = 516 }
-
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] private string m_text = "";
         [SerializeField] private VertexGradient m_fontColorGradient = new(Color.white);
-        public bool enableVertexGradient;
         public float fontSize = 36;
-        public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public int maxVisibleCharacters = 99999;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public VertexGradient colorGradient { get => m_fontColorGradient; set => m_fontColorGradient = value; }
-        public void SetText(string sourceText) => text = sourceText;
-        public void ForceMeshUpdate() { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public class TMP_InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SelectionEvent : UnityEvent<string> { }
-
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber }
 
         [SerializeField] private string m_Text = "";
-        public ContentType contentType;
-        public TMP_Text textComponent;
         public SubmitEvent onEndEdit = new();
         public SubmitEvent onSubmit = new();
         public OnChangeEvent onValueChanged = new();
-        public SelectionEvent onSelect = new();
-        public SelectionEvent onDeselect = new();
+        public SubmitEvent onDeselect = new();
 
         public string text
         {
@@ -70,7 +56,5 @@ namespace TMPro
         }
 
         public void SetTextWithoutNotify(string input) => m_Text = input ?? "";
-        public void ActivateInputField() { }
-        public void DeactivateInputField() { }
     }
 }

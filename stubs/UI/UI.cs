@@ -20,8 +20,6 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public int clickCount { get; set; } = 1;
-        public GameObject pointerEnter { get; set; }
     }
 
     public struct RaycastResult
@@ -34,10 +32,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
     /// <summary>The scene's event system; ray casts hit no UI element, as nothing is drawn.</summary>
     public class EventSystem : UIBehaviour
@@ -60,10 +54,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
-        public bool IsPointerOverGameObject() => false;
     }
 }
 
@@ -72,48 +63,18 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => (RectTransform)transform;
-        public void SetAllDirty() { }
-        public void SetVerticesDirty() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => m_Color.a = alpha;
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1;
-        public Type type = Type.Simple;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public bool preserveAspect;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
-
-    public class Text : MaskableGraphic
-    {
-        [SerializeField] private string m_Text = "";
-        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-    }
-
-    [Serializable]
-    public class ColorBlock
-    {
-        public Color normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white,
-            selectedColor = Color.white, disabledColor = Color.grey;
     }
 
     public class Selectable : UIBehaviour
@@ -123,11 +84,9 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
         public Transition transition = Transition.ColorTint;
-        public ColorBlock colors = new();
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Graphic targetGraphic { get => m_TargetGraphic ? m_TargetGraphic : GetComponent<Graphic>(); set => m_TargetGraphic = value; }
         public Image image { get => targetGraphic as Image; set => m_TargetGraphic = value; }
-        public bool IsInteractable() => m_Interactable;
         public virtual void Select() { }
     }
 
@@ -145,20 +104,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour
-    {
-        public bool allowSwitchOff;
-    }
-
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
         public ToggleEvent onValueChanged = new();
-        public Graphic graphic;
-        [SerializeField] private ToggleGroup m_Group;
-        public ToggleGroup group { get => m_Group; set => m_Group = value; }
 
         public bool isOn
         {
@@ -201,12 +152,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(minValue, maxValue) ? 0 : Mathf.InverseLerp(minValue, maxValue, value);
-            set => this.value = Mathf.Lerp(minValue, maxValue, value);
-        }
-
         private float Clamp(float v)
         {
             v = Mathf.Clamp(v, minValue, maxValue);
@@ -215,15 +160,6 @@ namespace UnityEngine.UI
 
         public void SetValueWithoutNotify(float input) => m_Value = Clamp(input);
     }
-
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content;
-        public Vector2 normalizedPosition;
-    }
-
-    public class Mask : UIBehaviour { }
-    public class RectMask2D : UIBehaviour { }
 
     [Serializable]
     public class RectOffset
@@ -246,35 +182,20 @@ namespace UnityEngine.UI
         public float spacing;
         public bool childForceExpandWidth = true, childForceExpandHeight = true;
         public bool childControlWidth, childControlHeight;
-        public bool childScaleWidth, childScaleHeight;
-        public bool reverseArrangement;
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize = new(100, 100);
-        public Vector2 spacing;
-    }
-
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-        public bool ignoreLayout;
+        public FitMode horizontalFit;
     }
 
     public static class LayoutRebuilder
     {
         public static void MarkLayoutForRebuild(RectTransform rect) { }
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 }
 

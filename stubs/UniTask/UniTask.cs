@@ -59,7 +59,6 @@ namespace Cysharp.Threading.Tasks
 
         public UniTask(UniTaskPromise promise) { _promise = promise; }
 
-        public static UniTask CompletedTask => default;
         public UniTaskStatus Status => _promise?.Status ?? UniTaskStatus.Succeeded;
         public Awaiter GetAwaiter() => new(_promise);
 
@@ -93,7 +92,6 @@ namespace Cysharp.Threading.Tasks
         }
 
         public static UniTask NextFrame(CancellationToken cancellationToken = default) => Wait(() => true, cancellationToken);
-        public static UniTask Yield(CancellationToken cancellationToken = default) => Wait(() => true, cancellationToken);
 
         public static UniTask WaitForSeconds(float duration, bool ignoreTimeScale = false,
             PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
@@ -101,13 +99,6 @@ namespace Cysharp.Threading.Tasks
             float start = ignoreTimeScale ? Time.unscaledTime : Time.time;
             return Wait(() => (ignoreTimeScale ? Time.unscaledTime : Time.time) - start >= duration - 1e-5f, cancellationToken);
         }
-
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false,
-            PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
-            WaitForSeconds(millisecondsDelay / 1000f, ignoreTimeScale, delayTiming, cancellationToken);
-
-        public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update,
-            CancellationToken cancellationToken = default) => Wait(predicate, cancellationToken);
     }
 
     public struct AsyncUniTaskMethodBuilder

@@ -13,12 +13,9 @@ namespace UnityEngine
         public static Color black => new(0, 0, 0);
         public static Color red => new(1, 0, 0);
         public static Color green => new(0, 1, 0);
-        public static Color blue => new(0, 0, 1);
         public static Color yellow => new(1, 0.92156863f, 0.015686275f);
         public static Color cyan => new(0, 1, 1);
-        public static Color magenta => new(1, 0, 1);
         public static Color grey => new(0.5f, 0.5f, 0.5f);
-        public static Color gray => grey;
         public static Color clear => new(0, 0, 0, 0);
 
         public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));

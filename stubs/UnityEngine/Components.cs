@@ -48,7 +48,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
         public Color GetPixel(int x, int y) => pixels[y * width + x];
         public Color32[] GetPixels32() => Array.ConvertAll(pixels, c => (Color32)c);
         public void Apply() { }
@@ -67,8 +66,6 @@ namespace UnityEngine
         }
 
         internal Color GetPixel(int x, int y) => Color.black;
-        public bool Create() => true;
-        public void Release() { }
     }
 
     public class Mesh : Object { }
@@ -125,27 +122,16 @@ namespace UnityEngine
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public Material[] materials { get => new[] { material }; set => m_Material = value.Length > 0 ? value[0] : null; }
         public void SetPropertyBlock(MaterialPropertyBlock block) => _block = block;
-        public void GetPropertyBlock(MaterialPropertyBlock block) { }
         public MaterialPropertyBlock propertyBlock => _block;
         public Bounds bounds => new(transform.position, Vector3.one);
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class MeshFilter : Component
-    {
-        public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
-    }
-
-    public enum LightType { Spot, Directional, Point }
 
     public class Light : Behaviour
     {
-        public float intensity = 1;
         public Color color = Color.white;
-        public float range = 10;
-        public LightType type = LightType.Point;
     }
 
     public class Camera : Behaviour
@@ -192,8 +178,6 @@ namespace UnityEngine
             var origin = orthographic ? ScreenToWorldPoint(new Vector3(s.x, s.y, 0)) : transform.position;
             return new Ray(origin, orthographic ? transform.forward : near - origin);
         }
-
-        public void Render() { }
     }
 
     /// <summary>Keeps its parameters; no animation is played.</summary>
@@ -220,12 +204,8 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public void SetFloat(int id, float v) => _params[id] = v;
         public void SetFloat(string name, float v) => SetFloat(StringToHash(name), v);
-        public int GetInteger(string name) => _params.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
-        public void SetInteger(string name, int v) => _params[StringToHash(name)] = v;
         public void SetTrigger(string name) => _params[StringToHash(name)] = true;
         public void SetTrigger(int id) => _params[id] = true;
-        public void ResetTrigger(string name) => _params.Remove(StringToHash(name));
-        public void Play(string stateName) { }
     }
 
     /// <summary>Keeps play state; nothing is drawn.</summary>
@@ -255,8 +235,6 @@ namespace UnityEngine
         public Vector3 center;
     }
 
-    public class Rigidbody : Component { }
-
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
@@ -284,7 +262,6 @@ namespace UnityEngine
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int v) => new() { m_Mask = v };
-        public static int GetMask(params string[] names) => -1;
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -294,8 +271,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public bool overrideSorting;
-        public Camera worldCamera;
         public static void ForceUpdateCanvases() { }
     }
 
@@ -305,7 +280,6 @@ namespace UnityEngine
         public float alpha = 1;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -313,9 +287,7 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
         public int tapCount { get; set; }
     }
 
@@ -339,9 +311,7 @@ namespace UnityEngine
         public static int touchCount => Touches.Count;
         public static Touch GetTouch(int index) => Touches[index];
         public static bool GetKey(KeyCode key) => Held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => Held.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Released.Contains(key);
-        public static bool GetMouseButton(int b) => Buttons[b];
         public static bool GetMouseButtonDown(int b) => Down[b];
         public static bool GetMouseButtonUp(int b) => Up[b];
 
@@ -356,12 +326,6 @@ namespace UnityEngine
             if (held && !Buttons[b]) Down[b] = true;
             if (!held && Buttons[b]) Up[b] = true;
             Buttons[b] = held;
-        }
-
-        public static void SetTouches(params Touch[] touches)
-        {
-            Touches.Clear();
-            Touches.AddRange(touches);
         }
 
         /// <summary>Clears this frame's key-up and button-down/up states.</summary>

@@ -31,10 +31,8 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath => AppContext.BaseDirectory;
         public static string version => "1.0";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>Set once Quit was called; the host ends its frame loop on it.</summary>
@@ -73,10 +71,8 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception, exception.StackTrace);
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
     }
 
     /// <summary>Key-value preferences kept in one file (PlayerPrefs.json) under Application.persistentDataPath.</summary>
@@ -108,16 +104,11 @@ namespace UnityEngine
         public static void Save() => File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values));
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
 
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? (int)v.GetDouble() : defaultValue;
 
         public static float GetFloat(string key, float defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
@@ -140,7 +131,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
         public bool isLoaded => name != null;
-        public bool IsValid() => name != null;
     }
 
     /// <summary>Loads a scene at the end of the frame: the root objects not kept by DontDestroyOnLoad are destroyed and
@@ -153,10 +143,8 @@ namespace UnityEngine.SceneManagement
 
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event Events.UnityAction<Scene> sceneUnloaded;
-        internal static float loadTime;
 
         public static Scene GetActiveScene() => _active;
-        public static int sceneCount => 1;
 
         public static void LoadScene(string sceneName) => _pending = sceneName;
         public static void LoadScene(int sceneBuildIndex) => _pending = sceneBuildIndex < Names.Count ? Names[sceneBuildIndex] : "Scene" + sceneBuildIndex;
@@ -171,7 +159,6 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded?.Invoke(old);
             if (!Names.Contains(name)) Names.Add(name);
             _active = new Scene { name = name, buildIndex = Names.IndexOf(name) };
-            loadTime = Time.time;
             sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }
     }

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate d) => _listeners.Add(d);
         protected void Remove(Delegate d) => _listeners.Remove(d);
-        public void RemoveAllListeners() => _listeners.Clear();
-        public int GetPersistentEventCount() => 0;
         protected Delegate[] Listeners => _listeners.ToArray();
     }
 

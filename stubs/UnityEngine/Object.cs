@@ -61,7 +61,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -110,7 +109,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy =>
             !destroyed && activeSelfField && !isPrefabAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -209,14 +207,6 @@ namespace UnityEngine
 
         private static string PathOf(GameObject go) =>
             go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
-
-        public static GameObject FindWithTag(string tag) =>
-            EngineLoop.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineLoop.SceneObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -271,8 +261,6 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.activeInHierarchy)
@@ -288,7 +276,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
-        public void StopAllCoroutines() => EngineLoop.StopAll(this);
 
         public void Invoke(string methodName, float time) =>
             EngineLoop.StartCoroutine(this, InvokeLater(methodName, time));
@@ -332,8 +319,6 @@ namespace UnityEngine
             Cache[(type, method)] = m;
             return m;
         }
-
-        internal static bool Has(object target, string method) => Find(target.GetType(), method) != null;
 
         /// <summary>Calls the message if the script has it; an exception is logged and the frame goes on, as in the engine.</summary>
         internal static void Send(object target, string method, object arg = null)
