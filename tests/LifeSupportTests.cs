@@ -342,17 +342,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Opens a quest header from its pin through the HUD canvas (GameCanvasScript with its UI canvas and footer), looks at
-        /// it, and takes the canvas down again: while a canvas is up, the player hands it the backpack panel, not built here.
+        /// Opens a quest header from its pin through the HUD canvas, looks at it, and takes the canvas down again.
         /// </summary>
         public void OpenHeader<T>(InterObjectType type, Action<T> look) where T : Component
         {
-            var canvas = Go("GameCanvas", null, typeof(RectTransform));
-            var ui = Go("UiCanvas", canvas.transform, typeof(RectTransform)).transform;
-            Go("Footer_Screen", Go("Footer", ui, typeof(RectTransform)).transform, typeof(RectTransform));
-            canvas.SetActive(false);
-            Set(canvas.AddComponent<GameCanvasScript>(), "trackerCanvas", canvas.transform, "uiCanvas", ui, "noticeCanvas", canvas.transform);
-            canvas.SetActive(true);
+            var (hud, _, _) = TestGame.Hud(byPlayer: true);
+            var canvas = hud.gameObject;
+            var ui = hud.uiCanvas1;
             var quest = Add<QuestInterObject>(Go(type.ToString()), "_objectType", type, "_toggleName", type.ToString(), "OnToggle", new UnityEvent());
             quest.gameObject.SetActive(true);
             try
