@@ -106,7 +106,6 @@ namespace UnityEngine
         internal static void QueueDestroy(Object obj, float delay = 0)
         {
             if (!Object.IsAlive(obj)) return;
-            obj.destroyQueued = true;
             DestroyQueue.Add((obj, Time.time + delay));
             if (!_inFrame && delay <= 0 && obj is not GameObject && obj is not Component) DestroyNow(obj);
         }

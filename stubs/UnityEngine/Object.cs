@@ -15,7 +15,6 @@ namespace UnityEngine
         private readonly int _id = ++_nextId;
         private string _name;
         internal bool destroyed;
-        internal bool destroyQueued;
 
         public virtual string name
         {
