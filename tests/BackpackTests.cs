@@ -59,12 +59,15 @@ namespace Game.Tests
             bp.AddItem(ResMatType.Glass, 5);
             Assert.False(bp.CanAcquire());
 
-            // A construction site's backpack takes only the recipe's materials, as many as are not built in yet.
+            // A construction site's backpack takes only the recipe's materials, as many as are neither built in nor held.
             var site = new VirtualBackpackTypeLimited(new[] { new RecipeComponent(ResMatType.Cement, 4) }, 4, 0f, "Issue5_Site");
             Assert.Equal((4, 0), (site.GetFreeSpace(ResMatType.Cement), site.GetFreeSpace(ResMatType.Glass)));
-            site.AddItem(ResMatType.Cement, 4);
+            site.AddItem(ResMatType.Cement, 3);
+            Assert.Equal(1, site.GetFreeSpace(ResMatType.Cement));
             site.RemoveItem(ResMatType.Cement);
-            Assert.Equal(3, site.GetFreeSpace(ResMatType.Cement));
+            Assert.Equal(1, site.GetFreeSpace(ResMatType.Cement));
+            site.AddItem(ResMatType.Cement, 2);
+            Assert.Equal(0, site.GetFreeSpace(ResMatType.Cement));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -110,6 +110,13 @@ namespace Game.Tests
             EngineLoop.Frames(30);
             Assert.Equal(new[] { "solar_panel" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
 
+            // A second spot: its own catalogue is shown and the first one is gone.
+            var first = hud.GetComponentInChildren<BuildingCatalogueUi>();
+            Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(free[5])).onPointerUp.Invoke();
+            EngineLoop.Frames(30);
+            Assert.True(first == null);
+            Assert.Equal(new[] { "solar_panel" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
+
             // Medium: one spot over the whole tile; a click stores the tile (node (0,0) stands for the whole tile).
             footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
             EngineLoop.Frames(30);
@@ -198,6 +205,10 @@ namespace Game.Tests
             var siteBackpack = site.GetBackpacsStorages()[0];
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 2, [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
             Assert.Equal(1, player.PlayerBackpack.resItems[ResMatType.BasicMetal]);
+            // A second give of metal finds no room: the amount selector stays closed.
+            panel.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
+                .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == "BasicMetal").GetComponent<Button>().OnPointerClick(null);
+            Assert.False(panel.transform.FindComponentChild<Slider>("AmountSlider").GetComponentInParent<CanvasGroup>().interactable);
 
             // Build: one item taken in and built over 2 s, the rest shown as still needed.
             header.transform.FindComponentChild<Button>("BuildBtn").OnPointerClick(null);
@@ -268,7 +279,7 @@ namespace Game.Tests
             Assert.Equal(new[] { new RecipeComponent(ResMatType.BasicMetal, 1) }, site.builtInComponents);
             var siteBackpack = site.GetBackpacsStorages()[0];
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
-            Assert.Equal((1, 1), (siteBackpack.GetFreeSpace(ResMatType.BasicMetal), siteBackpack.GetFreeSpace(ResMatType.BasicSolarCell)));
+            Assert.Equal((1, 0), (siteBackpack.GetFreeSpace(ResMatType.BasicMetal), siteBackpack.GetFreeSpace(ResMatType.BasicSolarCell)));
             End(second);
         }
 

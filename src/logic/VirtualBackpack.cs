@@ -79,7 +79,8 @@ namespace logic
         public float Proficiency() => _proficiency;
 
         /// <summary>
-        /// Free space is the remaining recipe amount for that material and ignores maxCapacity.
+        /// Free space is the remaining recipe amount for that material less what the backpack already
+        /// holds of it, never below 0, and ignores maxCapacity.
         /// Materials not in the recipe get 0, so they cannot be stored.
         /// </summary>
         public override int GetFreeSpace(ResMatType resMatType)
@@ -90,8 +91,10 @@ namespace logic
                 var recipeComponent = _recipeLimits[i];
                 if (recipeComponent.matType == resMatType)
                 {
-                    Debug.Log($"[LIMITED VBP] Material Type Found, free space {recipeComponent.amount}");
-                    return recipeComponent.amount;
+                    resItems.TryGetValue(resMatType, out int held);
+                    int free = Mathf.Max(0, recipeComponent.amount - held);
+                    Debug.Log($"[LIMITED VBP] Material Type Found, free space {free}");
+                    return free;
                 }
             }
 

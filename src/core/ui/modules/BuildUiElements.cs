@@ -46,16 +46,14 @@ namespace core.ui.modules
         {
             // An existing catalogue is hidden first; its own callback then destroys it.
             HideBuildCatalogue();
-            _buildCatalogue = Object.Instantiate(PrefabManager.I.buildCatalogueUi, _uiCanvas.position,
+            var catalogue = _buildCatalogue = Object.Instantiate(PrefabManager.I.buildCatalogueUi, _uiCanvas.position,
                 _uiCanvas.rotation, _uiCanvas);
-            // The callback reads the field, so once a new catalogue is made, a late close of the
-            // old one destroys the new one.
             _buildCatalogue.SetHeader(null, b =>
             {
                 Debug.Log($"Build Catalogue onEndShow: {b}");
                 if (!b)
                 {
-                    Object.Destroy(_buildCatalogue.gameObject);
+                    Object.Destroy(catalogue.gameObject);
                 }
             });
             _buildCatalogue.Offset(UiManager.I.PadT);
