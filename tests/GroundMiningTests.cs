@@ -33,7 +33,7 @@ namespace Game.Tests
 
         /// <summary>The scene's GroundRoot with its inspector values: the tile, deposit and rock prefab assets (kept out
         /// of the scene, as assets are), a field size and the shipped datasheet.</summary>
-        internal static GroundRoot Ground()
+        internal static GroundRoot Ground(int size = 14)
         {
             _assets = new GameObject("Prefab assets");
             _assets.SetActive(false);
@@ -52,7 +52,7 @@ namespace Game.Tests
             Inspector.Set(ground, "tile", tile.GetComponent<BaseTile>());
             Inspector.Set(ground, "resourceNode", node.GetComponent<ResourceNodeBase>());
             Inspector.Set(ground, "blockRock", rock);
-            Inspector.Set(ground, "fieldSize", new int2(14, 14));
+            Inspector.Set(ground, "fieldSize", new int2(size, size));
             go.SetActive(true);
             return ground;
         }
@@ -126,6 +126,14 @@ namespace Game.Tests
             }
             Assert.Empty(EngineLoop.Exceptions);
             Clear(ground);
+
+            // A small field builds its whole map too.
+            SaveSystem.testMap = "";
+            Random.InitState(6);
+            var small = Ground(10);
+            Assert.Equal(20 * 20, small.GetComponentsInChildren<BaseTile>().Length);
+            Assert.Empty(EngineLoop.Exceptions);
+            Clear(small);
         }
 
         [Fact]

@@ -89,6 +89,11 @@ namespace Game.Tests
             Assert.All(tiles, t => Assert.Equal(0f, t.position.y));
             Assert.Equal(13, tiles.Select(t => (t.position.x, t.position.z)).Distinct().Count());
             Assert.All(tiles, t => Assert.True(Vector2.Distance(new Vector2(t.position.x / 2, t.position.z / 2), new Vector2(2, 1)) <= 2));
+
+            // A second reveal around the same, now revealed, tile adds nothing.
+            legacy._revealTile(2);
+            EngineLoop.Frames(60);
+            Assert.Equal(13, Spawned().Length);
             Assert.Empty(EngineLoop.Exceptions);
             Clear();
         }
@@ -112,7 +117,7 @@ namespace Game.Tests
                 button.GetComponent<RectTransform>().anchoredPosition);
 
             bool Active(string path) => hab.transform.FindTransform(path).gameObject.activeSelf;
-            button._Action();
+            button.GetComponent<Button>().onClick.Invoke();
             Assert.True(_hud.transform.Find("Habitat_Edit_Menu").gameObject.activeSelf);
             Assert.False(Active("OverMesh"));
             Assert.True(Active("FloorBB"));

@@ -322,7 +322,7 @@ namespace world.land
 
         /// <summary>
         /// Each row's half-width comes from the circle equation; keys are clamped to
-        /// -limit+1..limit, so outside points stack on the border.
+        /// -limit..limit-1, the keys SetFieldData makes, so outside points stack on the border.
         /// </summary>
         public void CircleBrush(int limit, float2 center, float radius)
         {
@@ -333,11 +333,9 @@ namespace world.land
 
                 for (var xxi = -xi; xxi <  xi; xxi++)
                 {
-                    var hey = Mathf.Clamp((int)(center.x + xxi), -limit + 1, limit);
-                    var yhe = Mathf.Clamp((int)(center.y + zi), -limit + 1, limit);
+                    var hey = Mathf.Clamp((int)(center.x + xxi), -limit, limit - 1);
+                    var yhe = Mathf.Clamp((int)(center.y + zi), -limit, limit - 1);
                     var key = new int2(hey, yhe);
-                    // The clamp allows limit itself, a key SetFieldData never creates, and a
-                    // missing key throws here.
                     _tileDb2[key] = _tileDb2[key].Level(0);
                 }
             }
