@@ -186,6 +186,11 @@ namespace Game.Tests
             Assert.Equal(0, noticeCanvas.childCount);
             Assert.Equal(1, player.resItems[ResMatType.Glass]);
 
+            // The choice is in the saved game, read anew from the save folder.
+            TestGame.ReloadSaves();
+            typeof(SaveSystem).GetField("_warningToggles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.Contains(nameof(SaveSystem.WarningToggleAction.DropItemOnGround), SaveSystem.warningToggles);
+
             Object.Destroy(hud.gameObject);
             Object.Destroy(chestGo);
             EngineLoop.Frame();

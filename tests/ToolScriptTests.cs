@@ -138,9 +138,11 @@ namespace Game.Tests
             item.SetActive(true);
 
             Random.InitState(3);
-            branches.RandomizeEnable();
+            for (int i = 0; i < 6; i++) branches.RandomizeEnable();
             var on = Assert.Single(mains, m => m.activeSelf);
             Assert.Equal(new[] { on }, branches.branches.Where(b => b.selected).Select(b => b.mainObject));
+            branches.NonRandEnable();
+            Assert.Equal(new[] { on }, mains.Where(m => m.activeSelf));
             Object.Destroy(item);
             foreach (var m in mains) Object.Destroy(m);
             EngineLoop.Frame();

@@ -45,6 +45,7 @@ namespace ui.notice {
             // Nothing is saved unless the toggle is on and a key was given.
             if(!_toggle.isOn || _toggleKey.IsNullOrEmpty()) return;
             SaveSystem.warningToggles.TryAdd(_toggleKey);
+            SaveSystem.warningToggles = SaveSystem.warningToggles;
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace ui.notice {
         private void TryWriteToggle() {
             if(!_toggle.isOn || _toggleKey.IsNullOrEmpty()) return;
             SaveSystem.warningToggles.TryAdd(_toggleKey);
+            SaveSystem.warningToggles = SaveSystem.warningToggles;
         }
 
         /// <summary>

@@ -25,10 +25,10 @@ namespace Utilities.random.tree {
 
         public void RandomizeEnable() {
             var v = Random.Range(0, _bCount);
-            branches[v].selected = true;
             
             //Disable other branches
             for (var i = 0; i < _bCount; i++) {
+                branches[i].selected = i == v;
                 branches[i].enable(i == v);
             }
         }
