@@ -226,11 +226,15 @@ namespace Game.Tests
         /// <summary>Presses the material's cell in a panel's grid, sets the amount selector and confirms.</summary>
         internal static void Transfer(Component from, ResMatType mat, int amount, PlayerBackpack selector)
         {
-            from.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
-                .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == mat.ToString())
-                .GetComponent<Button>().OnPointerClick(null);
+            Pick(from, mat);
             selector.transform.FindComponentChild<Slider>("AmountSlider").value = amount;
             selector.transform.FindComponentChild<Button>("YesBtn").OnPointerClick(null);
         }
+
+        /// <summary>Clicks the material's element in a panel's grid, which opens the amount selector.</summary>
+        internal static void Pick(Component from, ResMatType mat) =>
+            from.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
+                .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == mat.ToString())
+                .GetComponent<Button>().OnPointerClick(null);
     }
 }

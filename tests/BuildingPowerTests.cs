@@ -206,8 +206,7 @@ namespace Game.Tests
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 2, [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
             Assert.Equal(1, player.PlayerBackpack.resItems[ResMatType.BasicMetal]);
             // A second give of metal finds no room: the amount selector stays closed.
-            panel.transform.FindTransform("Grid").GetComponentsInChildren<ResourceItemElement>()
-                .First(e => e.transform.FindComponentChild<Image>("ResIcon").sprite.name == "BasicMetal").GetComponent<Button>().OnPointerClick(null);
+            BackpackTests.Pick(panel, ResMatType.BasicMetal);
             Assert.False(panel.transform.FindComponentChild<Slider>("AmountSlider").GetComponentInParent<CanvasGroup>().interactable);
 
             // Build: one item taken in and built over 2 s, the rest shown as still needed.
