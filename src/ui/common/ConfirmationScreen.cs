@@ -90,19 +90,19 @@ namespace ui.common
 		}
 
 		/// <summary>
-		/// The callback runs before the window closes, so a callback that opens a new message gets
-		/// it hidden straight away.
+		/// The window closes before the callback runs, so a callback that opens a new message keeps
+		/// it shown.
 		/// </summary>
 		public void YesAction()
 		{
-			OnConfirm?.Invoke();
 			Close();
+			OnConfirm?.Invoke();
 		}
 
 		public void NoAction()
 		{
-			OnDecline?.Invoke();
 			Close();
+			OnDecline?.Invoke();
 		}
 
 		private void Close()
