@@ -311,6 +311,17 @@ namespace Game.Tests
             Notice.Confirmation("Really?", () => yes++, () => no++);
             screen.NoAction();
             Assert.Equal((1, 1), (yes, no));
+            // A confirmation whose answer opens a notice leaves that notice shown.
+            Notice.Confirmation("Save?", () => Notice.Message("Saved"));
+            screen.YesAction();
+            Assert.Equal(("Saved", 1f), (screen.transform.Find("MessageText").GetComponent<TMP_Text>().text, screen.GetComponent<CanvasGroup>().alpha));
+            // Once the window is gone with its canvas, the next notice makes a new one on the canvas there now.
+            Object.Destroy(canvas);
+            EngineLoop.Frame();
+            var next = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            Notice.Message("Again");
+            Assert.Same(next.transform, Notice.ConfScreen.transform.parent);
+            Assert.Equal(1f, Notice.ConfScreen.GetComponent<CanvasGroup>().alpha);
 
             var (on, off) = (Sprite.Create(null, default, default), Sprite.Create(null, default, default));
             var swap = new GameObject("Swap", typeof(RectTransform), typeof(Image), typeof(Button));
@@ -353,7 +364,7 @@ namespace Game.Tests
             fill.SetFillAmt(0);
             Assert.Equal(0.001f, slider.value, 5);
 
-            foreach (var o in new[] { canvas, swap, inv, bar }) Object.Destroy(o);
+            foreach (var o in new[] { next, swap, inv, bar }) Object.Destroy(o);
             EngineLoop.Frame();
             Assert.Empty(EngineLoop.Exceptions);
         }

@@ -25,10 +25,10 @@ private static ConfirmationScreen InstWindowAnywhere()
 }
 private static ConfirmationScreen _w;
 /// <summary>
-/// Created once and cached. Unity's overloaded null check is bypassed here, so a destroyed window
-/// is not recreated.
+/// Created on first use and cached; a window destroyed since (for example by a scene load) is
+/// created again.
 /// </summary>
-public static ConfirmationScreen ConfScreen => _w ??= InstWindowAnywhere();
+public static ConfirmationScreen ConfScreen => _w ? _w : (_w = InstWindowAnywhere());
 
 public static void Confirmation(string message, Action onConfirm, Action onDecline = null)
 { ConfScreen.Enable(message, onConfirm, onDecline); }
