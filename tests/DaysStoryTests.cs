@@ -161,6 +161,13 @@ namespace Game.Tests
             Read(h, 1);
             EngineLoop.Frames(20);
             Assert.False(Locker.Movement.Locked);
+
+            // A pin reached while it still opens goes all the same.
+            Storyteller.Instance.DisplayMessage("Day_2");
+            EngineLoop.Frame();
+            GameObject.Find("Poi_Adapter").SendMessage("OnTriggerEnter", h.Player.GetComponent<Collider>());
+            EngineLoop.Frames(120);
+            Assert.Empty(Pins());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -31,8 +31,8 @@ namespace ui.trackers {
         }
 
         public void HideTracker() {
-            // A running animation would make Hide return without effect, so in that case the
-            // object is destroyed straight away.
+            // While an animation runs, the object is destroyed straight away rather than after
+            // it.
             if (!inProgress) {
                 Hide(() => { Destroy(this.gameObject); });
             }

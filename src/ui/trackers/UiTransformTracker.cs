@@ -110,10 +110,10 @@ namespace ui.trackers {
         private IEnumerator ShowPinPoint_C(bool b, Action onEnd) {
             
             
-            // While an animation is running, a new Show or Hide returns at once and its onEnd
-            // never fires, so Remove would not destroy the object.
-            if (inProgress)
-                yield break; 
+            // While an animation is running, a new Show or Hide waits for it to end, so its onEnd
+            // still fires (Remove still destroys the object).
+            while (inProgress)
+                yield return null; 
             inProgress = true;
 
             var value = 0f;
