@@ -163,6 +163,10 @@ namespace Game.Tests
                 Assert.Equal(99994 + 32400, HabitatManager.BatteryState.SecondsLeft);
                 Assert.Equal("36ч 46м 34с", header.Find<TMP_Text>("PowerAmountText").text);
                 Assert.Equal(0.51f, header.Find<Image>("FillMask").fillAmount, 3);
+
+                header.Toggle(); // shown, so the toggle hides it and it goes
+                EngineLoop.Frames(30);
+                Assert.False(header);
             });
             Assert.Equal("0/100", h.ChargerText.text);
             Assert.Empty(EngineLoop.Exceptions);

@@ -55,6 +55,7 @@ namespace ui.gameInterface.powSwitch
             // once.
             _tokenSource?.Cancel();
             _tokenSource = new CancellationTokenSource();
+            _isShown = true;
 
             AniTool.AnimateAsync(ANI_TIME, Appear, _tokenSource.Token);
         }
@@ -103,9 +104,10 @@ namespace ui.gameInterface.powSwitch
             _tokenSource = new CancellationTokenSource();
 
 
-            // _isShown is never set, so Toggle always takes the appear branch.
+            // A header not yet shown appears; a shown one hides.
             if (!_isShown)
             {
+                _isShown = true;
                 AniTool.AnimateAsync(ANI_TIME, Appear, _tokenSource.Token);
                 return;
             }
