@@ -109,7 +109,10 @@ namespace Game.Tests
             EngineLoop.Frame();
 
             hab.transform.FindTransform("OverMesh").SendMessage("OnMouseDown");
+            hab.transform.FindTransform("OverMesh").SendMessage("OnMouseDown"); // clicked again: still one button
             Assert.False(legacy.tilePopupShown);
+            EngineLoop.Frame();
+            Assert.Equal(1, _hud.transform.Find("Buttons_Anchor").childCount);
             var button = _hud.transform.Find("Buttons_Anchor").GetChild(0).GetComponent<GuiSubScript>();
             Assert.Contains(hab, map.roundHabitats);
             EngineLoop.Frame();

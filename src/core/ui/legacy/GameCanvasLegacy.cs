@@ -124,8 +124,8 @@ namespace core.ui.legacy
 			}
 
 			_selectedObject = selObj;
-			// An existing _habBtn is not destroyed first, so after repeated calls only the newest
-			// button can be removed later.
+			// An existing button is destroyed first, so only the newest one is shown.
+			if (_habBtn != null) Object.Destroy(_habBtn);
 			_habBtn = Object.Instantiate(_buildSettingsButton, _btnAnchor);
 			_habBtn.GetComponent<GuiSubScript>().setSettings(_selectedObject.transform, true);
 			// The same habitat is added again on every call, so the slice view visits it once per
