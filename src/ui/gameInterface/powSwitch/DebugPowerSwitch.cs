@@ -58,7 +58,7 @@ namespace ui.gameInterface.powSwitch
             Color.RGBToHSV(c.bottomLeft, out _, out var s1, out var v1);
 
 
-            _txtTopSv = (s, v1);
+            _txtTopSv = (s, v);
             _txtBotSv = (s1, v1);
         }
 
