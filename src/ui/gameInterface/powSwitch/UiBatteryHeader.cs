@@ -92,10 +92,9 @@ namespace ui.gameInterface.powSwitch
 
         private void Hide(float t)
         {
-            // Hiding starts at y 120 rather than the -120 where Appear ends, so the header jumps
-            // before it slides up.
+            // Hiding starts at y -120, where Appear ends, and slides up.
             _rtf.anchoredPosition = Vector2.right * 0f
-                                    + Vector2.up * Mathf.Lerp(120f, 520f, t.Ease(EasingType.EaseOutCirc));
+                                    + Vector2.up * Mathf.Lerp(-120f, 520f, t.Ease(EasingType.EaseOutCirc));
         }
 
         public void Toggle()
