@@ -72,10 +72,10 @@ namespace ui.trackers {
             // The fade target flips only when the alpha is at 0 or 1, which stops it flickering
             // near the edge.
             if (hideIfObjOnScreen) {
-                if (_tgtAlpha.Get().Approx( 1f) && ObjectOnScreen(borderPos))
+                if (_watcher.Get().Approx( 1f) && ObjectOnScreen(borderPos))
                     _tgtAlpha.Set(0);
 
-                if (_tgtAlpha.Get().Approx( 0) && !ObjectOnScreen(borderPos))
+                if (_watcher.Get().Approx( 0) && !ObjectOnScreen(borderPos))
                     _tgtAlpha.Set(1);
             }
 
