@@ -58,6 +58,8 @@ namespace ui.trackers {
             }
         }
         private void OnProgUpd(float progValue, world.land.environment.ResourceNodeBase node) {
+            // Only progress on this marker's own node is shown.
+            if (node != _resNode) return;
             // Progress is mapped into 0 to 0.754 of the gauge image.
             _progFill.fillAmount = Mathf.Lerp(-0f, 0.754f, progValue);
         }
