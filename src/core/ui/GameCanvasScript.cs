@@ -259,7 +259,9 @@ namespace core.ui
         {
             Debug.LogError("Calling non-implemented header!");
             var go = new GameObject("Filler object");
-            return UnityEngine.Object.Instantiate(go.AddComponent<Filler>());
+            var filler = UnityEngine.Object.Instantiate(go.AddComponent<Filler>());
+            UnityEngine.Object.Destroy(go);
+            return filler;
         }
 
         private class Filler : MonoBehaviour, global::ui.inventory.IAppearHideToggle, global::ui.crafting.IOnDestroyEvent
