@@ -55,6 +55,7 @@ namespace ui.gameInterface.powSwitch
             // once.
             _tokenSource?.Cancel();
             _tokenSource = new CancellationTokenSource();
+            _isShown = true;
 
             AniTool.AnimateAsync(ANI_TIME, Appear, _tokenSource.Token);
         }
@@ -91,10 +92,9 @@ namespace ui.gameInterface.powSwitch
 
         private void Hide(float t)
         {
-            // Hiding starts at y 120 rather than the -120 where Appear ends, so the header jumps
-            // before it slides up.
+            // Hiding starts at y -120, where Appear ends, and slides up.
             _rtf.anchoredPosition = Vector2.right * 0f
-                                    + Vector2.up * Mathf.Lerp(120f, 520f, t.Ease(EasingType.EaseOutCirc));
+                                    + Vector2.up * Mathf.Lerp(-120f, 520f, t.Ease(EasingType.EaseOutCirc));
         }
 
         public void Toggle()
@@ -103,9 +103,10 @@ namespace ui.gameInterface.powSwitch
             _tokenSource = new CancellationTokenSource();
 
 
-            // _isShown is never set, so Toggle always takes the appear branch.
+            // A header not yet shown appears; a shown one hides.
             if (!_isShown)
             {
+                _isShown = true;
                 AniTool.AnimateAsync(ANI_TIME, Appear, _tokenSource.Token);
                 return;
             }
