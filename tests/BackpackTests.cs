@@ -163,11 +163,41 @@ namespace Game.Tests
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 1, [ResMatType.Glass] = 2 }, player.resItems);
             Assert.Equal("5/10", storage.transform.FindComponentChild<TMP_Text>("Amount_Linit_Txt").text);
 
+            // A material the full backpack has no room for: the amount dialog, open for another one, closes.
+            var selector = panel.transform.FindTransform("Amount Selector");
+            player.AddItem(ResMatType.Cement, 7);
+            Pick(panel, ResMatType.BasicMetal);
+            Pick(storage, ResMatType.Glass);
+            EngineLoop.Frame();
+            Assert.Equal((0f, 0), (selector.GetComponent<CanvasGroup>().alpha, selector.FindTransform("SingleGrid").childCount));
+            player.RemoveItem(ResMatType.Cement, 7);
+
+            // A cell set anew, then blanked, runs only its latest handler, and none once blank.
+            var clicks = new List<ResMatType>();
+            var cell = Object.Instantiate(PrefabManager.I.resourceUiItem);
+            cell.SetElement((ResMatType.Glass, 1), () => clicks.Add(ResMatType.Glass));
+            cell.SetElement((ResMatType.Cement, 1), () => clicks.Add(ResMatType.Cement));
+            cell.GetComponent<Button>().OnPointerClick(null);
+            cell.SetNone();
+            cell.GetComponent<Button>().OnPointerClick(null);
+            Assert.Equal(new[] { ResMatType.Cement }, clicks);
+            Object.Destroy(cell.gameObject);
+
             // Leaving the chest removes its pin: the panels close and the transfer ends.
+            var amountText = storage.transform.FindComponentChild<TMP_Text>("Amount_Linit_Txt");
             Object.Destroy(pin.gameObject);
             EngineLoop.Frames(30);
             Assert.True(storage == null);
             Assert.False(panel.transactionOpen);
+            chest.StorageBackpack.AddItem(ResMatType.Glass, 1);
+            Assert.Equal("5/10", amountText.text);
+
+            // A transfer closed while the backpack still slides in: the backpack slides out again once in.
+            panel.OpenTransactions(chest.StorageBackpack, chest.StorageBackpack, true);
+            EngineLoop.Frames(2);
+            panel.OpenTransactions(null, null, false);
+            EngineLoop.Frames(60);
+            Assert.Equal((0f, -410f), (panel.GetComponent<CanvasGroup>().alpha, panel.GetComponent<RectTransform>().anchoredPosition.y));
 
             // With the backpack opened from the footer, a chosen amount is thrown after the warning.
             var noticeCanvas = hud.transform.Find("NoticeCanvas");

@@ -28,6 +28,8 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) => _listeners.Add(d);
         protected void Remove(Delegate d) => _listeners.Remove(d);
         protected Delegate[] Listeners => _listeners.ToArray();
+        /// <summary>Removes the runtime listeners; the persistent calls stay, as in the engine.</summary>
+        public void RemoveAllListeners() => _listeners.Clear();
 
         /// <summary>The persistent calls, which the engine invokes before the runtime listeners; each takes no argument.</summary>
         protected void InvokePersistent()

@@ -62,8 +62,8 @@ namespace ui.inventory {
             _resItemDisplay.sprite = UiManager.ResIconSheet.GetIcon(_resMat);
             _resItemCount.text = tuple.Item2.ToString();
             
-            // Listeners build up, so calling SetElement again on the same cell fires several
-            // handlers per click.
+            // The cell's earlier handler is dropped, so a click runs only the latest one.
+            _btn.onClick.RemoveAllListeners();
             _btn.onClick.AddListener(handler);
             _amt = tuple.Item2;
             _frame.enabled = true;
@@ -76,10 +76,11 @@ namespace ui.inventory {
         }
 
         /// <summary>
-        /// Blank cell: no icon, count, frame or shadow, with the generic material.
+        /// Blank cell: no icon, count, frame, shadow or click handler, with the generic material.
         /// </summary>
         public void SetNone() {
             Init();
+            if (_btn) _btn.onClick.RemoveAllListeners();
             _amt = 0;
             _resItemCount.text = "";
             _resItemDisplay.enabled = false;

@@ -40,7 +40,7 @@ namespace ui.inventory {
             
             _progBar = _progBar ?? rectTransform.FindComponentChild<ProgFillMb>("ProgBar_FillImg");
 
-            _searchBtn = rectTransform.FindComponentChild<Button>("Search_Button");
+            _searchBtn = _searchBtn ?? rectTransform.FindComponentChild<Button>("Search_Button");
 
             if(_searchBtn) _searchBtn.onClick.AddListener(OpenFilterOptions);
 
@@ -84,7 +84,7 @@ namespace ui.inventory {
 
         protected override void OnDestroyItem() {
             base.OnDestroyItem();
-            // The amount subscription made in OnUpdateAmountInit is not removed here.
+            if (vbp != null) vbp.events.OnAmountSub(TextAmountChange, false);
             if (vbp != null && _progBar) vbp.events.OnFillSub(_progBar.SetFillAmt, false);
             // Cleared so no show callbacks run after the panel is gone.
             OnShown = null;

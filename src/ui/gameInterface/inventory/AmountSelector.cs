@@ -137,8 +137,8 @@ namespace ui.gameInterface.inventory
 
 		/// <summary>
 		/// The maximum is the lesser of the carried count and the receiver's free space, e.g. 50
-		/// carried and 30 free gives 30. When that maximum is 0 the dialog stays hidden and the
-		/// earlier grid element is left in place.
+		/// carried and 30 free gives 30. When that maximum is 0 the dialog closes, so it shows and
+		/// confirms nothing of an earlier choice.
 		/// </summary>
 		public void SetUp(ResMatType matType, int matCount, TransferActionType tfActType, VirtualBackpackBase emitter,
 			VirtualBackpackBase receiver)
@@ -156,7 +156,7 @@ namespace ui.gameInterface.inventory
 			}
 
 			Debug.Log($"Transfer Max Amount: {_maxAmount}");
-			if (_maxAmount == 0)return;
+			if (_maxAmount == 0) { Close(); return; }
 
 			_slider.maxValue = _maxAmount;
 			// Setting the value raises onValueChanged before _onAmtChange is assigned below, so

@@ -35,6 +35,7 @@ namespace ui.gameInterface.inventory
 		private IEnumerator _appearC;
 		private bool _shown;
 		private bool _inAni;
+		private bool _transactionChanged;
 		private AmountSelector _amtSel;
 		[SerializeField] private Color dbgCol;
 		public bool transactionOpen => _transactionOpen;
@@ -98,6 +99,8 @@ namespace ui.gameInterface.inventory
 
 			_inAni = false;
 			_shown = b;
+			// A transaction opened or closed during the slide is followed once the slide is over.
+			if (_transactionChanged) { _transactionChanged = false; StartCoroutine(_appearC = Appear_C(_transactionOpen)); }
 		}
 
 		private void UpdateItemsAmount((ResMatType mat, int am) obj)
@@ -174,7 +177,7 @@ namespace ui.gameInterface.inventory
 				_emitterVbp = null;
 			}
 
-			if (_inAni) return;
+			if (_inAni) { _transactionChanged = true; return; }
 			// The check guards against calling StartCoroutine on a destroyed component.
 			if (this) StartCoroutine(_appearC = Appear_C(_transactionOpen));
 		}
