@@ -117,6 +117,15 @@ namespace Game.Tests
             Assert.True(first == null);
             Assert.Equal(new[] { "solar_panel" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
 
+            // A spot chosen while the last catalogue still slides in: that one slides out and is gone.
+            Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(free[6])).onPointerUp.Invoke();
+            EngineLoop.Frames(2);
+            var sliding = hud.GetComponentsInChildren<BuildingCatalogueUi>().Last();
+            Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(free[7])).onPointerUp.Invoke();
+            EngineLoop.Frames(30);
+            Assert.True(sliding == null);
+            Assert.Equal(new[] { "solar_panel" }, Catalogue(hud).Select(e => e.FindComponentChild<TMP_Text>("NameText").text));
+
             // Medium: one spot over the whole tile; a click stores the tile (node (0,0) stands for the whole tile).
             footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
             EngineLoop.Frames(30);
