@@ -173,7 +173,14 @@ namespace Game.Tests
             Assert.Equal(first.result.Select(i => $"{i.matType} {i.amount}"), Cells("RecipeResultGrid").Select(Shown));
             Assert.Equal(missing, Frame(Cells("SelectedRecipeGrid")[0]));
 
-            // The catalogue (its button's inspector call) lists the current recipe, then all of the machine's; choosing one sets it.
+            // The catalogue (its button's inspector call) lists the current recipe, then all of the machine's (one with five
+            // results among them); choosing one sets it.
+            var five = first;
+            five.result = new[] { ResMatType.BasicMetal, ResMatType.Glass, ResMatType.Cement, ResMatType.BasicWiring, ResMatType.BasicSolarCell }
+                .Select(m => new RecipeComponent(m, 1)).ToArray();
+            five.id = "Issue26_Five";
+            typeof(CraftingMachine).GetField("_craftingRecipes", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(bench, bench.craftingRecipes.Append(five).ToArray());
             window.ToggleCatalogue();
             EngineLoop.Frames(12);
             var catalogue = tf.FindTransform("RecipeCatalogue").FindTransform("Grid");
@@ -206,6 +213,13 @@ namespace Game.Tests
             Assert.Equal(("0 s", 1f), (craftBtn.transform.FindComponentChild<TMP_Text>("SecondsLeftText").text, fill.fillAmount));
             Assert.Equal(chosen.result.Select(i => $"{i.matType} {i.amount}"), Cells("RightUnventory").Select(Shown));
             Assert.Equal(0.754f, pin.transform.FindComponentChild<Image>("ProgGauge").fillAmount, 3);
+
+            // The five-result recipe chosen: the window shows it, its result part left out.
+            window.ToggleCatalogue();
+            EngineLoop.Frames(12);
+            catalogue.GetChild(catalogue.childCount - 1).GetComponentInChildren<Button>().OnPointerClick(null);
+            EngineLoop.Frames(12);
+            Assert.Equal((five.id, 0), (bench.currRecipe.id, Cells("RecipeResultGrid").Length));
 
             Object.Destroy(pin.gameObject);
             EngineLoop.Frames(70);

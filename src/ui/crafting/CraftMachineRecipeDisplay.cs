@@ -45,7 +45,7 @@ namespace ui.crafting
 
             _resultView = new RecipeViewResultFactory().WithCol(_altClr).Create(currRecipe, () => { });
             _intakeView.GetView(_currIntakeGrid);
-            _resultView.GetView(_currResultGrid);
+            _resultView?.GetView(_currResultGrid);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ public class RecViewCorDoubleResult : RecViewFactoryCorBaseCol
 {
     public override IRecipeViewBase Handle(CraftingRecipe recipe, System.Action onClick)
     {
-        Debug.Log("[RV] Double, count: " + recipe.intake.Length);
+        Debug.Log("[RV] Double, count: " + recipe.result.Length);
 
         if (recipe.result.Length <= 4)
             return new RecipeViewTwoRows(

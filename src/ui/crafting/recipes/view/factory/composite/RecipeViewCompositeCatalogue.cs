@@ -13,7 +13,7 @@ namespace ui.crafting.recipes.view.factory.composite {
 public class RecipeViewCompositeCatalogue : RecipeViewComposite
 {
     /// <summary>
-    /// resultColor is never used; the result view keeps its factory's colour.
+    /// The result view's frames take resultColor.
     /// </summary>
     public RecipeViewCompositeCatalogue(CraftingRecipe recipe, System.Action onClick, [CanBeNull] Color resultColor) : base(recipe, onClick)
     {
@@ -23,7 +23,7 @@ public class RecipeViewCompositeCatalogue : RecipeViewComposite
             new RecipeFiller(recipe, onClick),
             new RecipeViewStatsBlock(recipe, onClick),
             new RecipeFiller(recipe, onClick, false),
-            new RecipeViewResultFactory().Create(recipe, onClick),
+            new RecipeViewResultFactory().WithCol(resultColor).Create(recipe, onClick),
         };
     }
     public override RectTransform GetView(RectTransform parent)
@@ -31,9 +31,9 @@ public class RecipeViewCompositeCatalogue : RecipeViewComposite
         var root = Ext.AdjustHdiv(parent , "CompositeIntake_Root", spacing: 0);
 
         // Each child builds itself under the root and is marked so the layout recalculates its
-        // size.
+        // size; a part its factory chain left null (too many items) is skipped.
         foreach (var bases in recipeViewBases)
-            LayoutRebuilder.MarkLayoutForRebuild(bases.GetView(root));
+            LayoutRebuilder.MarkLayoutForRebuild(bases?.GetView(root));
 
         root.localScale = Vector3.one;
         // Fixed card size of 490 by 100, set after the children are added; the root is then marked
