@@ -101,8 +101,8 @@ namespace ui.crafting
         bool _touched;
 
         /// <summary>
-        /// Runs on every ticker tick while _touched; once the second is over it stops, leaving the
-        /// last lerped value shown.
+        /// Runs on every ticker tick while _touched; once the second is over it shows the reported
+        /// target and stops.
         /// </summary>
         private void SetFillUpdate()
         {
@@ -117,6 +117,7 @@ namespace ui.crafting
             }
             else
             {
+                SetFill(_newFill);
                 _touched = false;
             }
         }
@@ -133,9 +134,10 @@ namespace ui.crafting
 
         public void Enable(bool b)
         {
+            // The same state again keeps its look; a new fade ends the one still running.
+            if (_btn.interactable == b && _cor1 != null) return;
             _btn.interactable = b;
-            // Only the latest coroutine is kept in _cor1, so OnDestroy stops just that one; an
-            // earlier fade still running keeps going alongside it.
+            if (_cor1 != null) StopCoroutine(_cor1);
             StartCoroutine(_cor1 = SetBtnActive_C(b));
         }
 

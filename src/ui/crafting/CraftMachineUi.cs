@@ -160,8 +160,8 @@ namespace ui.crafting
             // Delegate combination: SwitchMachine runs first, then the redraw, so the redraw sees
             // the new state.
             _powerSwitch.SetHandler(craftMachine.SwitchMachine + uiLed);
-            // Initially drawn as if full power were present, using powReq for both values.
-            _powerSwitch.SetValues((craftMachine.powReq, craftMachine.powReq), craftMachine.IsOn);
+            // Initially drawn with the machine's current power against the required power.
+            _powerSwitch.SetValues((craftMachine.currentPower, craftMachine.powReq), craftMachine.IsOn);
 
             _recipeDisplay.DisplayCurrentRecipe(craftMachine.currRecipe);
             _visStorBp.SetupBackPack(machine.vbpProc.storVbp);
