@@ -72,12 +72,17 @@ namespace Game.Tests
             {
                 using var h = scene();
                 h.Scene.AirlockToggle();
+                InputSystem.Perform("player/Movement", new Vector2(0, 1)); // the stick is held through the death
                 EngineLoop.Frames(90);
                 Assert.True(h.Figure.GetBool("Death"));
                 Assert.True(Locker.Movement.Locked);
                 Assert.False(h.End.gameObject.activeSelf);
 
+                var at = h.Player.transform.position;
                 EngineLoop.Frames(180);
+                InputSystem.Cancel("player/Movement");
+                Assert.Equal(at, h.Player.transform.position);
+                Assert.False(h.Figure.GetBool("Walk"));
                 Assert.True(h.End.gameObject.activeSelf);
                 Assert.Equal("Навеки остался под звездами", h.EndHeader.text);
                 Assert.Same(h.OutsideDeath, h.Splash.sprite);

@@ -261,9 +261,10 @@ namespace player
         public void Die()
         {
             // Locks input first so that no new move or interaction can restart an animation after
-            // the flags below are cleared.
+            // the flags below are cleared; a held stick's delta is dropped so Update stops moving.
             Locker.Interactions.Lock();
             Locker.Movement.Lock();
+            _delta = Vector2.zero;
             _figAni.SetBool(WalkAniBool, false);
             _figAni.GenericAction(false);
             _figAni.MineResource(false);
