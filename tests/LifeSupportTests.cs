@@ -68,9 +68,11 @@ namespace Game.Tests
         [Fact]
         public void RunningOutOfOxygenOrSuitPowerOrReachingTheRadiationLimitEndsTheGame()
         {
-            foreach (var scene in new Func<Habitat>[] { () => new Habitat(oxygen: 1), () => new Habitat(baseDrain: -100), () => new Habitat(radiation: 995) })
+            foreach (var (scene, radDeaths) in new (Func<Habitat>, int)[] { (() => new Habitat(oxygen: 1), 0), (() => new Habitat(baseDrain: -100), 0), (() => new Habitat(radiation: 995), 1) })
             {
                 using var h = scene();
+                var deaths = 0;
+                h.Rad.OnDeath += () => deaths++;
                 h.Scene.AirlockToggle();
                 InputSystem.Perform("player/Movement", new Vector2(0, 1)); // the stick is held through the death
                 EngineLoop.Frames(90);
@@ -83,6 +85,7 @@ namespace Game.Tests
                 InputSystem.Cancel("player/Movement");
                 Assert.Equal(at, h.Player.transform.position);
                 Assert.False(h.Figure.GetBool("Walk"));
+                Assert.Equal(radDeaths, deaths); // the rad module's death is told once
                 Assert.True(h.End.gameObject.activeSelf);
                 Assert.Equal("Навеки остался под звездами", h.EndHeader.text);
                 Assert.Same(h.OutsideDeath, h.Splash.sprite);
@@ -229,6 +232,7 @@ namespace Game.Tests
         public readonly Button Next;
         public readonly TMP_Text Sol;
         public readonly AudioSource Geiger;
+        public readonly RadModule Rad;
         public readonly AudioClip[] GeigerClips = { Resources.Load<AudioClip>("Geiger low"), Resources.Load<AudioClip>("Geiger med"), Resources.Load<AudioClip>("Geiger high") };
 
         /// <summary>The scene with its inspector values; a given storyboard, day, or number of sun rays replaces the defaults.</summary>
@@ -306,7 +310,7 @@ namespace Game.Tests
             Scene = Add<PlayerSceneManager>(Go("PlayerScene"), "_playerController", Player, "_outside", false, "_playerHeadlight", Headlight,
                 "_doorSwitch", door, "_scenarioManager", Scenario, "_oxiModule", oxi,
                 "_gaugeModule", Set(new PlayerGaugeModule(), "_radGauge", RadGauge, "_oxiGauge", OxiGauge, "_powerGauge", PwrGauge, "_oxiDefault", 1f, "_pwrDefault", 1f),
-                "_radModule", Set(new RadModule(), "_lightTransform", sun, "_playerTransform", p.transform, "_radSaturation", 10f, "_currentRadValue", radiation,
+                "_radModule", Rad = Set(new RadModule(), "_lightTransform", sun, "_playerTransform", p.transform, "_radSaturation", 10f, "_currentRadValue", radiation,
                     "_radLineOffsets", new[] { Vector3.up, Vector3.left, Vector3.right }.Take(rays).ToArray(), "_geiger", Set(Go("Geiger", null, typeof(GeigerSoundPlayer)).GetComponent<GeigerSoundPlayer>(),
                     "_geigerLow", GeigerClips[0], "_geigerMed", GeigerClips[1], "_geigerHigh", GeigerClips[2])),
                 "_powerModule", Set(new PowerModule(), "_powerFactors", new[]

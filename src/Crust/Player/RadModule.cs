@@ -124,8 +124,8 @@ namespace Crust.Player
             }
             _prevRadValue = _currentRadValue;
 
-            //check for death
-            if (_currentRadValue.Approx(MAX_RAD_VALUE))
+            //check for death, told once
+            if (!_irradiated && _currentRadValue.Approx(MAX_RAD_VALUE))
             {
                 OnDeath?.Invoke();
                 _irradiated = true;
