@@ -38,12 +38,12 @@ namespace Game.Tests
         {
             using var h = new Habitat();
             EngineLoop.Frames(10);
-            Assert.Equal((1f, 0f, 0f), (h.RadGauge.value, h.OxiGauge.value, h.PwrGauge.value));
+            Assert.Equal((1f, 1f, 1f), (h.RadGauge.value, h.OxiGauge.value, h.PwrGauge.value));
 
             h.Scene.AirlockToggle();
             EngineLoop.Frames(120);
-            Assert.Equal(0.04f, h.OxiGauge.value, 3); // 2 units a second of 100
-            Assert.Equal(0.02f, h.PwrGauge.value, 3); // the base drain, 1 a second
+            Assert.Equal(0.96f, h.OxiGauge.value, 3); // 2 units a second of 100
+            Assert.Equal(0.98f, h.PwrGauge.value, 3); // the base drain, 1 a second
             Assert.Equal(0.82f, h.RadGauge.value, 3); // 3 clear rays: 3² × 10 of 1000 a second
 
             var isotope = h.Go("Isotope", null, typeof(IsotopeIrratiation));
@@ -56,13 +56,13 @@ namespace Game.Tests
             h.Player.PlayerBackpack.AddItem(ResMatType.RecPortable);
             isotope.SendMessage("OnTriggerExit", body);
             EngineLoop.Frames(60);
-            Assert.Equal(0.025f, h.PwrGauge.value, 3);
+            Assert.Equal(0.975f, h.PwrGauge.value, 3);
             Assert.Equal(0.615f, h.RadGauge.value, 3);
 
             h.Scene.AirlockToggle();
             EngineLoop.Frames(60);
             Assert.Equal(0.615f, h.RadGauge.value, 3);
-            Assert.Equal((0f, 0f), (h.OxiGauge.value, h.PwrGauge.value));
+            Assert.Equal((1f, 1f), (h.OxiGauge.value, h.PwrGauge.value));
         }
 
         [Fact]
@@ -129,7 +129,7 @@ namespace Game.Tests
             {
                 var before = h.PwrGauge.value;
                 EngineLoop.Frames(60);
-                return (h.PwrGauge.value - before) * 100;
+                return (before - h.PwrGauge.value) * 100;
             }
             Assert.InRange(Drain(), 0.9f, 1.1f);
             InputSystem.Perform("player/LightToggle");

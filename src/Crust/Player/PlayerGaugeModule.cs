@@ -34,12 +34,12 @@ namespace Crust.Player
 
         public void UpdateOxiGauge(float t)
         {
-            _oxiGauge.value = 1 - t;
+            _oxiGauge.value = t;
         }
         
         public void UpdatePwrGauge(float t)
         {
-            _powerGauge.value = 1 - t;
+            _powerGauge.value = t;
         }
 
         public void SetDefaultValues()
