@@ -173,6 +173,14 @@ namespace Game.Tests
                 Assert.Equal(0.51f, header.Find<Image>("FillMask").fillAmount, 3);
             });
             Assert.Equal("0/100", h.ChargerText.text);
+
+            // A destroyed habitat manager no longer drains its battery.
+            var battery = HabitatManager.BatteryState;
+            Object.Destroy(Object.FindObjectOfType<HabitatManager>().gameObject);
+            EngineLoop.Frame();
+            var left = battery.SecondsLeft;
+            EngineLoop.Frames(130);
+            Assert.Equal(left, battery.SecondsLeft);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

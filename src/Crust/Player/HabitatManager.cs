@@ -61,6 +61,7 @@ namespace Crust.Player
 
         private void OnDestroy()
         {
+            Runner.Instance.OnUpdatePausable -= UpdateManager;
             DisposeAll();
             // Only disposes its own observers; the battery is added to the disposers list but that
             // list is never disposed here.
