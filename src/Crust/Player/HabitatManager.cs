@@ -63,8 +63,8 @@ namespace Crust.Player
         {
             Runner.Instance.OnUpdatePausable -= UpdateManager;
             DisposeAll();
-            // Only disposes its own observers; the battery is added to the disposers list but that
-            // list is never disposed here.
+            // Disposes its own observers and the battery, which unsubscribes from the scenario.
+            _disposers.DisposeAll();
             _scenarioManager.ChargerModule.OnActivation -= SuppyObserver.SetValue;
         }
 
