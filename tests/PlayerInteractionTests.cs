@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using general.managers.saves;
 using player;
 using TMPro;
@@ -68,6 +70,15 @@ namespace Game.Tests
 
             Locker.Movement.Lock();
             Assert.Equal(Vector3.zero, Walk(new Vector2(0, 1)));
+
+            // A double tap held at the left edge turns the camera a quarter once.
+            var touches = (List<Touch>)typeof(Input).GetField("Touches", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            touches.Add(new Touch { position = new Vector2(10, 500), tapCount = 2, phase = TouchPhase.Began });
+            EngineLoop.Frame();
+            touches[0] = new Touch { position = new Vector2(10, 500), tapCount = 2, phase = TouchPhase.Stationary };
+            EngineLoop.Frames(90);
+            touches.Clear();
+            Assert.Equal(135, Yaw());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

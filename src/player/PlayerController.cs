@@ -220,8 +220,8 @@ namespace player
             {
                 Touch tc = Input.GetTouch(0);
                 // A double tap within the outer 10% of the screen width rotates the camera toward
-                // that side. Taps in the middle do nothing.
-                if (tc.tapCount >= 2)
+                // that side, once as the tap begins. Taps in the middle do nothing.
+                if (tc.tapCount >= 2 && tc.phase == TouchPhase.Began)
                 {
                     float touchPosX = tc.position.x;
                     float edge = 0.1f; //tapCorners
