@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using core;
 using Crust;
 using Crust.Player;
@@ -292,6 +293,18 @@ namespace Game.Tests
             Assert.True(theme.isPlaying);
             Assert.Equal(2, themes.Count(s => s.isPlaying));
             Assert.Equal(after.Sum(t => t.timesUsed) + 1, ThemeCirculator.LoadCirculator(keys).themeUsed.Sum(t => t.timesUsed));
+
+            // When the pick falls on the theme that is playing, it fades in anew and keeps playing.
+            const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+            var current = (ThemeSoundKey)(int)typeof(ThemePlayer).GetField("_currentKey", own).GetValue(ThemePlayer.Instance);
+            var circulator = (ThemeCirculator)typeof(ThemePlayer).GetField("_circulator", own).GetValue(ThemePlayer.Instance);
+            var fewest = circulator.themeUsed.Min(t => t.timesUsed);
+            circulator.themeUsed.Single(t => t.soundKey == current).timesUsed = fewest - 1;
+            Inspector.Set(ThemePlayer.Instance, "quickSkip", true); // the next pick waits 10 s
+            SoundManager.PlayAnyTheme();
+            EngineLoop.Frames(520);
+            Inspector.Set(ThemePlayer.Instance, "quickSkip", false);
+            Assert.True(Sources(current.ToString()).Single().isPlaying);
         }
 
         [Fact]

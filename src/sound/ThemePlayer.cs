@@ -78,8 +78,9 @@ public class ThemePlayer : MonoBehaviour
     {
         // The previous fade-in or wait stops here, so only one theme loop runs.
         if (_themeLoop != null) StopCoroutine(_themeLoop);
-        // Fade out and fade in run at the same time, so the two themes cross-fade.
-        StartCoroutine(StopFadeOut_C(_currentKey));
+        // Fade out and fade in run at the same time, so the two themes cross-fade; a theme picked
+        // again only fades in anew, as fading it out would stop it.
+        if (themeKey != _currentKey) StartCoroutine(StopFadeOut_C(_currentKey));
         _themeLoop = PlayFadeIn_C(themeKey);
         StartCoroutine(_themeLoop);
     }
