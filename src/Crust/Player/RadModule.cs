@@ -54,10 +54,10 @@ namespace Crust.Player
         
         public void Update(bool outside)
         {
-            // _outside is only stored while outside, so after coming in this check fires again on
-            // every inside frame and keeps sending a zero flow.
+            // The side is stored on each change, so the zero flow is sent once on entrance.
             if (_outside != outside)
             {
+                _outside = outside;
                 //reset rad flow on entrance
                 if (!outside)
                 {
@@ -70,7 +70,6 @@ namespace Crust.Player
                 return;
             }
             
-            _outside = outside;
             var notBlocked = _radLineOffsets.Length;
             foreach (var offset in _radLineOffsets)
             {
