@@ -46,6 +46,9 @@ namespace Crust.UI
         
         private void Awake()
         {
+            // Endgame may have added them just before activating the screen.
+            _toMenuBtn.onClick.RemoveListener(ToMenu);
+            _exitBtn.onClick.RemoveListener(Application.Quit);
             _toMenuBtn.onClick.AddListener(ToMenu);
             _exitBtn.onClick.AddListener(Application.Quit);
             Runner.Instance.Pause();
@@ -57,8 +60,8 @@ namespace Crust.UI
             SceneManager.LoadScene("Menu Scene");
         }
         /// <summary>
-        /// Repeats the Awake setup because Awake runs only on first activation, so a screen that
-        /// starts inactive gets it here; if Awake also ran, each button holds its listener twice.
+        /// Repeats the Awake setup; on a screen that starts inactive, Awake runs on the activation
+        /// below and drops the listeners added here, so each button holds its listener once.
         /// </summary>
         public void Endgame(DeathCause cause)
         {
