@@ -84,13 +84,10 @@ namespace Crust.Player
                 if (!_hasRec && recAmount > 0)
                 {
                     _foundRec.SetActive(true);
+                    Storyteller.Instance.DisplayMessage($"FLAG_Rec_Adapter");
                 }
 
                 _hasRec = recAmount > 0;
-                
-                // Shown on every inventory update that contains a charger entry, not only the
-                // first.
-                Storyteller.Instance.DisplayMessage($"FLAG_Rec_Adapter");
 
                 // Only ever enables the node; losing items does not hide it again.
                 ToggleRecConstructionNode();
