@@ -168,16 +168,18 @@ namespace Crust.Player
         /// </summary>
         private void RotateLight(int day)
         {
-            _lightTransform.eulerAngles = new Vector3(15 + day * _deltaAngle, 90, 0);
+            var angle = 15 + day * _deltaAngle;
+            _lightTransform.eulerAngles = new Vector3(angle, 90, 0);
             if (_lightTransform.eulerAngles.x >= 180 && _lightTransform.eulerAngles.x <= 360)
             {
                 _light.enabled = false;
                 ToggleIsotopes?.Invoke(true);
             }
 
-            if (_lightTransform.eulerAngles.x > 360)
+            // The set angle is read back within 0 to 360, so the wrap is checked on the angle itself.
+            if (angle > 360)
             {
-                _lightTransform.eulerAngles = new Vector3(_lightTransform.eulerAngles.x - 360, 90, 0);
+                _lightTransform.eulerAngles = new Vector3(angle - 360, 90, 0);
                 _light.enabled = true;
                 ToggleIsotopes?.Invoke(false);
             }
