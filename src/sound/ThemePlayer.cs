@@ -110,6 +110,7 @@ public class ThemePlayer : MonoBehaviour
         _currentKey = themeKey;
         sources[themeKey].volume = 0;
         sources[themeKey].Play();
+        var startedAt = Time.time;
 
         var value = 0f;
         while (value < 1)
@@ -119,16 +120,17 @@ public class ThemePlayer : MonoBehaviour
             yield return null;
         }
 
-        _themeLoop = CurrentlyPlayed_C(_currentKey);
+        _themeLoop = CurrentlyPlayed_C(_currentKey, Time.time - startedAt);
         StartCoroutine(_themeLoop);
     }
 
     // Wait for current theme to end
-    private IEnumerator CurrentlyPlayed_C(int currTheme)
+    private IEnumerator CurrentlyPlayed_C(int currTheme, float played)
     {
-        // Waits through the clip (twice if it loops), minus 5 seconds, so the next fade starts
-        // before the end. For a 120 s looping clip that is 235 s.
-        var waitFor = sources[currTheme].clip.length * (_datas[currTheme].loop ? 2 : 1) - 5;
+        // Waits through the clip (twice if it loops), minus 5 seconds, counted from the clip's
+        // start (the fade-in already played), so the next fade starts before the end. For a 120 s
+        // looping clip that is 235 s from its start.
+        var waitFor = sources[currTheme].clip.length * (_datas[currTheme].loop ? 2 : 1) - 5 - played;
         // quickSkip changes themes every 10 seconds, for testing.
         if (quickSkip) waitFor = 10;
         yield return new WaitForSeconds(waitFor);
