@@ -38,12 +38,12 @@ namespace Game.Tests
         {
             using var h = new Habitat();
             EngineLoop.Frames(10);
-            Assert.Equal((1f, 0f, 0f), (h.RadGauge.value, h.OxiGauge.value, h.PwrGauge.value));
+            Assert.Equal((1f, 1f, 1f), (h.RadGauge.value, h.OxiGauge.value, h.PwrGauge.value));
 
             h.Scene.AirlockToggle();
             EngineLoop.Frames(120);
-            Assert.Equal(0.04f, h.OxiGauge.value, 3); // 2 units a second of 100
-            Assert.Equal(0.02f, h.PwrGauge.value, 3); // the base drain, 1 a second
+            Assert.Equal(0.96f, h.OxiGauge.value, 3); // 2 units a second of 100
+            Assert.Equal(0.98f, h.PwrGauge.value, 3); // the base drain, 1 a second
             Assert.Equal(0.82f, h.RadGauge.value, 3); // 3 clear rays: 3² × 10 of 1000 a second
 
             var isotope = h.Go("Isotope", null, typeof(IsotopeIrratiation));
@@ -56,28 +56,36 @@ namespace Game.Tests
             h.Player.PlayerBackpack.AddItem(ResMatType.RecPortable);
             isotope.SendMessage("OnTriggerExit", body);
             EngineLoop.Frames(60);
-            Assert.Equal(0.025f, h.PwrGauge.value, 3);
+            Assert.Equal(0.975f, h.PwrGauge.value, 3);
             Assert.Equal(0.615f, h.RadGauge.value, 3);
 
             h.Scene.AirlockToggle();
             EngineLoop.Frames(60);
             Assert.Equal(0.615f, h.RadGauge.value, 3);
-            Assert.Equal((0f, 0f), (h.OxiGauge.value, h.PwrGauge.value));
+            Assert.Equal((1f, 1f), (h.OxiGauge.value, h.PwrGauge.value));
         }
 
         [Fact]
         public void RunningOutOfOxygenOrSuitPowerOrReachingTheRadiationLimitEndsTheGame()
         {
-            foreach (var scene in new Func<Habitat>[] { () => new Habitat(oxygen: 1), () => new Habitat(baseDrain: -100), () => new Habitat(radiation: 995) })
+            foreach (var (scene, radDeaths) in new (Func<Habitat>, int)[] { (() => new Habitat(oxygen: 1), 0), (() => new Habitat(baseDrain: -100), 0), (() => new Habitat(radiation: 995), 1) })
             {
                 using var h = scene();
+                var deaths = 0;
+                h.Rad.OnDeath += () => deaths++;
                 h.Scene.AirlockToggle();
+                InputSystem.Perform("player/Movement", new Vector2(0, 1)); // the stick is held through the death
                 EngineLoop.Frames(90);
                 Assert.True(h.Figure.GetBool("Death"));
                 Assert.True(Locker.Movement.Locked);
                 Assert.False(h.End.gameObject.activeSelf);
 
+                var at = h.Player.transform.position;
                 EngineLoop.Frames(180);
+                InputSystem.Cancel("player/Movement");
+                Assert.Equal(at, h.Player.transform.position);
+                Assert.False(h.Figure.GetBool("Walk"));
+                Assert.Equal(radDeaths, deaths); // the rad module's death is told once
                 Assert.True(h.End.gameObject.activeSelf);
                 Assert.Equal("Навеки остался под звездами", h.EndHeader.text);
                 Assert.Same(h.OutsideDeath, h.Splash.sprite);
@@ -121,7 +129,7 @@ namespace Game.Tests
             {
                 var before = h.PwrGauge.value;
                 EngineLoop.Frames(60);
-                return (h.PwrGauge.value - before) * 100;
+                return (before - h.PwrGauge.value) * 100;
             }
             Assert.InRange(Drain(), 0.9f, 1.1f);
             InputSystem.Perform("player/LightToggle");
@@ -169,6 +177,14 @@ namespace Game.Tests
                 Assert.False(header);
             });
             Assert.Equal("0/100", h.ChargerText.text);
+
+            // A destroyed habitat manager no longer drains its battery.
+            var battery = HabitatManager.BatteryState;
+            Object.Destroy(Object.FindObjectOfType<HabitatManager>().gameObject);
+            EngineLoop.Frame();
+            var left = battery.SecondsLeft;
+            EngineLoop.Frames(130);
+            Assert.Equal(left, battery.SecondsLeft);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -228,6 +244,7 @@ namespace Game.Tests
         public readonly Button Next;
         public readonly TMP_Text Sol;
         public readonly AudioSource Geiger;
+        public readonly RadModule Rad;
         public readonly AudioClip[] GeigerClips = { Resources.Load<AudioClip>("Geiger low"), Resources.Load<AudioClip>("Geiger med"), Resources.Load<AudioClip>("Geiger high") };
 
         /// <summary>The scene with its inspector values; a given storyboard, day, or number of sun rays replaces the defaults.</summary>
@@ -305,7 +322,7 @@ namespace Game.Tests
             Scene = Add<PlayerSceneManager>(Go("PlayerScene"), "_playerController", Player, "_outside", false, "_playerHeadlight", Headlight,
                 "_doorSwitch", door, "_scenarioManager", Scenario, "_oxiModule", oxi,
                 "_gaugeModule", Set(new PlayerGaugeModule(), "_radGauge", RadGauge, "_oxiGauge", OxiGauge, "_powerGauge", PwrGauge, "_oxiDefault", 1f, "_pwrDefault", 1f),
-                "_radModule", Set(new RadModule(), "_lightTransform", sun, "_playerTransform", p.transform, "_radSaturation", 10f, "_currentRadValue", radiation,
+                "_radModule", Rad = Set(new RadModule(), "_lightTransform", sun, "_playerTransform", p.transform, "_radSaturation", 10f, "_currentRadValue", radiation,
                     "_radLineOffsets", new[] { Vector3.up, Vector3.left, Vector3.right }.Take(rays).ToArray(), "_geiger", Set(Go("Geiger", null, typeof(GeigerSoundPlayer)).GetComponent<GeigerSoundPlayer>(),
                     "_geigerLow", GeigerClips[0], "_geigerMed", GeigerClips[1], "_geigerHigh", GeigerClips[2])),
                 "_powerModule", Set(new PowerModule(), "_powerFactors", new[]

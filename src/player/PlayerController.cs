@@ -220,8 +220,8 @@ namespace player
             {
                 Touch tc = Input.GetTouch(0);
                 // A double tap within the outer 10% of the screen width rotates the camera toward
-                // that side. Taps in the middle do nothing.
-                if (tc.tapCount >= 2)
+                // that side, once as the tap begins. Taps in the middle do nothing.
+                if (tc.tapCount >= 2 && tc.phase == TouchPhase.Began)
                 {
                     float touchPosX = tc.position.x;
                     float edge = 0.1f; //tapCorners
@@ -261,9 +261,10 @@ namespace player
         public void Die()
         {
             // Locks input first so that no new move or interaction can restart an animation after
-            // the flags below are cleared.
+            // the flags below are cleared; a held stick's delta is dropped so Update stops moving.
             Locker.Interactions.Lock();
             Locker.Movement.Lock();
+            _delta = Vector2.zero;
             _figAni.SetBool(WalkAniBool, false);
             _figAni.GenericAction(false);
             _figAni.MineResource(false);

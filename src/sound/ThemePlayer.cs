@@ -78,8 +78,9 @@ public class ThemePlayer : MonoBehaviour
     {
         // The previous fade-in or wait stops here, so only one theme loop runs.
         if (_themeLoop != null) StopCoroutine(_themeLoop);
-        // Fade out and fade in run at the same time, so the two themes cross-fade.
-        StartCoroutine(StopFadeOut_C(_currentKey));
+        // Fade out and fade in run at the same time, so the two themes cross-fade; a theme picked
+        // again only fades in anew, as fading it out would stop it.
+        if (themeKey != _currentKey) StartCoroutine(StopFadeOut_C(_currentKey));
         _themeLoop = PlayFadeIn_C(themeKey);
         StartCoroutine(_themeLoop);
     }
@@ -109,6 +110,7 @@ public class ThemePlayer : MonoBehaviour
         _currentKey = themeKey;
         sources[themeKey].volume = 0;
         sources[themeKey].Play();
+        var startedAt = Time.time;
 
         var value = 0f;
         while (value < 1)
@@ -118,16 +120,17 @@ public class ThemePlayer : MonoBehaviour
             yield return null;
         }
 
-        _themeLoop = CurrentlyPlayed_C(_currentKey);
+        _themeLoop = CurrentlyPlayed_C(_currentKey, Time.time - startedAt);
         StartCoroutine(_themeLoop);
     }
 
     // Wait for current theme to end
-    private IEnumerator CurrentlyPlayed_C(int currTheme)
+    private IEnumerator CurrentlyPlayed_C(int currTheme, float played)
     {
-        // Waits through the clip (twice if it loops), minus 5 seconds, so the next fade starts
-        // before the end. For a 120 s looping clip that is 235 s.
-        var waitFor = sources[currTheme].clip.length * (_datas[currTheme].loop ? 2 : 1) - 5;
+        // Waits through the clip (twice if it loops), minus 5 seconds, counted from the clip's
+        // start (the fade-in already played), so the next fade starts before the end. For a 120 s
+        // looping clip that is 235 s from its start.
+        var waitFor = sources[currTheme].clip.length * (_datas[currTheme].loop ? 2 : 1) - 5 - played;
         // quickSkip changes themes every 10 seconds, for testing.
         if (quickSkip) waitFor = 10;
         yield return new WaitForSeconds(waitFor);

@@ -61,9 +61,10 @@ namespace Crust.Player
 
         private void OnDestroy()
         {
+            Runner.Instance.OnUpdatePausable -= UpdateManager;
             DisposeAll();
-            // Only disposes its own observers; the battery is added to the disposers list but that
-            // list is never disposed here.
+            // Disposes its own observers and the battery, which unsubscribes from the scenario.
+            _disposers.DisposeAll();
             _scenarioManager.ChargerModule.OnActivation -= SuppyObserver.SetValue;
         }
 
