@@ -62,11 +62,12 @@ public class CorridorLinkScript : MonoBehaviour
             Transform anchor = Marker_1[i].FindTransform("Hallway_Anchor");
             if (anchor.childCount > 0)
             {
-                // Destroy only takes effect at the end of the frame, so childCount stays the same
-                // while this loop runs and every child is reached.
-                for (int j = 0; j < anchor.childCount; j++)
+                // Edit mode refuses Destroy, so there the children go at once; walking back from the
+                // last child reaches every one either way.
+                for (int j = anchor.childCount - 1; j >= 0; j--)
                 {
-                    Destroy(anchor.GetChild(j).gameObject);
+                    if (Application.isPlaying) Destroy(anchor.GetChild(j).gameObject);
+                    else DestroyImmediate(anchor.GetChild(j).gameObject);
                 }
             }
         }
@@ -80,9 +81,10 @@ public class CorridorLinkScript : MonoBehaviour
             Transform anchor = Marker_2[i].FindTransform("Hallway_Anchor");
             if (anchor.childCount > 0)
             {
-                for (int j = 0; j < anchor.childCount; j++)
+                for (int j = anchor.childCount - 1; j >= 0; j--)
                 {
-                    Destroy(anchor.GetChild(j).gameObject);
+                    if (Application.isPlaying) Destroy(anchor.GetChild(j).gameObject);
+                    else DestroyImmediate(anchor.GetChild(j).gameObject);
                 }
             }
         }
@@ -143,7 +145,7 @@ public class CorridorLinkScript : MonoBehaviour
         Debug.LogFormat("Angle 1: {0}, Angle 2: {1}, inverted R: {2}, inverted L: {3}, distance: {4}", _a_1, _a_2, invR, invL, d_2);
 
         #region Calculate Hallway Length
-        if (_hallEl != null) { Destroy(_hallEl); }
+        if (_hallEl != null) { if (Application.isPlaying) Destroy(_hallEl); else DestroyImmediate(_hallEl); }
         _hallwayAnchor = _startPoint.FindTransform("Hallway_Anchor");
 
 
