@@ -78,9 +78,9 @@ public class RoundHabitatScript : MonoBehaviour
     {
         // Despite the field names, these point at the posts and beam groups, which are the ones
         // renamed.
-        _innerBoxAnch = _tf.FindTransform("Vertical_Posts");
-        _wallBoxAnch = _tf.FindTransform("Beams_1");
-        _outerBoxAnch = _tf.FindTransform("Beams_2");
+        _innerBoxAnch = transform.FindTransform("Vertical_Posts");
+        _wallBoxAnch = transform.FindTransform("Beams_1");
+        _outerBoxAnch = transform.FindTransform("Beams_2");
 
         ARen(_innerBoxAnch, "Vert_Post_");
         ARen(_wallBoxAnch, "Beam_1_");

@@ -135,8 +135,16 @@ namespace Game.Tests
             var posts = hab.transform.Find("Vertical_Posts");
             Assert.Equal(new[] { true, true, true, true, false, false, true, true }, posts.Cast<Transform>().Select(t => t.gameObject.activeSelf));
             Assert.False(hab.transform.Find("Beams_2").GetChild(6).gameObject.activeSelf);
+
+            // The editor's rename on a habitat that has not woken, as in edit mode, names the posts and beams.
+            var asleep = new GameObject("Edit_Mode");
+            asleep.SetActive(false);
+            var copy = Object.Instantiate(Resources.Load<GameObject>("Habitat"), asleep.transform).GetComponent<RoundHabitatScript>();
+            copy.Autorename();
+            Assert.Equal(("Vert_Post_[7]", "Beam_1_[0]", "Beam_2_[3]"), (copy.transform.Find("Vertical_Posts").GetChild(7).name,
+                copy.transform.Find("Beams_1").GetChild(0).name, copy.transform.Find("Beams_2").GetChild(3).name));
             Assert.Empty(EngineLoop.Exceptions);
-            Clear(hab.gameObject, button.gameObject);
+            Clear(hab.gameObject, button.gameObject, asleep);
         }
 
         [Fact]
