@@ -104,6 +104,12 @@ namespace Game.Tests
             var free = BaseTile.NodeCoords.Where(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n)).ToArray();
             Assert.Equal(15, free.Length);
             Assert.Equal(free.Select(n => tile.GetPhysSquareCoord(n)).OrderBy(v => v.ToString()), Spots().Select(s => s.transform.position).OrderBy(v => v.ToString()));
+            // Out of reach of every free tile the spots go; back on the same tile they come again.
+            var stand = player.transform.position;
+            player.transform.position = new Vector3(1000, 0, 1000);
+            Assert.Empty(Spots());
+            player.transform.position = stand;
+            Assert.Equal(free.Length, Spots().Length);
             var spot = Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(free[4]));
             spot.onPointerUp.Invoke();
             Assert.Equal((tile.CoordKey, free[4]), (BuildingManager.I.SelectedMainCoord, BuildingManager.I.SelectedNodeCoords));

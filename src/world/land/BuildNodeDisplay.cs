@@ -51,15 +51,18 @@ namespace world.land
             if (tile == null)
             {
                 ClearNodes();
+                // Forgotten, so coming back to the same tile builds its spots again.
+                _prevTile = null;
                 return;
             }
 
-            // The first tile seen only sets the reference; nodes are rebuilt only when the player
-            // moves onto a different tile.
-            if (_prevTile == null)
+            // The first tile seen after a toggle only sets the reference, as the toggle built its
+            // nodes; nodes are rebuilt when the player moves onto a different tile, or comes back
+            // after they were cleared.
+            if (_prevTile == null && _selectionNodes.Count > 0)
                 _prevTile = tile;
 
-            if (!tile.CoordKey.Equals(_prevTile.CoordKey))
+            if (_prevTile == null || !tile.CoordKey.Equals(_prevTile.CoordKey))
             {
                 _prevTile = tile;
                 ClearNodes();
