@@ -78,6 +78,9 @@ namespace Game.Tests
 
             var forge = Machine<SmelterCraftingMachine>("Issue7_Forge");
             Craft(forge, DataPrefabManager.I.forgeRecipes, SaveSystemKeys.CraftForges);
+            // Twice the power the machine needs crafts in half the time.
+            forge.currentPower = 40;
+            Assert.Equal(DataPrefabManager.I.forgeRecipes.Recipes[0].productionTime / 2, forge.CraftTimeLeft());
             var bench = Machine<WorkbenchCraftingMachine>("Issue7_Bench");
             Craft(bench, DataPrefabManager.I.workbenchRecipes, SaveSystemKeys.Workbenches);
 

@@ -273,10 +273,10 @@ namespace world.land.environment.craft
         protected abstract SaveSystemKeys CraftSaveKey();
 
         /// <summary>
-        /// Time scales with the ratio of current power to required power; for example,
-        /// productionTime 10 with power 20 and requirement 10 gives 20.
+        /// Time scales with the ratio of required power to current power; for example,
+        /// productionTime 10 with power 20 and requirement 10 gives 5.
         /// </summary>
-        public float CraftTotalTime() => currRecipe.productionTime * ((float) currentPower / powReq);
+        public float CraftTotalTime() => currRecipe.productionTime * ((float) powReq / currentPower);
 
         /// <summary>
         /// Rounds down; for example, a total of 20 at progress 0.25 leaves 15.
