@@ -103,6 +103,10 @@ namespace Game.Tests
             Assert.Equal(recipe.intake[0].amount - 1, forge.vbpProc.storVbp.resItems[recipe.intake[0].matType]);
 
             Put(forge, new RecipeComponent(recipe.intake[0].matType, 1));
+            // Another recipe chosen over the same items finds its intake missing; chosen back, the items are there.
+            forge.SetCurrentRecipe(forge.craftingRecipes[1]);
+            Assert.False(forge.RecipeConditions().Item1);
+            forge.SetCurrentRecipe(recipe);
             forge.SwitchMachine(false);
             forge.StartCrafting();
             Assert.Equal((true, 0), (forge.RecipeConditions().Item1, forge.RecipeConditions().Item4));

@@ -176,6 +176,7 @@ namespace world.land.environment.craft
         public void SetCurrentRecipe(CraftingRecipe craftingRecipe)
         {
             currRecipe = craftingRecipe;
+            _hasAllItems = itemProcessor.HasAllItems(vbpProc.storVbp.resItems);
             SaveState();
         }
 
