@@ -107,8 +107,8 @@ public class Land_Map_Script : MonoBehaviour
                 }
             }
         }
-        // An occupied centre is not spawned again; it stayed in the list for the rings' checks.
-        if (landTiles[locCentPos.x + 100, locCentPos.y + 100] != null) { locList.RemoveAt(0); rIterator[0] = 0; }
+        // An occupied or off-grid centre is not spawned; it stayed in the list for the rings' checks.
+        if (Mathf.Abs(locCentPos.x) > 100 || Mathf.Abs(locCentPos.y) > 100 || landTiles[locCentPos.x + 100, locCentPos.y + 100] != null) { locList.RemoveAt(0); rIterator[0] = 0; }
         string str = "Tiles Data:";
         int tmpI = 0;
         int tmpC = 0;

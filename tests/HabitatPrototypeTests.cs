@@ -94,6 +94,12 @@ namespace Game.Tests
             legacy._revealTile(2);
             EngineLoop.Frames(60);
             Assert.Equal(13, Spawned().Length);
+
+            // A centre past the grid's edge raises only the ring tile on the grid.
+            map.RevealSegment(new Vector2Int(101, 0), 1);
+            EngineLoop.Frames(60);
+            Assert.Single(Spawned(), t => t.position.x == 200);
+            Assert.Equal(14, Spawned().Length);
             Assert.Empty(EngineLoop.Exceptions);
             Clear();
         }
