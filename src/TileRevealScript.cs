@@ -33,6 +33,8 @@ public class TileRevealScript : MonoBehaviour
     [ContextMenu("Get Test Data")]
     public void Td()
     {
+        // A reveal still running is stopped, with its tiles' slides, before the new one starts.
+        StopAllCoroutines();
         StartCoroutine(RevealSegment());
     }
 

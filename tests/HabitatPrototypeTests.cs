@@ -154,6 +154,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRevealScriptStartedAgainMidRevealRaisesOneSetOfTiles()
+        {
+            TestGame.Boot();
+            var tile = new GameObject("Reveal_Tile");
+            var reveal = new GameObject("Tile_Reveal").AddComponent<TileRevealScript>();
+            reveal.basicTile = tile;
+            reveal.Td();
+            EngineLoop.Frames(3);
+            reveal.Td();
+            EngineLoop.Frames(60);
+            var tiles = Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Reveal_Tile(Clone)")).ToArray();
+            Assert.Equal(5, tiles.Length);
+            Assert.Equal(5, tiles.Select(t => (t.position.x, t.position.z)).Distinct().Count());
+            Assert.Empty(EngineLoop.Exceptions);
+            Clear(tiles.Select(t => t.gameObject).Append(tile).Append(reveal.gameObject).ToArray());
+        }
+
+        [Fact]
         public void CalculateLinkBuildsACorridorBetweenTwoHabitats()
         {
             TestGame.Boot();

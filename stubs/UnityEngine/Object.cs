@@ -275,6 +275,7 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
+        public void StopAllCoroutines() => EngineLoop.StopAll(this);
 
         public void Invoke(string methodName, float time) =>
             EngineLoop.StartCoroutine(this, InvokeLater(methodName, time));
