@@ -142,6 +142,8 @@ namespace Game.Tests
             Assert.Equal("1д 01ч 01м 01с", 90061.FormatTime());
             Assert.Equal("-01м 05с", (-65).FormatTime());
             Assert.Equal("1:01:40", 3700.FormatTime(localized: false));
+            Assert.Equal("1:00:05", 3605.FormatTime(localized: false));
+            Assert.Equal("1:00:00", 3600.FormatTime(localized: false));
             Assert.Equal("день", 21.RussianDays());
             Assert.Equal("дня", 3.RussianDays());
             Assert.Equal("дней", 112.RussianDays());

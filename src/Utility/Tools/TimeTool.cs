@@ -56,6 +56,8 @@ namespace Utility.Tools
                 time = -time;
                 _sb.Append("-");
             }
+            // Without locales the parts are told by their places, so a zero after a part shown is kept.
+            var start = _sb.Length;
 
             var hasDays = timeFormat.HasFlag(TimeFormatType.Days);
             var days = time / DAY_SECONDS;
@@ -82,16 +84,16 @@ namespace Utility.Tools
             // ShowHours writes nothing when both hours and days are zero, so skipZeroes = false
             // still leaves out a zero hour part when there is no day part. With the default
             // arguments, 0 gives an empty string.
-            if (timeFormat.HasFlag(TimeFormatType.Hours) && (!skipZeroes || hours > 0)) {
+            if (timeFormat.HasFlag(TimeFormatType.Hours) && (!skipZeroes || hours > 0 || !localized && _sb.Length > start)) {
                 ShowHours(localized, hours, days);
             }
             
-            if (timeFormat.HasFlag(TimeFormatType.Minutes) && (!skipZeroes || minutes > 0)) {
+            if (timeFormat.HasFlag(TimeFormatType.Minutes) && (!skipZeroes || minutes > 0 || !localized && _sb.Length > start)) {
                 ShowMinutes(localized, minutes);
             }
 
             // Seconds are the last part and never get a trailing separator.
-            if (timeFormat.HasFlag(TimeFormatType.Seconds) && (!skipZeroes || seconds > 0)) {
+            if (timeFormat.HasFlag(TimeFormatType.Seconds) && (!skipZeroes || seconds > 0 || !localized && _sb.Length > start)) {
                 ShowSeconds(localized, seconds);
             }
 
