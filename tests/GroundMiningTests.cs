@@ -113,6 +113,9 @@ namespace Game.Tests
                 Assert.InRange(byType[r.resType].Sum(d => d.CurrentAmount), r.startAmt, 2 * r.startAmt);
             }
             Assert.All(deposits, d => Assert.Equal((d.StartAmt, true), (d.CurrentAmount, d.CurrentAmount > 0)));
+            // The arms also fill tiles on the axis strips out from the centre block.
+            Assert.Contains(deposits, d => Math.Min(Math.Abs(Coords(d).tile.x), Math.Abs(Coords(d).tile.y)) < 2 &&
+                                           Math.Max(Math.Abs(Coords(d).tile.x), Math.Abs(Coords(d).tile.y)) > 1);
 
             // Registered with the world manager; the map and the deposits' amounts are saved.
             Assert.Same(ground, WorldManager.I.groundRoot);

@@ -58,9 +58,8 @@ namespace world.land
                     var toInt2 = new int2(Mathf.RoundToInt(float2.x), Mathf.RoundToInt(float2.y));
                     
 
-                    // Both coordinates must exceed 1, which skips the centre block and also any
-                    // tile on the two axis strips near it.
-                    if (Mathf.Abs(toInt2.x) > 1 && Mathf.Abs(toInt2.y) > 1)
+                    // One coordinate must exceed 1, which skips only the centre block.
+                    if (Mathf.Abs(toInt2.x) > 1 || Mathf.Abs(toInt2.y) > 1)
                     {
                         //if the given position is outside the center of the map
 
