@@ -341,7 +341,7 @@ namespace Utilities
             for (int i = 0; i < sampleCount; i++)
             {
                 // 1) get t-interpolation parameter
-                float t = (float)i / (sampleCount - 1);
+                float t = (float)i / Mathf.Max(1, sampleCount - 1);
                 // 4) get width-based brush radius, but with the power of SIN! too much it was
                 float brushRadius = (3f - Mathf.Sin(Mathf.Lerp(0f, 180f, t) * Mathf.Deg2Rad) * 1.5f) * width;
                 // 5) get the point by lerping to destination, at the power of SIN! overshoot it then
@@ -376,7 +376,7 @@ namespace Utilities
             for (int i = 0; i < sampleCount; i++)
             {
                 // 1) get t-interpolation parameter
-                float t = (float)i / (sampleCount - 1);
+                float t = (float)i / Mathf.Max(1, sampleCount - 1);
                 // 4) get width-based brush radius, but with the power of SIN! too much it was
                 float brushRadius = (3f - Mathf.Sin(Mathf.Lerp(0f, 180f, t) * Mathf.Deg2Rad) * 1.5f) * width;
                 // 5) get the point by lerping to destination, at the power of SIN! overshoot it then
@@ -403,7 +403,7 @@ namespace Utilities
             for (int i = 0; i < sampleCount; i++)
             {
                 // 1) get t-interpolation parameter
-                float t = (float)i / (sampleCount - 1);
+                float t = (float)i / Mathf.Max(1, sampleCount - 1);
                 // 4) get width-based brush radius, but with the power of SIN! too much it was
                 float brushRadius = width;
                 brushRadius = (3f - Mathf.Sin(Mathf.Lerp(0f, 180f, t) * Mathf.Deg2Rad) * 1.5f) * width;
@@ -435,7 +435,7 @@ namespace Utilities
             for (int i = 0; i < sampleCount; i++)
             {
                 // 1) get t-interpolation parameter
-                float t = (float)i / (sampleCount - 1);
+                float t = (float)i / Mathf.Max(1, sampleCount - 1);
                 // 5) get the point by lerping to destination, at the power of SIN! overshoot it then
                 Vector3 newPos = Vector3.Lerp(startPos, endPos, t);
 
