@@ -28,6 +28,9 @@ namespace Utilities
 				dbgImg.sprite = newSprite;
 
 			byte[] bytes = tex2d.EncodeToPNG();
+			// A texture no image shows is released once encoded.
+			if (dbgImg == null)
+				Object.Destroy(tex2d);
 
 			File.WriteAllBytes(filePath + "/" + fileName + ".png", bytes);
 

@@ -57,6 +57,9 @@ namespace Utilities
 
             tex2d.EncodeToPNG();
             bytes = tex2d.EncodeToPNG();
+            // A texture no image shows is released once encoded.
+            if (dbgImg == null)
+                UnityEngine.Object.Destroy(tex2d);
 
             Debug.Log($"Bytes: {bytes.Length}");
             return true;
