@@ -17,7 +17,7 @@ namespace Utilities.random.tree {
 
         /// <summary>
         /// Enabling runs NonRandEnable on each item, which applies that item's own selected flag;
-        /// disabling does the same through disableAll.
+        /// disabling hides each item through disableAll.
         /// </summary>
         public void enable(bool value) {
 

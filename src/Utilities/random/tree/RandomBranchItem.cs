@@ -70,7 +70,7 @@ namespace Utilities.random.tree {
         }
 
         public void disableAll() {
-            gameObject.SetActive(selected);
+            gameObject.SetActive(false);
         }
     }
 }
