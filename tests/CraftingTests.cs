@@ -78,6 +78,9 @@ namespace Game.Tests
 
             var forge = Machine<SmelterCraftingMachine>("Issue7_Forge");
             Craft(forge, DataPrefabManager.I.forgeRecipes, SaveSystemKeys.CraftForges);
+            // Twice the power the machine needs crafts in half the time.
+            forge.currentPower = 40;
+            Assert.Equal(DataPrefabManager.I.forgeRecipes.Recipes[0].productionTime / 2, forge.CraftTimeLeft());
             var bench = Machine<WorkbenchCraftingMachine>("Issue7_Bench");
             Craft(bench, DataPrefabManager.I.workbenchRecipes, SaveSystemKeys.Workbenches);
 
@@ -100,6 +103,10 @@ namespace Game.Tests
             Assert.Equal(recipe.intake[0].amount - 1, forge.vbpProc.storVbp.resItems[recipe.intake[0].matType]);
 
             Put(forge, new RecipeComponent(recipe.intake[0].matType, 1));
+            // Another recipe chosen over the same items finds its intake missing; chosen back, the items are there.
+            forge.SetCurrentRecipe(forge.craftingRecipes[1]);
+            Assert.False(forge.RecipeConditions().Item1);
+            forge.SetCurrentRecipe(recipe);
             forge.SwitchMachine(false);
             forge.StartCrafting();
             Assert.Equal((true, 0), (forge.RecipeConditions().Item1, forge.RecipeConditions().Item4));

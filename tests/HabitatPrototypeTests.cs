@@ -94,6 +94,12 @@ namespace Game.Tests
             legacy._revealTile(2);
             EngineLoop.Frames(60);
             Assert.Equal(13, Spawned().Length);
+
+            // A centre past the grid's edge raises only the ring tile on the grid.
+            map.RevealSegment(new Vector2Int(101, 0), 1);
+            EngineLoop.Frames(60);
+            Assert.Single(Spawned(), t => t.position.x == 200);
+            Assert.Equal(14, Spawned().Length);
             Assert.Empty(EngineLoop.Exceptions);
             Clear();
         }
@@ -138,8 +144,34 @@ namespace Game.Tests
             var posts = hab.transform.Find("Vertical_Posts");
             Assert.Equal(new[] { true, true, true, true, false, false, true, true }, posts.Cast<Transform>().Select(t => t.gameObject.activeSelf));
             Assert.False(hab.transform.Find("Beams_2").GetChild(6).gameObject.activeSelf);
+
+            // The editor's rename on a habitat that has not woken, as in edit mode, names the posts and beams.
+            var asleep = new GameObject("Edit_Mode");
+            asleep.SetActive(false);
+            var copy = Object.Instantiate(Resources.Load<GameObject>("Habitat"), asleep.transform).GetComponent<RoundHabitatScript>();
+            copy.Autorename();
+            Assert.Equal(("Vert_Post_[7]", "Beam_1_[0]", "Beam_2_[3]"), (copy.transform.Find("Vertical_Posts").GetChild(7).name,
+                copy.transform.Find("Beams_1").GetChild(0).name, copy.transform.Find("Beams_2").GetChild(3).name));
             Assert.Empty(EngineLoop.Exceptions);
-            Clear(hab.gameObject, button.gameObject);
+            Clear(hab.gameObject, button.gameObject, asleep);
+        }
+
+        [Fact]
+        public void TheRevealScriptStartedAgainMidRevealRaisesOneSetOfTiles()
+        {
+            TestGame.Boot();
+            var tile = new GameObject("Reveal_Tile");
+            var reveal = new GameObject("Tile_Reveal").AddComponent<TileRevealScript>();
+            reveal.basicTile = tile;
+            reveal.Td();
+            EngineLoop.Frames(3);
+            reveal.Td();
+            EngineLoop.Frames(60);
+            var tiles = Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Reveal_Tile(Clone)")).ToArray();
+            Assert.Equal(5, tiles.Length);
+            Assert.Equal(5, tiles.Select(t => (t.position.x, t.position.z)).Distinct().Count());
+            Assert.Empty(EngineLoop.Exceptions);
+            Clear(tiles.Select(t => t.gameObject).Append(tile).Append(reveal.gameObject).ToArray());
         }
 
         [Fact]
