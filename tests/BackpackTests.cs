@@ -8,6 +8,7 @@ using core.ui;
 using general.managers;
 using general.managers.prefabs;
 using general.managers.saves;
+using general.managers.saves.data;
 using logic;
 using logic.crafting.data;
 using TMPro;
@@ -84,6 +85,7 @@ namespace Game.Tests
             player.AddItem(ResMatType.BasicMetal, 2);
 
             SaveSystem.testMap = "{\"map\":5}";
+            SaveSystem.collectedItems = 3;
             SaveSystem.SetResNodeValues(new int2(1, 2), new int2(3, 4), 7, "Issue5_Res");
             SaveSystem.levelResourceList = SaveSystem.levelResourceList.Append("Issue5_Res").ToList();
             var forgeGo = new GameObject("Issue5 Forge");
@@ -114,6 +116,15 @@ namespace Game.Tests
             Assert.Equal(1, panel2.transform.FindTransform("Grid").childCount);
 
             Assert.Equal("{\"map\":5}", SaveSystem.testMap);
+            // A value set after the reload writes the container with the values it read: none is lost.
+            SaveSystem.testMap = "{\"map\":6}";
+            TestGame.ReloadSaves();
+            Assert.Equal((3, "{\"map\":6}"), (SaveSystem.collectedItems, SaveSystem.testMap));
+            // A value is handed out as the type asked for.
+            var box = new SaveContainerSingle<int>("Issue25_Box");
+            box.SetV("a", 5);
+            Assert.Equal(5L, box.GetV<long>("a"));
+            Assert.Equal(new[] { 5L }, box.GetVs<long>());
             var layer = typeof(SaveSystem).GetMethod("GetResNodeValues", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { "Issue5_Res", "ZeroLevel" });
             var node = ((Array)layer.GetType().GetField("nodeAmounts").GetValue(layer)).GetValue(0);

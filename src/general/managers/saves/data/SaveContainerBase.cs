@@ -112,7 +112,7 @@ namespace general.managers.saves.data
         {
             if (valueDict == null)          return new T[0] {  };
 
-            return valueDict.Values.Select(v => (T)Convert.ChangeType(v, typeof(T1))).ToArray();
+            return valueDict.Values.Select(v => (T)Convert.ChangeType(v, typeof(T))).ToArray();
         }
 
         protected override void RemoveValue<T>(string valueKey)
@@ -127,10 +127,10 @@ namespace general.managers.saves.data
                 Debug.LogError($"Save container tried to get value, but dictionary is null");
                 // Convert.ChangeType(null, …) returns null for reference types and throws
                 // InvalidCastException for value types.
-                return (T) Convert.ChangeType(null, typeof(T1));
+                return (T) Convert.ChangeType(null, typeof(T));
             }
             
-            return (T) Convert.ChangeType(valueDict.GetValueOrDefault(levelKey), typeof(T1));
+            return (T) Convert.ChangeType(valueDict.GetValueOrDefault(levelKey), typeof(T));
         }
     }
 }

@@ -83,6 +83,10 @@ namespace general.managers.saves.data
             _floatDict = parsed.floatValues.ToDictionary(v => v.a, v2 => v2.b);
             _stringDict = parsed.stringValues.ToDictionary(v => v.a, v2 => v2.b);
             _boolDict = parsed.boolValues.ToDictionary(v => v.a, v2 => v2.b);
+            intValues = parsed.intValues;
+            floatValues = parsed.floatValues;
+            stringValues = parsed.stringValues;
+            boolValues = parsed.boolValues;
             
             return this;
         }
