@@ -201,6 +201,8 @@ namespace Game.Tests
             TestGame.ReloadSaves();
             typeof(SaveSystem).GetField("_warningToggles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Assert.Contains(nameof(SaveSystem.WarningToggleAction.DropItemOnGround), SaveSystem.warningToggles);
+            SaveSystem.warningToggles = new List<string>();
+            Assert.Empty(SaveSystem.warningToggles);
 
             Object.Destroy(hud.gameObject);
             Object.Destroy(chestGo);

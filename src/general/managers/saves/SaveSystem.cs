@@ -261,8 +261,8 @@ namespace general.managers.saves
             return true;
         }
         /// <summary>
-        /// The parsed list is cached on first read, so later changes made through the setter are
-        /// not seen by this getter for the rest of the run.
+        /// The parsed list is cached on first read; the setter stores the list it is given as the
+        /// cache, so callers may change the returned list and hand it back to the setter.
         /// </summary>
         public static List<string> vbpGeneralTags
         {
@@ -276,6 +276,7 @@ namespace general.managers.saves
 
             set
             {
+                _vbpGeneralTags = value;
                 SetV(SaveSystemKeys.General, "VbpTags", new WrapArray<string>(value).ToJson());
             }
         }
@@ -283,8 +284,7 @@ namespace general.managers.saves
         private static List<string> _vbpGeneralTags;
 
         /// <summary>
-        /// Cached after first read in the same way as vbpGeneralTags, so the setter does not
-        /// refresh what the getter returns.
+        /// Cached after first read and kept by the setter in the same way as vbpGeneralTags.
         /// </summary>
         public static List<string> warningToggles
         {
@@ -298,6 +298,7 @@ namespace general.managers.saves
 
             set
             {
+                _warningToggles = value;
                 SetV(SaveSystemKeys.General, "WarningToggles", new WrapArray<string>(value).ToJson());
             }
         }
