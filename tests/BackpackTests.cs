@@ -69,6 +69,10 @@ namespace Game.Tests
             Assert.Equal(1, site.GetFreeSpace(ResMatType.Cement));
             site.AddItem(ResMatType.Cement, 2);
             Assert.Equal(0, site.GetFreeSpace(ResMatType.Cement));
+            // Emptied, the next item counts as an addition and leaves the recipe's allowance as it is.
+            site.Clear();
+            site.AddItem(ResMatType.Cement);
+            Assert.Equal(2, site.GetFreeSpace(ResMatType.Cement));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -135,9 +135,13 @@ namespace logic
 		private void SaveMethod(int obj) => SaveSystem.SetVbpContent(this);
 
 		/// <summary>
-		/// Clears without raising events, so listeners keep the old totals until the next update.
+		/// Clears and refreshes the listeners' totals, so the next item's delta counts from zero.
 		/// </summary>
-		public void Clear() => resItems.Clear();
+		public void Clear()
+		{
+			resItems.Clear();
+			events.UpdateContent(resItems);
+		}
 	}
 
 	[Serializable]
