@@ -223,11 +223,13 @@ namespace Game.Tests
             var storage = Object.Instantiate(DataPrefabManager.I.workbenchRecipes);
             var kept = storage.Recipes[0].id;
             Inspector.Set(storage, "recipes", storage.Recipes.Select((r, i) => { if (i > 0) r.id = ""; r.name = ""; return r; }).ToArray());
+            storage.Recipes[2].catalyst = new[] { new RecipeComponent(ResMatType.Water, 1) };
             storage.GenerateIds();
             Assert.Equal(kept, storage.Recipes[0].id);
             Assert.All(storage.Recipes, r => Assert.Equal(12, r.id.Length));
             Assert.Equal(storage.Recipes.Length, storage.Recipes.Select(r => r.id).Distinct().Count());
             Assert.Equal("1 Glass & 1 BasicWiring to 1 BasicSolarCell", storage.Recipes[1].name);
+            Assert.Equal("1 BasicMetal & 1 BasicWiring with 1 Water to 1 PowerAdapter", storage.Recipes[2].name);
 
             storage.GenerateIdsReplace();
             Assert.NotEqual(kept, storage.Recipes[0].id);

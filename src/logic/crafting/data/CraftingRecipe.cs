@@ -70,9 +70,8 @@ namespace logic.crafting.data
 			string resultText = string.Join(" & ", result
 				.Select(v => $"{v.amount} {v.matType.ParseToString()}"));
 
-			// With a catalyst the text ends with the catalyst and omits the result, e.g. "2 A & 1
-			// B with 1 C".
-			return $"{intakeText}{(hasCatalyst ? " with " + catalystText : " to " + resultText)}";
+			// With a catalyst it is named before the result, e.g. "2 A & 1 B with 1 C to 1 D".
+			return $"{intakeText}{(hasCatalyst ? " with " + catalystText : "")} to {resultText}";
 		}
 		
 	}
