@@ -198,9 +198,16 @@ namespace Game.Tests
 
             // On until the deposit runs out; its amount is saved as it goes.
             GameManager.MiningProcess.SwitchMining(node, big);
+            GameManager.MiningProcess.SwitchMining(node, new VirtualBackpack(50, 100f, "Issue25_Slow", false));
             EngineLoop.Frames(8 * start);
             Assert.Equal((start - 3, 0), (big.CurrentAmount(), node.CurrentAmount));
             Assert.Equal(0, SavedAmount(tile, cell));
+
+            // Filled again, it is mined again.
+            node.SetAmount(start, 2);
+            GameManager.MiningProcess.SwitchMining(node, big);
+            EngineLoop.Frames(30);
+            Assert.Equal((start - 1, 0), (big.CurrentAmount(), node.CurrentAmount));
             Assert.Empty(EngineLoop.Exceptions);
             Clear(ground);
         }

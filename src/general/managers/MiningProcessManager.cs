@@ -66,6 +66,7 @@ namespace general.managers
                 {
                    _transReceivers.Remove(node);
                 }
+                _obsoleteNodes.Clear();
             }
         }
 
@@ -180,9 +181,9 @@ namespace general.managers
             _vbpStartTs.Remove(otherBackpacks);
             _vbpEndTs.Remove(otherBackpacks);
             var handler =  _boolHandlers.GetOrNull(otherBackpacks);
-            // Handler is only invoked and removed if present, so a backpack cleaned twice is
-            // notified once.
-            if (handler is not null)
+            // The entry is removed, and its handler invoked, only if present, so a backpack cleaned
+            // twice is notified once; an entry with no handler goes too, or Mine would run on it.
+            if (_boolHandlers.ContainsKey(otherBackpacks))
             {
                 handler?.Invoke(false);
                 _boolHandlers.Remove(otherBackpacks);
