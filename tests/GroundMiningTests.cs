@@ -213,6 +213,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCoroutineMinerMinesOneDepositAtATimeUntilItIsEmpty()
+        {
+            TestGame.Boot();
+            SaveSystem.testMap = "";
+            var ground = Ground();
+            var miner = new GameObject("Miner").AddComponent<MiningManager>();
+            var nodes = Deposits(ground).Take(2).ToArray();
+            nodes[0].SetAmount(5);
+            nodes[1].SetAmount(2);
+            var (a, b) = (new VirtualBackpack(50, 0.1f, "Issue25_A", false), new VirtualBackpack(50, 0.25f, "Issue25_B", false));
+            var (onA, onB) = (new List<bool>(), new List<bool>());
+
+            // Switched over to a second deposit: the first is no longer mined.
+            miner.SwitchMining(nodes[0], a, onA.Add);
+            EngineLoop.Frames(3);
+            miner.SwitchMining(nodes[1], a, onA.Add);
+            miner.SwitchMining(nodes[1], b, onB.Add);
+            EngineLoop.Frames(60);
+            Assert.Equal(5, nodes[0].CurrentAmount);
+
+            // Emptied: both backpacks are told, and the next switch mines it again once it is filled.
+            Assert.Equal((2, false, false), (a.CurrentAmount(), onA.Last(), onB.Last()));
+            nodes[1].SetAmount(1);
+            miner.SwitchMining(nodes[1], a, onA.Add);
+            EngineLoop.Frames(30);
+            Assert.Equal((3, false), (a.CurrentAmount(), onA.Last()));
+            Assert.Empty(EngineLoop.Exceptions);
+            Clear(ground, miner);
+        }
+
+        [Fact]
         public void TheDepositsPinShowsItsMaterialAndAmountAndSwitchesMining()
         {
             TestGame.Boot();

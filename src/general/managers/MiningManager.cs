@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using general.managers.prefabs;
 using logic;
 using UnityEngine;
@@ -20,6 +21,7 @@ namespace general.managers
         private Dictionary<ResourceNodeBase, List<VirtualBackpackBase>> _transReceivers = new();
         private Dictionary<VirtualBackpackBase, IEnumerator> _coroutines = new();
         private Dictionary<VirtualBackpackBase, IEnumerator> _subCor = new();
+        private Dictionary<VirtualBackpackBase, Action<bool>> _handlers = new();
 
         private void Awake()
         {
@@ -58,10 +60,14 @@ namespace general.managers
             }
 
             
+            // A backpack mines one node at a time: one still mining another node is stopped there
+            // first, so its older coroutine does not keep running.
+            var mined = _transReceivers.FirstOrDefault(r => r.Key != node && r.Value.Contains(backpack)).Key;
+            if (mined != null) StopMining(mined, backpack, _handlers.GetOrNull(backpack));
+
             // run mining process coroutine
             _coroutines[backpack] = MiningRoutine(backpack, node, additionalHandlers);
-            // Starting again for the same backpack replaces the stored coroutine without stopping
-            // the older one.
+            _handlers[backpack] = additionalHandlers;
             StartCoroutine(_coroutines[backpack]);
             
             
@@ -87,8 +93,8 @@ namespace general.managers
                 yield return new WaitForSeconds(backpack.AcqusitionDelay());
 
                 
-                // One unit per cycle; when the node refuses, only the progress bar is stopped and
-                // the loop exits without StopMining, so the backpack stays registered.
+                // One unit per cycle; when the node refuses, the progress bar is stopped and the
+                // loop ends in StopMining, as it does for a full backpack.
                 if (node.TryToMine(1)){
                     // saving item to virtual backpack
                     backpack.AddItem(node.ResType(), 1);
@@ -97,7 +103,7 @@ namespace general.managers
                     // stop coroutine of progress bar
                     StopProgressCoroutine(backpack, node);
                     
-                    yield break;}
+                    break;}
             }
 
             // mining is done, stop
@@ -155,8 +161,9 @@ namespace general.managers
                 // cleaning old backpack 
                 foreach (VirtualBackpackBase otherBackpack in _transReceivers[resNode])
                 {
-                    // These other backpacks get no handler call or progress reset, only their
-                    // coroutines stopped.
+                    // These other backpacks get their progress reset and their handler called too.
+                    StopProgressCoroutine(otherBackpack, resNode);
+                    _handlers.GetOrNull(otherBackpack)?.Invoke(false);
                     StopCoroutine(_coroutines[otherBackpack]);
                     _coroutines.Remove(otherBackpack);
                 }
