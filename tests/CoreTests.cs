@@ -121,6 +121,19 @@ namespace Game.Tests
             EngineLoop.Frames(20, 0.05f);
             Assert.Equal(100, target.Get());
             smoother.Destroy();
+
+            // A value that destroys itself while it settles leaves the values fed from it.
+            var seen = new List<int>();
+            var v = new AVar<int>(1);
+            var w = new AVar<int>(0);
+            AFunc<int>.Of(v, w, (x, y) => x + y).MapAction(seen.Add);
+            v.MapAction(x => { if (x == 2) v.Destroy(); });
+            BaseProp.Tick();
+            v.Set(2);
+            BaseProp.Tick();
+            w.Set(5);
+            BaseProp.Tick();
+            Assert.Equal(new[] { 1, 2 }, seen);
         }
 
         [Fact]

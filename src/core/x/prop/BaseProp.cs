@@ -169,6 +169,8 @@ namespace core.x.prop
             }
 
             _inSettle = false;
+            // Destroyed during its own update: removed now, unless a settling parent does it.
+            if (_destroyed) Destroy();
         }
 
         private void Validate()
