@@ -43,7 +43,7 @@ namespace general.managers
             // subscription with the ground root.
             groundRoot.OnGroundRootLoaded += BuildingManager.I.RestoreBuildings;
             groundRoot.AddDisposers(new Disposer( 
-                     ()=> groundRoot.OnGroundRootLoaded -= BuildingManager.I.RestoreBuildings
+                     ()=> gRoot.OnGroundRootLoaded -= BuildingManager.I.RestoreBuildings
             ));
         }
     }
