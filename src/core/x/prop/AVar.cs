@@ -29,9 +29,9 @@ namespace core.x.prop
             }
         }
 
-        public static AVar<bool> New()
+        public static AVar<T> New()
         {
-            return new AVar<bool>(false);
+            return new AVar<T>(default);
         }
     }
 }
