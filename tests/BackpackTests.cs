@@ -8,6 +8,7 @@ using core.ui;
 using general.managers;
 using general.managers.prefabs;
 using general.managers.saves;
+using general.managers.saves.data;
 using logic;
 using logic.crafting.data;
 using TMPro;
@@ -68,6 +69,10 @@ namespace Game.Tests
             Assert.Equal(1, site.GetFreeSpace(ResMatType.Cement));
             site.AddItem(ResMatType.Cement, 2);
             Assert.Equal(0, site.GetFreeSpace(ResMatType.Cement));
+            // Emptied, the next item counts as an addition and leaves the recipe's allowance as it is.
+            site.Clear();
+            site.AddItem(ResMatType.Cement);
+            Assert.Equal(2, site.GetFreeSpace(ResMatType.Cement));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -84,6 +89,7 @@ namespace Game.Tests
             player.AddItem(ResMatType.BasicMetal, 2);
 
             SaveSystem.testMap = "{\"map\":5}";
+            SaveSystem.collectedItems = 3;
             SaveSystem.SetResNodeValues(new int2(1, 2), new int2(3, 4), 7, "Issue5_Res");
             SaveSystem.levelResourceList = SaveSystem.levelResourceList.Append("Issue5_Res").ToList();
             var forgeGo = new GameObject("Issue5 Forge");
@@ -114,6 +120,15 @@ namespace Game.Tests
             Assert.Equal(1, panel2.transform.FindTransform("Grid").childCount);
 
             Assert.Equal("{\"map\":5}", SaveSystem.testMap);
+            // A value set after the reload writes the container with the values it read: none is lost.
+            SaveSystem.testMap = "{\"map\":6}";
+            TestGame.ReloadSaves();
+            Assert.Equal((3, "{\"map\":6}"), (SaveSystem.collectedItems, SaveSystem.testMap));
+            // A value is handed out as the type asked for.
+            var box = new SaveContainerSingle<int>("Issue25_Box");
+            box.SetV("a", 5);
+            Assert.Equal(5L, box.GetV<long>("a"));
+            Assert.Equal(new[] { 5L }, box.GetVs<long>());
             var layer = typeof(SaveSystem).GetMethod("GetResNodeValues", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { "Issue5_Res", "ZeroLevel" });
             var node = ((Array)layer.GetType().GetField("nodeAmounts").GetValue(layer)).GetValue(0);
@@ -220,6 +235,8 @@ namespace Game.Tests
             TestGame.ReloadSaves();
             typeof(SaveSystem).GetField("_warningToggles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Assert.Contains(nameof(SaveSystem.WarningToggleAction.DropItemOnGround), SaveSystem.warningToggles);
+            SaveSystem.warningToggles = new List<string>();
+            Assert.Empty(SaveSystem.warningToggles);
 
             Object.Destroy(hud.gameObject);
             Object.Destroy(chestGo);
