@@ -60,7 +60,7 @@ namespace Utilities
             return arr[UnityEngine.Random.Range(0, arr.Length)];
         }
 
-        public static Transform FindTransform(this Transform tf, string name) => TrasnformUtilities.FindTransform(name, tf);
+        public static Transform FindTransform(this Transform tf, string name) => TransformUtilities.FindTransform(name, tf);
 
         /// <summary>
         /// The component T on the first object named name under tf (tf itself included), or null.

@@ -4,7 +4,7 @@ namespace Utilities
 
     using UnityEngine;
 
-    public static class TrasnformUtilities
+    public static class TransformUtilities
     {
         // Let’s say you’re looking for a component on a child GameObject in another object’s Prefab.
         // Transform found = FindTransform(“ShoulderBone”, soldierTransform);
