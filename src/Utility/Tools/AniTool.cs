@@ -49,12 +49,12 @@ namespace Utility.Tools
         {
             StringBuilder sb = new StringBuilder();
             char[] charArray = text.ToCharArray();
-            int lenght = charArray.Length;
-            for (int i = 0; i < lenght; i++)
+            int length = charArray.Length;
+            for (int i = 0; i < length; i++)
             {
                 sb.Append(charArray[i]);
                 displayText.text = sb.ToString();
-                await UniTask.WaitForSeconds(aniTime / lenght,  cancellationToken: token);
+                await UniTask.WaitForSeconds(aniTime / length,  cancellationToken: token);
             }
 
             displayText.text = text;
