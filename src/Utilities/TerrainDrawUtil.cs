@@ -335,7 +335,7 @@ namespace Utilities
             normal = normal.normalized;
             // Random amplitude factor in 0.5..2.4 and 1 to 3 half-waves (the int maximum is
             // exclusive), so each call bends differently.
-            float centivative = UnityEngine.Random.Range(0.5f, 2.4f);
+            float roadCurvative = UnityEngine.Random.Range(0.5f, 2.4f);
             int curveCount = UnityEngine.Random.Range(1, 4);
 
             for (int i = 0; i < sampleCount; i++)
@@ -347,7 +347,7 @@ namespace Utilities
                 // 5) get the point by lerping to destination, at the power of SIN! overshoot it then
                 Vector3 newPos = Vector3.Lerp(startPos, endPos, t);
                 // 6) finally, add a small oscilation orthodonal to the lerpless vector
-                float oscEff = Mathf.Sin(Mathf.Lerp(0f, 180 * curveCount, t) * Mathf.Deg2Rad) * width * centivative;
+                float oscEff = Mathf.Sin(Mathf.Lerp(0f, 180 * curveCount, t) * Mathf.Deg2Rad) * width * roadCurvative;
                 // The radius is 3 × width at both ends and 1.5 × width at the midpoint. The
                 // sideways offset is a sine over curveCount half-waves, zero at t = 0 and t = 1,
                 // so the road still meets both endpoints. Height is stamped with hardness 0.25 to
@@ -371,7 +371,7 @@ namespace Utilities
             // 3) get normal
             Vector2 normal = Vector2.Perpendicular((new Vector2(startPos.x, startPos.z) - new Vector2(endPos.x, endPos.z)));
             normal = normal.normalized;
-            float centivative = UnityEngine.Random.Range(0.5f, 2.4f);
+            float roadCurvative = UnityEngine.Random.Range(0.5f, 2.4f);
             int curveCount = UnityEngine.Random.Range(1, 4);
             for (int i = 0; i < sampleCount; i++)
             {
@@ -382,7 +382,7 @@ namespace Utilities
                 // 5) get the point by lerping to destination, at the power of SIN! overshoot it then
                 Vector3 newPos = Vector3.Lerp(startPos, endPos, t);
                 // 6) finally, add a small oscilation orthodonal to the lerpless vector
-                float oscEff = Mathf.Sin(Mathf.Lerp(0f, 180 * curveCount, t) * Mathf.Deg2Rad) * width * centivative;
+                float oscEff = Mathf.Sin(Mathf.Lerp(0f, 180 * curveCount, t) * Mathf.Deg2Rad) * width * roadCurvative;
                 // Unlike the overload above, the target height is y itself with no scale.
                 HeightBrush(ref localArray, limit, new Vector2(newPos.x + normal.x * oscEff, newPos.z + normal.y * oscEff), brushRadius, newPos.y, 0.25f, 1f);
                 PaintBrush(ref paintArray, limit - 1, new Vector2(newPos.x + normal.x * oscEff, newPos.z + normal.y * oscEff), brushRadius * 0.5f, materialId, 0.8f, 1f);
