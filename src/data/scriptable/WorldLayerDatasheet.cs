@@ -24,7 +24,7 @@ namespace data.scriptable
         /// One weighted entry per sheet row, in array order; probability is passed through as an
         /// int weight unchanged.
         /// </summary>
-        public RandProb<ResMatType>[] GetResouceProbs() =>
+        public RandProb<ResMatType>[] GetResourceProbs() =>
             resourcesDistribution.Select(rd => new RandProb<ResMatType>(rd.resType, rd.probability)).ToArray();
 
         /// <summary>

@@ -286,7 +286,7 @@ namespace world.land
             _nodeDisplay = new BuildNodeDisplay(this);
             _tf = transform;
             _navMesh = GetComponent<NavMeshSurface>();
-            _surfMatProb = layerDatasheet.GetResouceProbs();
+            _surfMatProb = layerDatasheet.GetResourceProbs();
             _surfMatAmt = layerDatasheet.GetResourceStartAmt();
         }
 

@@ -21,7 +21,7 @@ namespace world.land
             int2 fieldSize, WorldLayerDatasheet worldLayer)
         {
             //probability of resources set up
-            var rTypesProb = worldLayer.GetResouceProbs();
+            var rTypesProb = worldLayer.GetResourceProbs();
 
             //random offset for the spiral
             var randomOffsetSpiral = UnityEngine.Random.Range(0, 180);
