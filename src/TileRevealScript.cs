@@ -161,15 +161,15 @@ public class TileRevealScript : MonoBehaviour
 
     IEnumerator SpawnTileAnimated(Vector2 lpos)
     {
-        var a = Instantiate(basicTile);
-        a.name += lpos.ToString();
-        _mapTiles.Add(a);
+        var newTile = Instantiate(basicTile);
+        newTile.name += lpos.ToString();
+        _mapTiles.Add(newTile);
 
         // Progress rises 0.001 per frame, so a slide takes 1000 frames, about 16.7 seconds at the
         // 60 fps target.
         float velo = 0.001f;
         float perc = 0;
-        Transform trans = a.transform;
+        Transform trans = newTile.transform;
         
         yield return null;
         while (perc < 1)
