@@ -18,7 +18,7 @@ namespace Crust.Player
         private float _oneSecondTimer;
 
         public ValueObserverBase<int> TimeObserver { get; private set; } = new GenericValueObserver<int>();
-        public ValueObserverBase<bool> SuppyObserver { get; private set; } = new GenericValueObserver<bool>();
+        public ValueObserverBase<bool> SupplyObserver { get; private set; } = new GenericValueObserver<bool>();
         public ValueObserverBase<float> FillObserver { get; private set; } = new GenericValueObserver<float>();
         private List<IDisposable> _disposers = new List<IDisposable>();
 
@@ -33,9 +33,9 @@ namespace Crust.Player
             Action<bool> handler = (b) => CanCharge = b;
             _scenarioManager.ChargerModule.OnActivation += handler;
             _disposers.AddDisposer(() => _scenarioManager.ChargerModule.OnActivation -= handler);
-            _scenarioManager.OnRecChargingHabitat += SuppyObserver.SetValue;
+            _scenarioManager.OnRecChargingHabitat += SupplyObserver.SetValue;
             
-            _disposers.AddDisposer(() => _scenarioManager.OnRecChargingHabitat -= SuppyObserver.SetValue);
+            _disposers.AddDisposer(() => _scenarioManager.OnRecChargingHabitat -= SupplyObserver.SetValue);
         }
 
         public void Charge()
@@ -80,7 +80,7 @@ namespace Crust.Player
         public void Dispose()
         {
             TimeObserver.Dispose();
-            SuppyObserver.Dispose();
+            SupplyObserver.Dispose();
             FillObserver.Dispose();
             _disposers.DisposeAll();
         }

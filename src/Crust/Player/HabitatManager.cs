@@ -29,7 +29,7 @@ namespace Crust.Player
         private bool _canCharge;
 
         public ValueObserverBase<int> TimeObserver { get; private set; } = new GenericValueObserver<int>();
-        public ValueObserverBase<bool> SuppyObserver { get; private set; } = new GenericValueObserver<bool>();
+        public ValueObserverBase<bool> SupplyObserver { get; private set; } = new GenericValueObserver<bool>();
         public ValueObserverBase<float> FillObserver { get; private set; } = new GenericValueObserver<float>();
         
         private float _oneSecondTimer = 1;
@@ -65,13 +65,13 @@ namespace Crust.Player
             DisposeAll();
             // Disposes its own observers and the battery, which unsubscribes from the scenario.
             _disposers.DisposeAll();
-            _scenarioManager.ChargerModule.OnActivation -= SuppyObserver.SetValue;
+            _scenarioManager.ChargerModule.OnActivation -= SupplyObserver.SetValue;
         }
 
         private void DisposeAll()
         {
             TimeObserver.Dispose();
-            SuppyObserver.Dispose();
+            SupplyObserver.Dispose();
             FillObserver.Dispose();
         }
     }

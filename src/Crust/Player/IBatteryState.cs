@@ -10,7 +10,7 @@ namespace Crust.Player
     public interface IBatteryState
     {
         ValueObserverBase<int> TimeObserver { get; }
-        ValueObserverBase<bool> SuppyObserver { get; }
+        ValueObserverBase<bool> SupplyObserver { get; }
         ValueObserverBase<float> FillObserver { get; }
 
         void Charge();

@@ -227,7 +227,7 @@ namespace ui.gameInterface.powSwitch
         {
             Init();
             batState.FillObserver.Subscribe(_fillCall);
-            batState.SuppyObserver.Subscribe(_turnCall);
+            batState.SupplyObserver.Subscribe(_turnCall);
             batState.TimeObserver.Subscribe(_secondsCall);
 
             CanChargeLogic(batState.CanCharge);
@@ -240,7 +240,7 @@ namespace ui.gameInterface.powSwitch
             Disposers.AddDisposer(() =>
             {
                 batState.FillObserver.Unsubscribe(_fillCall);
-                batState.SuppyObserver.Unsubscribe(_turnCall);
+                batState.SupplyObserver.Unsubscribe(_turnCall);
                 batState.TimeObserver.Unsubscribe(_secondsCall);
 
                 batState.OnCanCharge -= CanChargeLogic;
