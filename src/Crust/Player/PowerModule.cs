@@ -127,14 +127,14 @@ namespace Crust.Player
 
         }
 
-        public void AddFactor(PowerFactor lightCons)
+        public void AddFactor(PowerFactor factor)
         {
-            _activeFactors.Add(lightCons);
+            _activeFactors.Add(factor);
         }
 
-        public void RemoveFactor(PowerFactor lightCons)
+        public void RemoveFactor(PowerFactor factor)
         {
-            _activeFactors.Remove(lightCons);
+            _activeFactors.Remove(factor);
         }
 
         public void AddMobileCharger(bool b)
