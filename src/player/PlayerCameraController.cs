@@ -32,7 +32,7 @@ namespace player
             return 0;
         }
 
-        private int PrevOrId()
+        private int PrevOriId()
         {
             int id = currOriId - 1;
             if (id >= 0)
@@ -40,7 +40,7 @@ namespace player
             return orientations.Length - 1;
         }
 
-        public IEnumerator RotateLeft_C() => RotateSequence(nextId: PrevOrId());
+        public IEnumerator RotateLeft_C() => RotateSequence(nextId: PrevOriId());
 
         public IEnumerator RotateRight_C() => RotateSequence(nextId: NextOriId());
 
