@@ -61,7 +61,7 @@ namespace Crust.UI
             _menuScreen.SetActive(_menuActive);
         }
 
-        private void IsDed()
+        private void IsDead()
         {
             _dead = true;
         }
@@ -75,8 +75,7 @@ namespace Crust.UI
             // Help is ignored while the menu is open, so the two overlays never stack.
             if (_menuActive) return;
             _helpActive = !_helpActive;
-            var state = _helpActive;
-            LockUnlock(state);
+            LockUnlock(_helpActive);
                
             _help.SetActive(_helpActive);
         }
