@@ -38,22 +38,22 @@ namespace sound.data
             // With nothing saved yet, a fresh circulator starts every theme at zero and is not
             // written until the first IncTheme.
             if (!PlayerPrefs.HasKey("Music_Theme_Circulator")) return new ThemeCirculator(generalThemes);
-            var tmpLoadedCirculater = JsonUtility.FromJson<ThemeCirculator>(PlayerPrefs.GetString("Music_Theme_Circulator"));
+            var loadedCirculator = JsonUtility.FromJson<ThemeCirculator>(PlayerPrefs.GetString("Music_Theme_Circulator"));
                             
             Debug.Log($"{"Load".Col(ClrUtil.Alpharius)} Music themes played so far: \n" +
-                      tmpLoadedCirculater.themeUsed
+                      loadedCirculator.themeUsed
                           .Select(tu => $"[{tu.soundKey}]: {tu.timesUsed}").Print("\n")
             );
             
-            Debug.Log($"General themes length: {generalThemes.Length}, loaded themes: {tmpLoadedCirculater.themeUsed.Length}");
+            Debug.Log($"General themes length: {generalThemes.Length}, loaded themes: {loadedCirculator.themeUsed.Length}");
             // Only a longer list triggers a merge. Loaded entries that are no longer in
             // generalThemes are kept as they are.
-            if (generalThemes.Length > tmpLoadedCirculater.themeUsed.Length)
+            if (generalThemes.Length > loadedCirculator.themeUsed.Length)
             {
-                tmpLoadedCirculater.TryAddThemes(generalThemes);
+                loadedCirculator.TryAddThemes(generalThemes);
             }
 
-            return tmpLoadedCirculater;
+            return loadedCirculator;
         }
 
         private void TryAddThemes(ThemeSoundKey[] generalThemes)
