@@ -198,15 +198,13 @@ namespace player
         [ContextMenu("Rotate camera Left")]
         public void RotateCamLeft()
         {
-            IEnumerator cr = _playerCamControl.RotateLeft_C();
-            StartCoroutine(cr);
+            StartCoroutine(_playerCamControl.RotateLeft_C());
         }
 
         [ContextMenu("Rotate camera Right")]
         public void RotateCamRight()
         {
-            IEnumerator cr = _playerCamControl.RotateRight_C();
-            StartCoroutine(cr);
+            StartCoroutine(_playerCamControl.RotateRight_C());
         }
 
         void LateUpdate()
