@@ -32,8 +32,7 @@ namespace player
 
             if (_dragActive)
             {
-                var dt = (Vector3) Vector2.zero;
-                dt = _cam.ScreenToWorldPoint(Input.mousePosition) - _mPosPrevWorld;
+                var dt = _cam.ScreenToWorldPoint(Input.mousePosition) - _mPosPrevWorld;
 
                 var tfLocalPosition = transform.localPosition;
                 // Dragging shifts the camera opposite to the pointer's world movement so the view
@@ -46,14 +45,12 @@ namespace player
         void Zoom()
         {
             float srcViewSize = _cam.orthographicSize;
-            float scrlDelta   = 0;
-            scrlDelta = Input.mouseScrollDelta.y;
+            float scrlDelta = Input.mouseScrollDelta.y;
             if (scrlDelta != 0)
             {
                 // The orthographic size stays within 1 to 10, and scrolling up shrinks it, which
                 // zooms in.
-                float zoomDv = Mathf.Clamp (srcViewSize - scrlDelta * zoomSensivity, 1, 10);
-                _cam.orthographicSize = zoomDv;
+                _cam.orthographicSize = Mathf.Clamp (srcViewSize - scrlDelta * zoomSensivity, 1, 10);
             }
         }
 
