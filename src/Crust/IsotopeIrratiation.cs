@@ -20,10 +20,10 @@ namespace Crust
             _sphere = GetComponent<SphereCollider>();
             _sphere.isTrigger = true;
 
-            float fr = _sphere.radius;
+            float radius = _sphere.radius;
             // Squared radius doubled: with radius 5 this gives 50, so the distance falloff reaches
             // zero outside the collider's actual 25.
-            _sphereRadiusSquared = fr * fr * 2;
+            _sphereRadiusSquared = radius * radius * 2;
 
             _playerManager = PlayerSceneManager.Instance;
             _playerSet = true;
