@@ -125,14 +125,14 @@ namespace Crust.Player
         public void InstallRec()
         {
             // Takes every charger and adapter in the backpack, not just one of each.
-            if (_playerController.PlayerBackpack.resItems.TryGetValue(ResMatType.RecCharger, out var result))
+            if (_playerController.PlayerBackpack.resItems.TryGetValue(ResMatType.RecCharger, out var chargerCount))
             {
-                _playerController.PlayerBackpack.RemoveItem(ResMatType.RecCharger, result);
+                _playerController.PlayerBackpack.RemoveItem(ResMatType.RecCharger, chargerCount);
             }
 
-            if (_playerController.PlayerBackpack.resItems.TryGetValue(ResMatType.PowerAdapter, out var result2))
+            if (_playerController.PlayerBackpack.resItems.TryGetValue(ResMatType.PowerAdapter, out var adapterCount))
             {
-                _playerController.PlayerBackpack.RemoveItem(ResMatType.PowerAdapter, result2);
+                _playerController.PlayerBackpack.RemoveItem(ResMatType.PowerAdapter, adapterCount);
             }
 
             _recInstalled = true;
