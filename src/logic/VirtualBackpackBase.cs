@@ -56,7 +56,7 @@ namespace logic
 		/// </summary>
 		public bool CanAcquire() => resItems.Values.Sum() < maxCapacity;
 
-		public float AcqusitionDelay() => acquisitionDelay;
+		public float AcquisitionDelay() => acquisitionDelay;
 
 		public void AddItem(world.data.ResMatType type, int amt = 1)
 		{

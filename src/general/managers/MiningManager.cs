@@ -90,7 +90,7 @@ namespace general.managers
                 StartCoroutine(_subCor[backpack]);
                
                 // mine after delay
-                yield return new WaitForSeconds(backpack.AcqusitionDelay());
+                yield return new WaitForSeconds(backpack.AcquisitionDelay());
 
                 
                 // One unit per cycle; when the node refuses, the progress bar is stopped and the
@@ -120,14 +120,14 @@ namespace general.managers
            
             
             backpack.events.MineProgress(0f, resourceNodeBase);
-            float taskEndTime = Time.time + backpack.AcqusitionDelay();
+            float taskEndTime = Time.time + backpack.AcquisitionDelay();
             backpack.events.MineProgress(0f, resourceNodeBase);
             
             while (Time.time < taskEndTime)
             {
                 float timeLeft = taskEndTime - Time.time;
                 // Reads the delay each frame, so a changed delay alters the fill rate mid-cycle.
-                float processValue = 1f - timeLeft / backpack.AcqusitionDelay();
+                float processValue = 1f - timeLeft / backpack.AcquisitionDelay();
                 backpack.events.MineProgress(processValue, resourceNodeBase);
                 yield return null;
             }

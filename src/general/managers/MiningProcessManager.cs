@@ -101,7 +101,7 @@ namespace general.managers
         private void SetBackpack(VirtualBackpackBase backpack, Action<bool> additionalHandlers)
         {
             // The first unit arrives one full delay after starting.
-            _vbpEndTs[backpack] = Time.time + backpack.AcqusitionDelay();
+            _vbpEndTs[backpack] = Time.time + backpack.AcquisitionDelay();
             _vbpStartTs[backpack] = Time.time;
             _boolHandlers[backpack] = additionalHandlers;
         }
@@ -117,7 +117,7 @@ namespace general.managers
             if (Time.time < _vbpEndTs[backpack] && backpack.CanAcquire() && node.CanMine())
             {
                 float timeLeft = _vbpEndTs[backpack] - Time.time;
-                float processValue = (1f - timeLeft / backpack.AcqusitionDelay());
+                float processValue = (1f - timeLeft / backpack.AcquisitionDelay());
                 backpack.events.MineProgress(processValue, node);
                 return;
             }
@@ -132,7 +132,7 @@ namespace general.managers
                 backpack.AddItem(node.ResType(), 1);
                 // updating next mining operation cycle
                 // mine done
-                _vbpEndTs[backpack] = Time.time + backpack.AcqusitionDelay();
+                _vbpEndTs[backpack] = Time.time + backpack.AcquisitionDelay();
                 _vbpStartTs[backpack] = Time.time;
 
                 return;
