@@ -19,7 +19,7 @@ namespace logic
 		private event Action<float, ResourceNodeBase> OnProgSet;
 
 		private event Action<int> OnAmountUpdate;
-		private event Action<float> OfFillUpdate;
+		private event Action<float> OnFillUpdate;
 		private event Action<Dictionary<ResMatType, int>> OnItemsUpdate;
 		/// <summary>
 		/// Starts with a logging handler, so invoking without a null check cannot throw.
@@ -53,7 +53,7 @@ namespace logic
 			OnAmountUpdate?.Invoke(sum);
 			_currentAmt = sum;
 
-			OfFillUpdate?.Invoke(CurrentFill(sum));
+			OnFillUpdate?.Invoke(CurrentFill(sum));
 			_currentFill = CurrentFill(sum);
 
 			OnItemsUpdate?.Invoke(resItems);
@@ -87,9 +87,9 @@ namespace logic
 			handler?.Invoke(_currentFill);
 
 			if (sub)
-				OfFillUpdate += handler;
+				OnFillUpdate += handler;
 			else
-				OfFillUpdate -= handler;
+				OnFillUpdate -= handler;
 		}
 
 		public void OnDeltaSub(Action<(ResMatType, int)> handler, bool sub = true)
@@ -108,12 +108,12 @@ namespace logic
 				OnProgSet -= onProgUpd;
 		}
 
-		public void OnItemsUpdateSub(Action<Dictionary<ResMatType, int>> onProgUpd, bool sub = true)
+		public void OnItemsUpdateSub(Action<Dictionary<ResMatType, int>> handler, bool sub = true)
 		{
 			if (sub)
-				OnItemsUpdate += onProgUpd;
+				OnItemsUpdate += handler;
 			else
-				OnItemsUpdate -= onProgUpd;
+				OnItemsUpdate -= handler;
 		}
 
 		public void OnAmountSub(Action<int> handler, bool sub = true)
