@@ -17,8 +17,8 @@ namespace general.managers
     public class CraftManager
     {
         public static CraftManager I;
-        public RecipeStorageScr ForgeRecepies = prefabs.DataPrefabManager.I.forgeRecipes;
-        public RecipeStorageScr WorkbenchRecepies = prefabs.DataPrefabManager.I.workbenchRecipes;
+        public RecipeStorageScr ForgeRecipes = prefabs.DataPrefabManager.I.forgeRecipes;
+        public RecipeStorageScr WorkbenchRecipes = prefabs.DataPrefabManager.I.workbenchRecipes;
         
         private static Dictionary<string, IInterObjectState<CraftMachineState>> _machineStateDict = new (); 
 

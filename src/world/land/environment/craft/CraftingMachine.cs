@@ -116,8 +116,8 @@ namespace world.land.environment.craft
             {
                 var list = GetMachineType() switch
                 {
-                    CraftMachineType.Smelter => manager.ForgeRecepies.Recipes,
-                    CraftMachineType.Workbench => manager.WorkbenchRecepies.Recipes,
+                    CraftMachineType.Smelter => manager.ForgeRecipes.Recipes,
+                    CraftMachineType.Workbench => manager.WorkbenchRecipes.Recipes,
                     _ => new CraftingRecipe[0]
                 };
                 // A recipe is offered only when its minimum tier is at or below this machine's
