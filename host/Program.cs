@@ -47,7 +47,7 @@ namespace host
                 Console.WriteLine($"Data prefabs loaded: {DataPrefabManager.I.isLoaded} ({DataPrefabManager.I.amt})");
                 Console.WriteLine($"Prefabs loaded: {PrefabManager.I.isLoaded} ({PrefabManager.I.amt})");
                 Console.WriteLine($"Material prefabs loaded: {MaterialPrefabManager.I.isLoaded} ({MaterialPrefabManager.I.amt})");
-                Console.WriteLine($"Forge recipes: {DataPrefabManager.I.forgeRecipes.Recipes.Length}, workbench recipes: {DataPrefabManager.I.workbenchRecipes.Recipes.Length}, building plans: {DataPrefabManager.I.buildingPlans1.BuildingPlans.Length}");
+                Console.WriteLine($"Forge recipes: {DataPrefabManager.I.forgeRecipes.Recipes.Length}, workbench recipes: {DataPrefabManager.I.workbenchRecipes.Recipes.Length}, building plans: {DataPrefabManager.I.buildingPlanStorage.BuildingPlans.Length}");
                 Console.WriteLine($"Managers: mining {GameManager.MiningProcess != null}, craft {GameManager.CraftProcess != null}, world {GameManager.WorldManager != null}, building {BuildingManager.I != null}, power {PowerManager.I != null}");
                 Console.WriteLine($"Save folder: {Application.persistentDataPath}");
                 Console.WriteLine($"Scene loaded: {SceneManager.GetActiveScene().name}");

@@ -36,7 +36,7 @@ namespace Game.Tests
     [Collection("Game")]
     public class BuildingPowerTests
     {
-        private static BuildingPlan Plan(string name) => DataPrefabManager.I.buildingPlans1.BuildingPlans.Single(p => p.name == name);
+        private static BuildingPlan Plan(string name) => DataPrefabManager.I.buildingPlanStorage.BuildingPlans.Single(p => p.name == name);
 
         /// <summary>A new ground on a map layer of the test's own; a free tile with one deposit on it.</summary>
         private static (GroundRoot, BaseTile) Ground(int layer)

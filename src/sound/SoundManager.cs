@@ -24,7 +24,7 @@ public static class SoundManager
     public static void Init()
     {
         // Take all sounds from the storage
-        var data = DataPrefabManager.I.sytemSoundStorage;
+        var data = DataPrefabManager.I.systemSoundStorage;
 
         // Create Game Object 
         var go = new GameObject("SoundPlayer");

@@ -38,7 +38,7 @@ namespace general.managers {
             // Later instances return early and are never subscribed or stored in I.
             if (I != null) return;
             I = this;
-            _buildingPlanStorage = DataPrefabManager.I.buildingPlans1;
+            _buildingPlanStorage = DataPrefabManager.I.buildingPlanStorage;
             Ticker.OnTick += Update;
         }
 

@@ -22,10 +22,10 @@ namespace general.managers.prefabs
         
         public ResourceIconSheet resourceIconSheet;
         public SoundStorageScr   themeMusicStorage;
-        public SoundStorageScr   sytemSoundStorage;
+        public SoundStorageScr   systemSoundStorage;
         public RecipeStorageScr  forgeRecipes;
         public RecipeStorageScr  workbenchRecipes;
-        public BuildingPlanStorageScr buildingPlans1;
+        public BuildingPlanStorageScr buildingPlanStorage;
 
         /// <summary>
         /// Each coroutine loads one asset by path and assigns it through its callback, so each
@@ -38,14 +38,14 @@ namespace general.managers.prefabs
                     itm => { resourceIconSheet = itm; }, "DataLists/Resource Icon Sheet"),
                 LoadCoroutine_C<SoundStorageScr>(itm => { themeMusicStorage = itm; },
                                                "Sounds/SoundUtility/Sound_Storage_Themes"),
-                LoadCoroutine_C<SoundStorageScr>(itm => { sytemSoundStorage = itm; },
+                LoadCoroutine_C<SoundStorageScr>(itm => { systemSoundStorage = itm; },
                                                "Sounds/SoundUtility/Sound_Storage_System"),
                 LoadCoroutine_C<RecipeStorageScr>(
                     itm => { forgeRecipes = itm; }, "Crafting/Recipe_Storage_Forge"),
                 LoadCoroutine_C<RecipeStorageScr>(
                     itm => { workbenchRecipes = itm; }, "Crafting/Recipe_Storage_Workbench"),
                 LoadCoroutine_C<BuildingPlanStorageScr>(
-                    itm => { buildingPlans1 = itm; }, "Assets/Resources/Buildings/Building_Plan_Storage.asset"),
+                    itm => { buildingPlanStorage = itm; }, "Assets/Resources/Buildings/Building_Plan_Storage.asset"),
             };
     }
 }
