@@ -235,7 +235,7 @@ namespace core.ui
             switch (interObject.GetInterType())
             {
                 case InterObjectType.SmelterForge:
-                    un = PrefabManager.I.craftingMachinUserInterface;
+                    un = PrefabManager.I.craftingMachineUserInterface;
                     break;
                 case InterObjectType.Workbench:
                     un = PrefabManager.I.workbenchUserInterface;

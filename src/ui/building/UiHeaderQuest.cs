@@ -40,7 +40,7 @@ namespace ui.building
                     return uiFridgeHeader;
                 case InterObjectType.QuestSleep:
                     UiSleepHeader uiSleepHeader = UnityEngine.Object
-                        .Instantiate(PrefabManager.I.QuestSleepHeadr, uiCanvas);
+                        .Instantiate(PrefabManager.I.QuestSleepHeader, uiCanvas);
                     uiSleepHeader.SetUp(ScenarioManager.Instance);
                     return uiSleepHeader;
                 default:

@@ -51,7 +51,7 @@ namespace general.managers.prefabs
         public ui.trackers.nodes.StoragePinPointNode storagePpNode;
         public ui.trackers.nodes.CraftMachinePinPointNode craftPpNode;
         public ui.inventory.StorageBackPack storageUi;
-        public ui.crafting.CraftMachineUi craftingMachinUserInterface;
+        public ui.crafting.CraftMachineUi craftingMachineUserInterface;
         public ui.crafting.CraftMachineUi workbenchUserInterface;
         public ui.inventory.ResourceItemElement resourceUiItem;
         public ui.inventory.ResourceItemElement resourceUiItemV;
@@ -73,7 +73,7 @@ namespace general.managers.prefabs
         public ui.trackers.nodes.CustomizableProgressPinPointNode CustomProgPpNode { get; protected set; }
         public ui.gameInterface.powSwitch.UiBatteryHeader UiQuestBatteryHeader { get; private set; }
         public ui.gameInterface.powSwitch.UiQuestFridgeHeader QuestFridgeHeader { get; private set; }
-        public ui.gameInterface.powSwitch.UiSleepHeader QuestSleepHeadr { get; private set; }
+        public ui.gameInterface.powSwitch.UiSleepHeader QuestSleepHeader { get; private set; }
         
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace general.managers.prefabs
                         "Assets/Resources/ResPrefabs/ResPrUi/StorageBackPack_Ui.prefab"),
                 LoadCoroutine_C<ui.trackers.nodes.CraftMachinePinPointNode> (itm => craftPpNode = itm,
                         "Assets/Resources/Prefabs/Ui/InterNodes/CraftMachine_InterNode.prefab"),
-                LoadCoroutine_C<ui.crafting.CraftMachineUi> (itm => craftingMachinUserInterface = itm,
+                LoadCoroutine_C<ui.crafting.CraftMachineUi> (itm => craftingMachineUserInterface = itm,
                         "Assets/Resources/ResPrefabs/ResPrUi/ForgeCraftMachine_Ui.prefab"),
                 LoadCoroutine_C<ui.crafting.CraftMachineUi> (itm => workbenchUserInterface = itm,
                         "Assets/Resources/ResPrefabs/ResPrUi/WorkbenchCraftMachine_Ui.prefab"),
@@ -167,7 +167,7 @@ namespace general.managers.prefabs
                     (itm => QuestFridgeHeader = itm,
                         "Assets/Resources/ResPrefabs/ResPrUi/Headers/Ui_Quest_Fridge.prefab"),
                 LoadCoroutine_C<ui.gameInterface.powSwitch.UiSleepHeader>
-                    (itm => QuestSleepHeadr = itm,
+                    (itm => QuestSleepHeader = itm,
                         "Assets/Resources/ResPrefabs/ResPrUi/Headers/Ui_Quest_Sleep.prefab")
             };
         }
