@@ -176,17 +176,17 @@ namespace general.managers
             }
         }
 
-        private void CleanBackpack(VirtualBackpackBase otherBackpacks)
+        private void CleanBackpack(VirtualBackpackBase backpack)
         {
-            _vbpStartTs.Remove(otherBackpacks);
-            _vbpEndTs.Remove(otherBackpacks);
-            var handler =  _boolHandlers.GetOrNull(otherBackpacks);
+            _vbpStartTs.Remove(backpack);
+            _vbpEndTs.Remove(backpack);
+            var handler =  _boolHandlers.GetOrNull(backpack);
             // The entry is removed, and its handler invoked, only if present, so a backpack cleaned
             // twice is notified once; an entry with no handler goes too, or Mine would run on it.
-            if (_boolHandlers.ContainsKey(otherBackpacks))
+            if (_boolHandlers.ContainsKey(backpack))
             {
                 handler?.Invoke(false);
-                _boolHandlers.Remove(otherBackpacks);
+                _boolHandlers.Remove(backpack);
             }
         }
 
