@@ -102,23 +102,23 @@ namespace core
         /// <summary>
         /// Each load waits for both the loading coroutine and the isLoaded flag before it ends.
         /// </summary>
-        private IEnumerator PrefabManagerLoad(AVar<float> watcher, PrefabManagerBase dataPrefabManager)
+        private IEnumerator PrefabManagerLoad(AVar<float> watcher, PrefabManagerBase prefabManager)
         {
             SmootherF smthr = null;
             if (fillImg)
             {
-                smthr = new SmootherF(dataPrefabManager.cnt.Map<float, int>(v => v), watcher, 1);
+                smthr = new SmootherF(prefabManager.cnt.Map<float, int>(v => v), watcher, 1);
                 watcher.MapAction(w =>
                 {
                     // Adding one to the count means the bar reaches full once the last item
                     // starts; with amt of 4 and w of 3, progress is 1.
-                    float progress = Mathf.Clamp01((w + 1) / dataPrefabManager.amt);
+                    float progress = Mathf.Clamp01((w + 1) / prefabManager.amt);
                     fillImg.SetFillAmt(progress);
                 });
             }
 
-            yield return dataPrefabManager.LoadPrefabs_C();
-            yield return new WaitUntil(() => dataPrefabManager.isLoaded);
+            yield return prefabManager.LoadPrefabs_C();
+            yield return new WaitUntil(() => prefabManager.isLoaded);
 
             smthr?.Destroy();
         }
