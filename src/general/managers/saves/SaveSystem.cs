@@ -234,22 +234,20 @@ namespace general.managers.saves
 
         private static bool TryGetV<T>(string storageKey, string valueKey, out T res)
         {
-            bool hasValue = TryGetVr(valueKey, out res, storageKey);
-            
-            return hasValue;
+            return TryGetVr(valueKey, out res, storageKey);
         }
         
         /// <summary>
         /// Returns false only when the container is missing. A present container with no entry for
         /// valueKey still returns true with whatever the container's GetV gives.
         /// </summary>
-        private static bool TryGetVr<T>(string valueKey, out T res, string str)
+        private static bool TryGetVr<T>(string valueKey, out T res, string storageKeyS)
         {
-            ISaveSys valueSaveData = _saveDatas.FirstOrDefault(v => v.GetKey() == str);
+            ISaveSys valueSaveData = _saveDatas.FirstOrDefault(v => v.GetKey() == storageKeyS);
             
             if (valueSaveData == null)
             {
-                Debug.LogError($"{"TryGetVr".Col(ClrUtil.Method)} Load error! Doesn't has {str} of key {valueKey}");
+                Debug.LogError($"{"TryGetVr".Col(ClrUtil.Method)} Load error! Doesn't has {storageKeyS} of key {valueKey}");
                 
                 res = default;
                 
