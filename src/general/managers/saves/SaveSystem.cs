@@ -174,7 +174,7 @@ namespace general.managers.saves
         
         private static T GetV<T>(SaveSystemKeys storageKey, string valueKey)
         {
-            T dynVal = GetVroutine<T>(storageKey.ToString(), valueKey);
+            T dynVal = GetVRoutine<T>(storageKey.ToString(), valueKey);
 
             Debug.Log($"[SAVESYS] dynamic Value of GetV of [{valueKey}]: [{dynVal}], type: {typeof(T)}");
             return dynVal;
@@ -182,14 +182,14 @@ namespace general.managers.saves
         
         private static T GetV<T>(string storageKey, string valueKey)
         {
-            return GetVroutine<T>(storageKey, valueKey);
+            return GetVRoutine<T>(storageKey, valueKey);
         }
         
         /// <summary>
         /// A missing container logs an error and returns default(T), so callers cannot tell "not
         /// loaded" from "stored as default".
         /// </summary>
-        private static T GetVroutine<T>(string storageKeyS, string valueKey)
+        private static T GetVRoutine<T>(string storageKeyS, string valueKey)
         {
             Debug.Log($"[SAVESYS] Try get value " + valueKey + " from " + storageKeyS + ", saveData keys: " + _saveDatas.Select(sd  => sd.GetKey()).Print("\n"));
             
