@@ -252,10 +252,10 @@ namespace core.smoother
 		{
 			// The duration goes through float, so precision is lost before it is stored as a
 			// double.
-			Startinit(source, target, (float) duration);
+			StartInit(source, target, (float) duration);
 		}
 
-		private void Startinit(Prop<double> source, AVar<double> target, double duration)
+		private void StartInit(Prop<double> source, AVar<double> target, double duration)
 		{
 			_source = source;
 			_target = target;
