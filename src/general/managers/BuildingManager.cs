@@ -264,20 +264,20 @@ namespace general.managers {
             var nrb = cons.builtInResources;
             var arrLen = builtInResources.Length;
             nrb = cons.builtInResources;
-            bool achived = false;
+            bool achieved = false;
 
             for (int i = 0; i < arrLen; i++) {
                 if (builtInResources[i].matType == matType) {
                     // Writes into the array that came from the save state, so the loaded state
                     // sees this increment too.
                     builtInResources[i] = new RecipeComponent(matType, builtInResources[i].amount + 1);
-                    achived = true;
+                    achieved = true;
                     nrb = builtInResources;
                     break;
                 }
             }
 
-            if (!achived) {
+            if (!achieved) {
                 nrb = new RecipeComponent[arrLen + 1];
                 for (int i = 0; i < arrLen; i++)
                     nrb[i] = builtInResources[i];
