@@ -203,14 +203,14 @@ namespace general.managers.prefabs
         {
             // Turns a path such as "Assets/Resources/Prefabs/Ui/PinPoint.prefab" into
             // "Prefabs/Ui/PinPoint", the form Resources.Load expects.
-            var formatedPath = path
+            var formattedPath = path
                                 .Replace(".prefab", "")
                                 .Replace("Assets/Resources/", "")
                                 .Replace(".asset", "")
                                 .Replace(".asset", "");
-            Debug.Log("Try Load " + formatedPath.Col(System.Drawing.Color.Green) + $" <{typeof(T).Col(System.Drawing.Color.DarkOrchid)}> prefab");
+            Debug.Log("Try Load " + formattedPath.Col(System.Drawing.Color.Green) + $" <{typeof(T).Col(System.Drawing.Color.DarkOrchid)}> prefab");
             // Resources.Load is synchronous: it returns the asset or null straight away.
-            T prefabInstance = Resources.Load<T>(formatedPath);
+            T prefabInstance = Resources.Load<T>(formattedPath);
 
             // prefabInstance is never reassigned inside the loop, so a path that fails to load
             // keeps this coroutine yielding every frame and LoadPrefabs_C never advances past it.
