@@ -105,9 +105,9 @@ namespace logic
 
 		public void SetReceiver(VirtualBackpackBase vbp) => _receiverVbp = vbp;
 
-		public void ParseContent(string pbcc)
+		public void ParseContent(string contentJson)
 		{
-			var content = JsonUtility.FromJson<VirtualBackpackContent>(pbcc);
+			var content = JsonUtility.FromJson<VirtualBackpackContent>(contentJson);
 			ParseContent(content);
 		}
 
