@@ -56,7 +56,7 @@ namespace logic
 		/// </summary>
 		public bool CanAcquire() => resItems.Values.Sum() < maxCapacity;
 
-		public float AcqusitionDelay() => acquisitionDelay;
+		public float AcquisitionDelay() => acquisitionDelay;
 
 		public void AddItem(world.data.ResMatType type, int amt = 1)
 		{
@@ -105,9 +105,9 @@ namespace logic
 
 		public void SetReceiver(VirtualBackpackBase vbp) => _receiverVbp = vbp;
 
-		public void ParseContent(string pbcc)
+		public void ParseContent(string contentJson)
 		{
-			var content = JsonUtility.FromJson<VirtualBackpackContent>(pbcc);
+			var content = JsonUtility.FromJson<VirtualBackpackContent>(contentJson);
 			ParseContent(content);
 		}
 

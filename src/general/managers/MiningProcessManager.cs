@@ -101,7 +101,7 @@ namespace general.managers
         private void SetBackpack(VirtualBackpackBase backpack, Action<bool> additionalHandlers)
         {
             // The first unit arrives one full delay after starting.
-            _vbpEndTs[backpack] = Time.time + backpack.AcqusitionDelay();
+            _vbpEndTs[backpack] = Time.time + backpack.AcquisitionDelay();
             _vbpStartTs[backpack] = Time.time;
             _boolHandlers[backpack] = additionalHandlers;
         }
@@ -117,7 +117,7 @@ namespace general.managers
             if (Time.time < _vbpEndTs[backpack] && backpack.CanAcquire() && node.CanMine())
             {
                 float timeLeft = _vbpEndTs[backpack] - Time.time;
-                float processValue = (1f - timeLeft / backpack.AcqusitionDelay());
+                float processValue = (1f - timeLeft / backpack.AcquisitionDelay());
                 backpack.events.MineProgress(processValue, node);
                 return;
             }
@@ -132,7 +132,7 @@ namespace general.managers
                 backpack.AddItem(node.ResType(), 1);
                 // updating next mining operation cycle
                 // mine done
-                _vbpEndTs[backpack] = Time.time + backpack.AcqusitionDelay();
+                _vbpEndTs[backpack] = Time.time + backpack.AcquisitionDelay();
                 _vbpStartTs[backpack] = Time.time;
 
                 return;
@@ -176,17 +176,17 @@ namespace general.managers
             }
         }
 
-        private void CleanBackpack(VirtualBackpackBase otherBackpacks)
+        private void CleanBackpack(VirtualBackpackBase backpack)
         {
-            _vbpStartTs.Remove(otherBackpacks);
-            _vbpEndTs.Remove(otherBackpacks);
-            var handler =  _boolHandlers.GetOrNull(otherBackpacks);
+            _vbpStartTs.Remove(backpack);
+            _vbpEndTs.Remove(backpack);
+            var handler =  _boolHandlers.GetOrNull(backpack);
             // The entry is removed, and its handler invoked, only if present, so a backpack cleaned
             // twice is notified once; an entry with no handler goes too, or Mine would run on it.
-            if (_boolHandlers.ContainsKey(otherBackpacks))
+            if (_boolHandlers.ContainsKey(backpack))
             {
                 handler?.Invoke(false);
-                _boolHandlers.Remove(otherBackpacks);
+                _boolHandlers.Remove(backpack);
             }
         }
 

@@ -174,7 +174,7 @@ namespace general.managers.saves
         
         private static T GetV<T>(SaveSystemKeys storageKey, string valueKey)
         {
-            T dynVal = GetVroutine<T>(storageKey.ToString(), valueKey);
+            T dynVal = GetVRoutine<T>(storageKey.ToString(), valueKey);
 
             Debug.Log($"[SAVESYS] dynamic Value of GetV of [{valueKey}]: [{dynVal}], type: {typeof(T)}");
             return dynVal;
@@ -182,14 +182,14 @@ namespace general.managers.saves
         
         private static T GetV<T>(string storageKey, string valueKey)
         {
-            return GetVroutine<T>(storageKey, valueKey);
+            return GetVRoutine<T>(storageKey, valueKey);
         }
         
         /// <summary>
         /// A missing container logs an error and returns default(T), so callers cannot tell "not
         /// loaded" from "stored as default".
         /// </summary>
-        private static T GetVroutine<T>(string storageKeyS, string valueKey)
+        private static T GetVRoutine<T>(string storageKeyS, string valueKey)
         {
             Debug.Log($"[SAVESYS] Try get value " + valueKey + " from " + storageKeyS + ", saveData keys: " + _saveDatas.Select(sd  => sd.GetKey()).Print("\n"));
             
@@ -234,22 +234,20 @@ namespace general.managers.saves
 
         private static bool TryGetV<T>(string storageKey, string valueKey, out T res)
         {
-            bool hasValue = TryGetVr(valueKey, out res, storageKey);
-            
-            return hasValue;
+            return TryGetVr(valueKey, out res, storageKey);
         }
         
         /// <summary>
         /// Returns false only when the container is missing. A present container with no entry for
         /// valueKey still returns true with whatever the container's GetV gives.
         /// </summary>
-        private static bool TryGetVr<T>(string valueKey, out T res, string str)
+        private static bool TryGetVr<T>(string valueKey, out T res, string storageKeyS)
         {
-            ISaveSys valueSaveData = _saveDatas.FirstOrDefault(v => v.GetKey() == str);
+            ISaveSys valueSaveData = _saveDatas.FirstOrDefault(v => v.GetKey() == storageKeyS);
             
             if (valueSaveData == null)
             {
-                Debug.LogError($"{"TryGetVr".Col(ClrUtil.Method)} Load error! Doesn't has {str} of key {valueKey}");
+                Debug.LogError($"{"TryGetVr".Col(ClrUtil.Method)} Load error! Doesn't has {storageKeyS} of key {valueKey}");
                 
                 res = default;
                 
