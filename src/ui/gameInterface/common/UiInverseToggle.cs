@@ -37,9 +37,9 @@ namespace ui.gameInterface.common
 			_shadow = _rtf.FindComponentChild<Image>("Shadow");
 		}
 
-		public void SetHandler(UnityAction hanler)
+		public void SetHandler(UnityAction handler)
 		{
-			_btn.onClick.AddListener(hanler);
+			_btn.onClick.AddListener(handler);
 		}
 
 		public void SetState(bool b)
