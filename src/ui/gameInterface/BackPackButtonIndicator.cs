@@ -42,7 +42,7 @@ namespace ui.gameInterface
 
         private VirtualBackpackBase _vbp;
 
-        Image[] _indGridCg = new Image[4];
+        Image[] _indGridImages = new Image[4];
 
         private void FillDisplay(float fill)
         {
@@ -56,15 +56,15 @@ namespace ui.gameInterface
                 );
 
             // Индикатор
-            foreach (var image in _indGridCg)
+            foreach (var image in _indGridImages)
                 image.enabled = false;
 
-            for (int i = 0; i < _indGridCg.Length; i++)
+            for (int i = 0; i < _indGridImages.Length; i++)
             {
                 // A pip lights when the rounded quarter reaches its index, the first lights for
                 // any non-zero fill, and all light at full. Example: fill 0.6 gives
                 // RoundToInt(1.4) = 1, so pips 0 and 1.
-                _indGridCg[i].enabled = 
+                _indGridImages[i].enabled = 
                     Mathf.RoundToInt(fill*4-1) >= i ||
                     (i==0 && fill>0)||
                     fill.Approx(1);
@@ -104,9 +104,9 @@ namespace ui.gameInterface
 
         protected override void PostInit()
         {
-            for (int i = 0; i < _indGridCg.Length; i++)
+            for (int i = 0; i < _indGridImages.Length; i++)
             {
-                _indGridCg[i] = tf.FindComponentChild<Image>($"F_{i + 1}");
+                _indGridImages[i] = tf.FindComponentChild<Image>($"F_{i + 1}");
             }
 
             btn.onValueChanged.AddListener(b =>
