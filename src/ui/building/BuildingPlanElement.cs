@@ -44,8 +44,8 @@ namespace ui.building
             TMPro.TMP_Text timeTxt = _tf.FindComponentChild<TMPro.TMP_Text>("TimeText");
             // Total time is per-item time times the total item count. For example, 3 wood and 2
             // stone at 4 s per item gives 5 × 4 = 20 s, shown as 0:20.
-            int secTimeSum = buildingPlan.BuildComponents.Sum(component => component.amount);
-            timeTxt.text = StringTimeFormat.AsMinSecColon(buildingPlan.buildTimePerItem * secTimeSum);
+            int itemCount = buildingPlan.BuildComponents.Sum(component => component.amount);
+            timeTxt.text = StringTimeFormat.AsMinSecColon(buildingPlan.buildTimePerItem * itemCount);
             _buildingPlan = buildingPlan;
         }
         
