@@ -23,12 +23,12 @@ private static ConfirmationScreen InstWindowAnywhere()
     var screen = (any.Where(c=>c.renderMode == RenderMode.ScreenSpaceOverlay).FirstOrDefault()??any[0]).transform;
     return Object.Instantiate(_prefab, screen.position, screen.rotation, screen);
 }
-private static ConfirmationScreen _w;
+private static ConfirmationScreen _window;
 /// <summary>
 /// Created on first use and cached; a window destroyed since (for example by a scene load) is
 /// created again.
 /// </summary>
-public static ConfirmationScreen ConfScreen => _w ? _w : (_w = InstWindowAnywhere());
+public static ConfirmationScreen ConfScreen => _window ? _window : (_window = InstWindowAnywhere());
 
 public static void Confirmation(string message, Action onConfirm, Action onDecline = null)
 { ConfScreen.Enable(message, onConfirm, onDecline); }
