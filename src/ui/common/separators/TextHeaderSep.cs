@@ -28,8 +28,8 @@ namespace ui.common.separators
         /// </summary>
         public static void Create(RectTransform parent, string text)
         {
-            var x = Instantiate(PrefabManager.I.catalogueSeparatorText, parent);
-            x.Setup(text);
+            var separator = Instantiate(PrefabManager.I.catalogueSeparatorText, parent);
+            separator.Setup(text);
         }
     }
 }
