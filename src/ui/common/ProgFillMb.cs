@@ -17,15 +17,15 @@ namespace ui.common
 		protected override void Init()
 		{
 			_height = _rtf.sizeDelta.y;
-			var parent1 = _rtf.parent.parent;
-			var parent2 = _rtf.parent;
-			var parent1RtfSizeDelta = parent1.GetComponent<RectTransform>().sizeDelta;
-			var mainSize = parent1RtfSizeDelta.x;
+			var grandParent = _rtf.parent.parent;
+			var parent = _rtf.parent;
+			var grandParentSizeDelta = grandParent.GetComponent<RectTransform>().sizeDelta;
+			var mainSize = grandParentSizeDelta.x;
 			Debug.Log(
 				$"Filler Max Size: {mainSize}, " +
-				$"name: {parent1.name}, " +
-				$"sizeDelta2: {parent1RtfSizeDelta},\n" +
-				$"[{parent2.name}] sizeDelta: {parent2.GetComponent<RectTransform>().sizeDelta}");
+				$"name: {grandParent.name}, " +
+				$"sizeDelta2: {grandParentSizeDelta},\n" +
+				$"[{parent.name}] sizeDelta: {parent.GetComponent<RectTransform>().sizeDelta}");
 		}
 
 		protected override void SetFillValue(float amt)
