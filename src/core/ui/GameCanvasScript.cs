@@ -183,9 +183,9 @@ namespace core.ui
 
             // Only the first object is tracked on screen, while all of them are passed to the
             // tracker.
-            var tracker = interObjects.First();
-            var outl = tracker.transform;
-            _interPinPoint.SetTarget(outl, offset);
+            var firstObject = interObjects.First();
+            var target = firstObject.transform;
+            _interPinPoint.SetTarget(target, offset);
             _interPinPoint.SetupTracker(dataPack, interObjects.ToArray());
         }
     }
@@ -231,19 +231,19 @@ namespace core.ui
         /// </summary>
         private CraftMachineUi GetCraftMachineUi(InterObject interObject)
         {
-            CraftMachineUi un;
+            CraftMachineUi prefab;
             switch (interObject.GetInterType())
             {
                 case InterObjectType.SmelterForge:
-                    un = PrefabManager.I.craftingMachinUserInterface;
+                    prefab = PrefabManager.I.craftingMachinUserInterface;
                     break;
                 case InterObjectType.Workbench:
-                    un = PrefabManager.I.workbenchUserInterface;
+                    prefab = PrefabManager.I.workbenchUserInterface;
                     break;
                 default:
                     throw new System.ArgumentOutOfRangeException();
             }
-            return UnityEngine.Object.Instantiate(un, uiCanvas);
+            return UnityEngine.Object.Instantiate(prefab, uiCanvas);
         }
     }
 
