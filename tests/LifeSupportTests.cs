@@ -369,7 +369,7 @@ namespace Game.Tests
         {
             var (hud, _, _) = TestGame.Hud(byPlayer: true);
             var canvas = hud.gameObject;
-            var ui = hud.uiCanvas1;
+            var ui = hud.UiCanvas;
             var quest = Add<QuestInterObject>(Go(type.ToString()), "_objectType", type, "_toggleName", type.ToString(), "OnToggle", new UnityEvent());
             quest.gameObject.SetActive(true);
             try

@@ -50,7 +50,7 @@ namespace core.ui
 
         public legacy.GameCanvasLegacy gameCanvasLegacy => _gameCanvasLegacy;
 
-        public Transform uiCanvas1 => uiCanvas;
+        public Transform UiCanvas => uiCanvas;
 
         private void Awake()
         {
