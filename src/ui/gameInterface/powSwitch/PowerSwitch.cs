@@ -110,10 +110,10 @@ namespace ui.gameInterface.powSwitch
             _switchMachine += SwitchAni;
         }
 
-        private void SwitchAni(bool obj)
+        private void SwitchAni(bool isOn)
         {
             // Redraws with the requested state but keeps _switchState unchanged.
-            _switchLogic.SetValues(_amts, obj);
+            _switchLogic.SetValues(_amts, isOn);
         }
     }
 }
