@@ -85,10 +85,10 @@ namespace ui.trackers {
         /// <summary>
         /// On screen means inside a margin of twice the box size.
         /// </summary>
-        private bool ObjectOnScreen(Vector2 rv2) {
+        private bool ObjectOnScreen(Vector2 screenPos) {
             return 
-                (rv2.x > boxSize.x * 2 && rv2.x < UiManager.ScreenW - boxSize.x * 2) &&
-                (rv2.y > boxSize.y * 2 && rv2.y < UiManager.ScreenH - boxSize.y * 2);
+                (screenPos.x > boxSize.x * 2 && screenPos.x < UiManager.ScreenW - boxSize.x * 2) &&
+                (screenPos.y > boxSize.y * 2 && screenPos.y < UiManager.ScreenH - boxSize.y * 2);
         }
 
         void OnDestroy() {
