@@ -23,7 +23,7 @@ namespace ui.common.button
             // The mixer group found here is never assigned to anything in this class.
             var groups = Resources.LoadAll<AudioMixerGroup>("Sounds/MainAudioMixer").ToList();
 
-            var called = groups.Find(v => v.name == "System");
+            var systemGroup = groups.Find(v => v.name == "System");
 
             OnEnterHandler += v => { SoundManager.PlaySound(onEnter); };
             OnExitHandler += v => { SoundManager.PlaySound(onExit); };

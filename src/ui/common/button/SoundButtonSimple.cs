@@ -24,10 +24,10 @@ namespace ui.common.button
 
             _audioSource = GetComponent<AudioSource>();
             var groups = Resources.LoadAll<AudioMixerGroup>("Sounds/MainAudioMixer").ToList();
-            var called = groups.Find(v => v.name == "System");
+            var systemGroup = groups.Find(v => v.name == "System");
             // If no group is named "System", Find returns null and the source plays through no
             // mixer group.
-            _audioSource.outputAudioMixerGroup = called;
+            _audioSource.outputAudioMixerGroup = systemGroup;
             _audioSource.playOnAwake = false;
             
             OnEnterHandler += v => 
