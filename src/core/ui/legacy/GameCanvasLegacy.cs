@@ -152,9 +152,9 @@ namespace core.ui.legacy
 			}
 		}
 
-		public void _showBuildEdit(bool code)
+		public void _showBuildEdit(bool show)
 		{
-			if (code) _habitatEditMenu.SetActive(true);
+			if (show) _habitatEditMenu.SetActive(true);
 			else _habitatEditMenu.SetActive(false);
 		}
 
