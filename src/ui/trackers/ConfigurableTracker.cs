@@ -55,33 +55,33 @@ namespace ui.trackers {
                 configs[0].AddButtonToPivot(_nodesPivot, dataPack);
             }
             else {
-                var configs1 = configs.Take(Mathf.Min(5, configs.Length)).ToArray();
-                var firstGridLength = configs1.Length;
+                var innerConfigs = configs.Take(Mathf.Min(5, configs.Length)).ToArray();
+                var firstGridLength = innerConfigs.Length;
                 
                 // The first five configs go on the inner ring, at radius 75.
-                InstBranchCircle(configs1, firstGridLength, 75, nodesPivot, dataPack);
+                InstBranchCircle(innerConfigs, firstGridLength, 75, nodesPivot, dataPack);
 
                 if (configs.Length <= 5)
                     return;
                 
                 //Second, if more then 5 configs
-                var configs2 = configs.Skip(5).Take(configs.Length - 5).ToArray();
+                var outerConfigs = configs.Skip(5).Take(configs.Length - 5).ToArray();
                 // The remaining configs go on the outer ring, at radius 200.
-                InstBranchCircle(configs2, configs2.Length, 200, nodesPivot2, dataPack);
+                InstBranchCircle(outerConfigs, outerConfigs.Length, 200, nodesPivot2, dataPack);
             }
         }
 
-        private void InstBranchCircle(InterObject[] configs, int firstGridLength, int h, Transform pivot, InterDataPack dataPack) {
+        private void InstBranchCircle(InterObject[] configs, int count, int radius, Transform pivot, InterDataPack dataPack) {
             
-            for (var i = 0; i < firstGridLength; i++) {
+            for (var i = 0; i < count; i++) {
                 var node = Instantiate(general.managers.prefabs.PrefabManager.I.confNodeBranch, pivot.position, pivot.rotation, pivot);
-                var angleOffset = 360f / firstGridLength;
+                var angleOffset = 360f / count;
                 // An even count is rotated by half a step: with four nodes the angles are -45, 45,
                 // 135 and 225.
-                var targetAngle = (i * 360f / firstGridLength) - ((firstGridLength % 2 == 0)? angleOffset / 2 : 0);
+                var targetAngle = (i * 360f / count) - ((count % 2 == 0)? angleOffset / 2 : 0);
                 Debug.Log($"[BRANCH] Target Angle: {targetAngle}, configs: {configs.Length}");
                 
-                node.SetUpBranch(targetAngle, h);
+                node.SetUpBranch(targetAngle, radius);
                 node.AddButton(configs[i], dataPack);
             }
         }
