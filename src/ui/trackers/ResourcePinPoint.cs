@@ -50,7 +50,7 @@ namespace ui.trackers {
 
         private void OnMineUpd(int currAmt) {
             // A StartAmt of zero turns the fill into NaN or Infinity.
-            var fill = (float)currAmt / (float)_resNode.StartAmt;
+            var fill = (float)currAmt / _resNode.StartAmt;
             foreach (var fr in _fillers) {
                 // The fill is mapped into 0.5 to 0.877 of the ring image.
                 fr.fillAmount = Mathf.Lerp(0.5f, 0.877f, fill);
