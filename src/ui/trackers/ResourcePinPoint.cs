@@ -61,7 +61,7 @@ namespace ui.trackers {
             // Only progress on this marker's own node is shown.
             if (node != _resNode) return;
             // Progress is mapped into 0 to 0.754 of the gauge image.
-            _progFill.fillAmount = Mathf.Lerp(-0f, 0.754f, progValue);
+            _progFill.fillAmount = Mathf.Lerp(0f, 0.754f, progValue);
         }
         private void OnDestroy() {
             _resNode.OnMineSub(OnMineUpd, false);
