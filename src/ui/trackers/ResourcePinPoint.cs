@@ -50,7 +50,7 @@ namespace ui.trackers {
 
         private void OnMineUpd(int currAmt) {
             // A StartAmt of zero turns the fill into NaN or Infinity.
-            var fill = (float)currAmt / (float)_resNode.StartAmt;
+            var fill = (float)currAmt / _resNode.StartAmt;
             foreach (var fr in _fillers) {
                 // The fill is mapped into 0.5 to 0.877 of the ring image.
                 fr.fillAmount = Mathf.Lerp(0.5f, 0.877f, fill);
@@ -61,7 +61,7 @@ namespace ui.trackers {
             // Only progress on this marker's own node is shown.
             if (node != _resNode) return;
             // Progress is mapped into 0 to 0.754 of the gauge image.
-            _progFill.fillAmount = Mathf.Lerp(-0f, 0.754f, progValue);
+            _progFill.fillAmount = Mathf.Lerp(0f, 0.754f, progValue);
         }
         private void OnDestroy() {
             _resNode.OnMineSub(OnMineUpd, false);
