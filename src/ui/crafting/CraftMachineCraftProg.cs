@@ -37,7 +37,7 @@ namespace ui.crafting
         private Color _highlightColor0;
         private float _oldFill;
         private float _newFill;
-        private IEnumerator _cor1;
+        private IEnumerator _fadeCor;
 
         /// <summary>
         /// Order matters: the text, images and fill mask are found before SetSeconds and SetFill
@@ -135,10 +135,10 @@ namespace ui.crafting
         public void Enable(bool b)
         {
             // The same state again keeps its look; a new fade ends the one still running.
-            if (_btn.interactable == b && _cor1 != null) return;
+            if (_btn.interactable == b && _fadeCor != null) return;
             _btn.interactable = b;
-            if (_cor1 != null) StopCoroutine(_cor1);
-            StartCoroutine(_cor1 = SetBtnActive_C(b));
+            if (_fadeCor != null) StopCoroutine(_fadeCor);
+            StartCoroutine(_fadeCor = SetBtnActive_C(b));
         }
 
         private IEnumerator SetBtnActive_C(bool b)
@@ -166,8 +166,8 @@ namespace ui.crafting
 
         private void OnDestroy()
         {
-            if (_cor1 != null)
-                StopCoroutine(_cor1);
+            if (_fadeCor != null)
+                StopCoroutine(_fadeCor);
             
             // Unsubscribes from the static ticker so it no longer calls into a destroyed object.
             core.scene.Ticker.OnTick -= SetFillUpdate;
