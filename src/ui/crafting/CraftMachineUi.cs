@@ -152,14 +152,14 @@ namespace ui.crafting
             _powerSwitch = _tf.GetComponentInChildren<PowerSwitch>();
             // After the machine is switched, the switch is redrawn with the machine's current
             // power against the required power.
-            Action<bool> uiLed = (b)=>
+            Action<bool> redrawSwitch = (b)=>
             {
                 _powerSwitch.SetValues((craftMachine.currentPower, craftMachine.powReq), b);
 
             };
             // Delegate combination: SwitchMachine runs first, then the redraw, so the redraw sees
             // the new state.
-            _powerSwitch.SetHandler(craftMachine.SwitchMachine + uiLed);
+            _powerSwitch.SetHandler(craftMachine.SwitchMachine + redrawSwitch);
             // Initially drawn with the machine's current power against the required power.
             _powerSwitch.SetValues((craftMachine.currentPower, craftMachine.powReq), craftMachine.IsOn);
 
