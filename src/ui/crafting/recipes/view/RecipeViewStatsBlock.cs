@@ -27,7 +27,7 @@ namespace ui.crafting.recipes.view
             var rootView =
                 Object.Instantiate(PrefabManager.I.recipeStatsBlock, parent);
             var time = rootView.FindComponentChild<TMPro.TMP_Text>("RecipeTime");
-            time.text = ParseTimeMins(recipe.productionTime);
+            time.text = FormatTime(recipe.productionTime);
             // A smaller font for the longer "Xm Ys" form. For example, 90 gives "1m 30s" at size
             // 18, while 120 gives "2m" at size 24.
             time.fontSize = recipe.productionTime >= 60 && recipe.productionTime % 60 != 0 ? 18 : 24;
@@ -68,7 +68,7 @@ namespace ui.crafting.recipes.view
         /// <summary>
         /// Exactly 60 stays as "60s"; 61 gives "1m 1s".
         /// </summary>
-        private string ParseTimeMins(int timeInSeconds)
+        private string FormatTime(int timeInSeconds)
         {
             var sec = timeInSeconds % 60;
             return timeInSeconds <= 60
