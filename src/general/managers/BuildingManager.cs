@@ -26,7 +26,7 @@ namespace general.managers {
     /// </summary>
     public class BuildingManager {
         public static BuildingManager I;
-        public BuidlingSize currentSize;
+        public BuildingSize currentSize;
 
         private int2 _selectedMainCoord;
         public int2 SelectedMainCoord => _selectedMainCoord;
@@ -161,7 +161,7 @@ namespace general.managers {
             // Only small buildings are moved to a node inside the tile and can become blueprints.
             // Larger ones stay at the tile origin and get no blueprint. A finished one gets its
             // coordinates, as StartBuilding hands them on.
-            if (bp.size == BuidlingSize.Small) {
+            if (bp.size == BuildingSize.Small) {
                 building.transform.position = targetTile.GetPhysSquareCoord(physCoord);
 
                 if (!constructionState.isComplete)
@@ -221,7 +221,7 @@ namespace general.managers {
                 var building = UnityEngine.Object.Instantiate(bp.prefab,
                     tileTf.position, tileTf.rotation, tileTf);
 
-                if (bp.size == BuidlingSize.Small) {
+                if (bp.size == BuildingSize.Small) {
                     building.transform.position = targetTile.GetPhysSquareCoord(nodeCoord);
                 }
 

@@ -70,12 +70,12 @@ namespace world.land
                 {
                     // Large size gets no spots, so the old ones are cleared and nothing replaces
                     // them.
-                    case world.land.environment.build.data.BuidlingSize.Large:
+                    case world.land.environment.build.data.BuildingSize.Large:
                         break;
-                    case world.land.environment.build.data.BuidlingSize.Small:
+                    case world.land.environment.build.data.BuildingSize.Small:
                         InstantiateSmallNodes();
                         break;
-                    case world.land.environment.build.data.BuidlingSize.Medium:
+                    case world.land.environment.build.data.BuildingSize.Medium:
                         InstantiateMediumNodes();
                         break;
                     default:
@@ -90,7 +90,7 @@ namespace world.land
         public void ToggleSmall(bool b)
         {
             _isUpdating = b;
-            BuildingManager.I.currentSize = world.land.environment.build.data.BuidlingSize.Small;
+            BuildingManager.I.currentSize = world.land.environment.build.data.BuildingSize.Small;
 
             if (!b)
             {
@@ -152,7 +152,7 @@ namespace world.land
         public void ToggleMedium(bool b)
         {
             _isUpdating = b;
-            BuildingManager.I.currentSize = world.land.environment.build.data.BuidlingSize.Medium;
+            BuildingManager.I.currentSize = world.land.environment.build.data.BuildingSize.Medium;
 
             if (!b)
             {
@@ -181,7 +181,7 @@ namespace world.land
                     sel.transform.position = all;
                     // The lambda captures this loop's tile and node, so each selector reports its
                     // own spot.
-                    sel.SetPointerUp(() => { HandlerSmall(world.land.environment.build.data.BuidlingSize.Small, t1.CoordKey, sqc); });
+                    sel.SetPointerUp(() => { HandlerSmall(world.land.environment.build.data.BuildingSize.Small, t1.CoordKey, sqc); });
                     _selectionNodes.Add(sel);
                 }
             }
@@ -200,7 +200,7 @@ namespace world.land
                 selTransform.position = tWorld;
                 // Scaled 4 on x and z to cover the whole tile instead of one node.
                 selTransform.localScale = new UnityEngine.Vector3(4, 1, 4);
-                sel.SetPointerUp(() => { HandlerMedium(world.land.environment.build.data.BuidlingSize.Medium, t1.CoordKey); });
+                sel.SetPointerUp(() => { HandlerMedium(world.land.environment.build.data.BuildingSize.Medium, t1.CoordKey); });
                 _selectionNodes.Add(sel);
             }
         }
@@ -208,14 +208,14 @@ namespace world.land
         /// <summary>
         /// Stores the tile with node (0,0), which stands for the whole tile, and opens the catalogue.
         /// </summary>
-        private void HandlerMedium(world.land.environment.build.data.BuidlingSize medium, int2 t1CoordKey)
+        private void HandlerMedium(world.land.environment.build.data.BuildingSize medium, int2 t1CoordKey)
         {
             UnityEngine.Debug.Log($"Clicked on medium-sized node with coord {t1CoordKey}");
             GameCanvasScript.instance.buildUi.ShowBuildCatalogue();
             BuildingManager.I.SetSelectedCoord(t1CoordKey, int2.zero);
         }
 
-        private void HandlerSmall(world.land.environment.build.data.BuidlingSize small, int2 tileCoordKey, int2 sqc)
+        private void HandlerSmall(world.land.environment.build.data.BuildingSize small, int2 tileCoordKey, int2 sqc)
         {
             UnityEngine.Debug.Log($"Clicked on small-sized node with coord {tileCoordKey}:{sqc}");
             GameCanvasScript.instance.buildUi.ShowBuildCatalogue();

@@ -21,7 +21,7 @@ namespace world.land.environment.build.data
         public LocalizedString nameLocale;
         public Sprite icon;
         public string subName;
-        public BuidlingSize size;
+        public BuildingSize size;
         public string researchNeeded;
         [FormerlySerializedAs("buildTime")] 
         public int buildTimePerItem;
@@ -58,7 +58,7 @@ namespace world.land.environment.build.data
 
         public BuildingPlan(string name, LocalizedString nameLocale, 
                             Sprite icon, string subName, 
-                            BuidlingSize size, string researchNeeded,
+                            BuildingSize size, string researchNeeded,
                             int buildTimePerItem, RecipeComponent[] buildComponents, string id,
                             GameObject prefab)
         {

@@ -3,7 +3,7 @@ namespace world.land.environment.build.data
     /// <summary>
     /// The size tier of a building.
     /// </summary>
-    public enum BuidlingSize
+    public enum BuildingSize
     {
         Small, // 1 кв 1 эн ном
         Medium, // 3 кв 3 эн ном
