@@ -217,7 +217,7 @@ namespace Game.Tests
             var header = OpenSite();
             BackpackTests.Transfer(panel, ResMatType.BasicMetal, 3, panel);
             BackpackTests.Transfer(panel, ResMatType.BasicSolarCell, 1, panel);
-            var siteBackpack = site.GetBackpacsStorages()[0];
+            var siteBackpack = site.GetBackpackStorages()[0];
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicMetal] = 2, [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
             Assert.Equal(1, player.PlayerBackpack.resItems[ResMatType.BasicMetal]);
             // A second give of metal finds no room: the amount selector stays closed.
@@ -272,8 +272,8 @@ namespace Game.Tests
             BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[0], true), false);
             BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[1], false, 0f, new RecipeComponent(ResMatType.BasicMetal, 1)), false);
             var site = tile.GetComponentInChildren<BuildingBlueprint>();
-            site.GetBackpacsStorages()[0].AddItem(ResMatType.BasicSolarCell);
-            var siteTag = site.GetBackpacsStorages()[0].Tag;
+            site.GetBackpackStorages()[0].AddItem(ResMatType.BasicSolarCell);
+            var siteTag = site.GetBackpackStorages()[0].Tag;
             GroundMiningTests.Clear(first);
 
             // A second start over the same folder: the save system reads its containers anew, nothing is registered.
@@ -291,7 +291,7 @@ namespace Game.Tests
             site = Assert.Single(tile.GetComponentsInChildren<BuildingBlueprint>());
             Assert.Equal(tile.GetPhysSquareCoord(nodes[1]), site.transform.position);
             Assert.Equal(new[] { new RecipeComponent(ResMatType.BasicMetal, 1) }, site.builtInComponents);
-            var siteBackpack = site.GetBackpacsStorages()[0];
+            var siteBackpack = site.GetBackpackStorages()[0];
             Assert.Equal(new Dictionary<ResMatType, int> { [ResMatType.BasicSolarCell] = 1 }, siteBackpack.resItems);
             Assert.Equal((1, 0), (siteBackpack.GetFreeSpace(ResMatType.BasicMetal), siteBackpack.GetFreeSpace(ResMatType.BasicSolarCell)));
             End(second);

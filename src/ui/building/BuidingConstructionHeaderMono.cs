@@ -117,7 +117,7 @@ namespace ui.building
             };
  
             // Construction storage setup
-            _constructionBackPack.SetupBackPack(interObj.GetBackpacsStorages()[0]);
+            _constructionBackPack.SetupBackPack(interObj.GetBackpackStorages()[0]);
             
             _btn.onClick.AddListener(interObj.StartBuild);
         }

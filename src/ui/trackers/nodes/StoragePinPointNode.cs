@@ -31,7 +31,7 @@ namespace ui.trackers.nodes {
 
         protected override void SetNode(InterObject interObject, UnityAction onClick, VirtualBackpackBase playerBackpack) {
             // Only the first storage backpack is tracked.
-            _storageBackpack = interObject.GetBackpacsStorages()[0];
+            _storageBackpack = interObject.GetBackpackStorages()[0];
             UnityEngine.Debug.Log("Storage Pin Point Storage Backpack: " + _storageBackpack.IsNull());
             _playerBackpack = playerBackpack;
             _storageBackpack.events.OnFillSub(OnFillUpd);

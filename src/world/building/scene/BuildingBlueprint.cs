@@ -121,7 +121,7 @@ namespace world.building.scene
             return PrefabManager.I.constructionPin;
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             return new VirtualBackpackBase[] {
                 _vbp

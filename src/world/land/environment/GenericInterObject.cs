@@ -36,7 +36,7 @@ namespace world.land.environment
             };
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             Debug.LogError("Tried to access to backpack of Generic Object. " +
                            "Generic objects are only for testing");

@@ -70,7 +70,7 @@ namespace world.land.environment
 
         public bool MatchKey(string interObjectKey) => RuntimeKey.Equals(interObjectKey);
 
-        public abstract VirtualBackpackBase[] GetBackpacsStorages();
+        public abstract VirtualBackpackBase[] GetBackpackStorages();
 
         public abstract string GetObjName();
 

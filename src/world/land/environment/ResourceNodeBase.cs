@@ -150,7 +150,7 @@ namespace world.land.environment
             };
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             Debug.LogError("Something tried to reach ResourceNode's Backpack. ResourceNode has no backpack");
             VirtualBackpackBase[] vps = new VirtualBackpack[0];

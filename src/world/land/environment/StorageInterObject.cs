@@ -46,7 +46,7 @@ namespace world.land.environment
         protected override PinPointNodeBase PinPointNode() => general.managers.prefabs.PrefabManager.I.storagePpNode;
         
         
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             return new[] {_storageBackPack};
         }

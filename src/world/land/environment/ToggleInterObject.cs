@@ -59,7 +59,7 @@ namespace world.land.environment
             };
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             return System.Array.Empty<VirtualBackpackBase>();
         }

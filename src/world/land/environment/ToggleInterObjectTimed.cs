@@ -87,7 +87,7 @@ namespace world.land.environment
             _busy = false;
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             return System.Array.Empty<VirtualBackpackBase>();
         }

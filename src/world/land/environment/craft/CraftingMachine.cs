@@ -152,7 +152,7 @@ namespace world.land.environment.craft
 
         protected override VirtualBackpackBase EmitterVbp() => vbpProc.resultVbp;
 
-        public override VirtualBackpackBase[] GetBackpacsStorages() => vbpProc.GetAllBackPacks();
+        public override VirtualBackpackBase[] GetBackpackStorages() => vbpProc.GetAllBackPacks();
         
         protected abstract InterObjectType CraftInterType();
 
