@@ -9,7 +9,7 @@ namespace world.land.environment
     /// amount.
     /// </summary>
     [Serializable]
-    public struct ResourceNodeData1
+    public struct ResourceNodeData
     {
         [SerializeField] private ResMatType resType;
         [SerializeField] private int currentAmt;
