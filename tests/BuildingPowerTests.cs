@@ -47,7 +47,7 @@ namespace Game.Tests
             Random.InitState(8);
             var ground = GroundMiningTests.Ground();
             return (ground, ground.GetComponentsInChildren<BaseTile>().First(t => !t.CoordKey.Equals(int2.zero) && !t.blocked &&
-                ground.TileDb2[t.CoordKey].level == 0 && ground.TileDb2[t.CoordKey].blockedCoords.Count == 1));
+                ground.TileData[t.CoordKey].level == 0 && ground.TileData[t.CoordKey].blockedCoords.Count == 1));
         }
 
         /// <summary>The scene's player standing on the tile, and the HUD it hands its backpack to.</summary>
@@ -101,7 +101,7 @@ namespace Game.Tests
 
             // Small: a spot on each free node of the tile the player stands on; a click stores it and opens the catalogue.
             footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
-            var free = BaseTile.NodeCoords.Where(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n)).ToArray();
+            var free = BaseTile.NodeCoords.Where(n => !ground.TileData[tile.CoordKey].NodeBlocked(n)).ToArray();
             Assert.Equal(15, free.Length);
             Assert.Equal(free.Select(n => tile.GetPhysSquareCoord(n)).OrderBy(v => v.ToString()), Spots().Select(s => s.transform.position).OrderBy(v => v.ToString()));
             // Out of reach of every free tile the spots go; back on the same tile they come again.
@@ -161,7 +161,7 @@ namespace Game.Tests
             var (hud, player, _) = Player(tile);
             var footer = OpenFooter(hud);
             footer.transform.FindComponentChild<Toggle>("BtnSmall").OnPointerClick(null);
-            var node = BaseTile.NodeCoords.First(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n));
+            var node = BaseTile.NodeCoords.First(n => !ground.TileData[tile.CoordKey].NodeBlocked(n));
             Spots().Single(s => s.transform.position == tile.GetPhysSquareCoord(node)).onPointerUp.Invoke();
             EngineLoop.Frames(30);
 
@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.Equal(tile.GetPhysSquareCoord(node), site.transform.position);
             Assert.Same(MaterialPrefabManager.I.blueprint, site.GetComponentInChildren<MeshRenderer>().sharedMaterial);
             Assert.Null(site.transform.FindTransform("Behaviours"));
-            Assert.True(ground.TileDb2[tile.CoordKey].NodeBlocked(node));
+            Assert.True(ground.TileData[tile.CoordKey].NodeBlocked(node));
             var saved = SaveSystem.GetConstructionState(WorldManager.I.CurrentMapLayerKey, site.CoordPair());
             Assert.Equal((Plan("Solar Panel").id, node, false, 0f, 0), (saved.id, saved.nodeCoord, saved.isComplete, saved.currentItemProgress, saved.builtInResources.Length));
             Assert.Equal(Plan("Solar Panel").id, SaveSystem.GetConstructionStates(WorldManager.I.CurrentMapLayerKey).Single().id);
@@ -195,7 +195,7 @@ namespace Game.Tests
             var (ground, tile) = Ground(83);
             var (hud, player, panel) = Player(tile);
             var plan = Plan("Solar Panel");
-            var node = BaseTile.NodeCoords.First(n => !ground.TileDb2[tile.CoordKey].NodeBlocked(n));
+            var node = BaseTile.NodeCoords.First(n => !ground.TileData[tile.CoordKey].NodeBlocked(n));
             BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, node), false);
             var site = tile.GetComponentInChildren<BuildingBlueprint>();
             var at = site.CoordPair();
@@ -268,7 +268,7 @@ namespace Game.Tests
         {
             var (first, tile) = Ground(84);
             var plan = Plan("Solar Panel");
-            var nodes = BaseTile.NodeCoords.Where(n => !first.TileDb2[tile.CoordKey].NodeBlocked(n)).Take(2).ToArray();
+            var nodes = BaseTile.NodeCoords.Where(n => !first.TileData[tile.CoordKey].NodeBlocked(n)).Take(2).ToArray();
             BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[0], true), false);
             BuildingManager.I.PlaceBuilding(plan, new ConstructionState(plan.id, tile.CoordKey, nodes[1], false, 0f, new RecipeComponent(ResMatType.BasicMetal, 1)), false);
             var site = tile.GetComponentInChildren<BuildingBlueprint>();
@@ -281,7 +281,7 @@ namespace Game.Tests
             TestGame.ReloadSaves();
             var second = GroundMiningTests.Ground();
             tile = second.GetComponentsInChildren<BaseTile>().Single(t => t.CoordKey.Equals(tile.CoordKey));
-            Assert.All(nodes, n => Assert.True(second.TileDb2[tile.CoordKey].NodeBlocked(n)));
+            Assert.All(nodes, n => Assert.True(second.TileData[tile.CoordKey].NodeBlocked(n)));
             EngineLoop.Frame();
 
             // The finished building, with its coordinates; the site, with what was built in and what it was given.

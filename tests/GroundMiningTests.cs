@@ -93,11 +93,11 @@ namespace Game.Tests
             // 28 x 28 tiles, with the opened areas at level 0 and a rock on every other tile.
             var tiles = ground.GetComponentsInChildren<BaseTile>();
             Assert.Equal(28 * 28, tiles.Length);
-            Assert.Equal(0, ground.TileDb2[int2.zero].level);
+            Assert.Equal(0, ground.TileData[int2.zero].level);
             Assert.All(tiles, t => Assert.Equal((float3)GroundRoot.PhysTileCoords(t.CoordKey), (float3)t.transform.localPosition));
-            Assert.All(tiles, t => Assert.Equal(ground.TileDb2[t.CoordKey].level > 0 ? 1 : 0,
+            Assert.All(tiles, t => Assert.Equal(ground.TileData[t.CoordKey].level > 0 ? 1 : 0,
                 t.transform.Cast<Transform>().Count(c => c.name == "BlockRock(Clone)")));
-            Assert.InRange(ground.TileDb2.Values.Count(t => t.level == 0), 100, 400);
+            Assert.InRange(ground.TileData.Values.Count(t => t.level == 0), 100, 400);
 
             // The deposits: one of each material next to the centre, the rest along the arms, in the sheet's weights;
             // each material's amounts add up to at least the sheet's start amount.

@@ -122,7 +122,7 @@ namespace world.land
         /// each time nodes are created.
         /// </summary>
         private BaseTile[] GetFreeTiles() => _gRoot.TileDb.Values.Where((tile) =>
-                !tile.blocked && CrutchZeroPos(tile) && _gRoot.TileDb2[tile.CoordKey].level < 1)
+                !tile.blocked && CrutchZeroPos(tile) && _gRoot.TileData[tile.CoordKey].level < 1)
             .ToArray();
 
         private static BaseTile[] GetClosestTile(BaseTile[] tiles)
@@ -171,7 +171,7 @@ namespace world.land
             {
                 foreach (var sqc in BaseTile.NodeCoords)
                 {
-                    if (_gRoot.TileDb2[t1.CoordKey].NodeBlocked(sqc))
+                    if (_gRoot.TileData[t1.CoordKey].NodeBlocked(sqc))
                         continue;
 
                     // One selector per unblocked node, placed at the node position inside the

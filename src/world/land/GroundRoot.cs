@@ -48,7 +48,7 @@ namespace world.land
         /// <summary>
         /// Tile data by grid key; this is what is saved and reloaded.
         /// </summary>
-        private Dictionary<int2, world.land.data.BaseTileData> _tileDb2 = new Dictionary<int2, world.land.data.BaseTileData>();
+        private Dictionary<int2, world.land.data.BaseTileData> _tileData = new Dictionary<int2, world.land.data.BaseTileData>();
         private List<ResourceNodeRunData> _resData = new List<ResourceNodeRunData>();
 
         private IResourceSetter _resourceSetter = new ResourceSetter();
@@ -61,7 +61,7 @@ namespace world.land
         private NavMeshSurface NavMesh => _navMesh ?? (_navMesh = GetComponent<NavMeshSurface>());
 
         internal Dictionary<int2, BaseTile> TileDb => _tileDb;
-        public Dictionary<int2, BaseTileData> TileDb2 => _tileDb2;
+        public Dictionary<int2, BaseTileData> TileData => _tileData;
 
         private RandProb<world.data.ResMatType>[] _surfMatProb;
         private Dictionary<world.data.ResMatType, int> _surfMatAmt;
@@ -99,12 +99,12 @@ namespace world.land
         {
             // Tile data is replaced from JSON, so the field size stored there wins over the
             // inspector value.
-            _tileDb2.Clear();
+            _tileData.Clear();
             _resData.Clear();
             var gLayerData = JsonUtility.FromJson<GroundLayerData>(testMap);
             fieldSize = gLayerData.fieldSize;
             // Duplicate coords in the saved tile list make ToDictionary throw.
-            _tileDb2 = gLayerData.tiles.ToDictionary((t) => t.coord, t2 => t2);
+            _tileData = gLayerData.tiles.ToDictionary((t) => t.coord, t2 => t2);
 
             _resData = gLayerData.resNodeData.ToList();
 
@@ -130,7 +130,7 @@ namespace world.land
         /// </summary>
         private void DrawMap()
         {
-            foreach (var td in _tileDb2.Values)
+            foreach (var td in _tileData.Values)
             {
                 InstantiateTile(td);
             }
@@ -149,8 +149,8 @@ namespace world.land
 
             SetBlockedTiles();
 
-            _resourceSetter.SetResourcesOnField(_tileDb2, out _resData, fieldSize, layerDatasheet);
-            var groundData = new GroundLayerData(fieldSize, _tileDb2.Values.ToArray(), _resData.ToArray());
+            _resourceSetter.SetResourcesOnField(_tileData, out _resData, fieldSize, layerDatasheet);
+            var groundData = new GroundLayerData(fieldSize, _tileData.Values.ToArray(), _resData.ToArray());
             foreach (var rData in _resData)
             {
                 // Both lists start from the same start amount, so a fresh map begins full.
@@ -185,7 +185,7 @@ namespace world.land
 
         private void SaveGround()
         {
-            var groundData = new GroundLayerData(fieldSize, _tileDb2.Values.ToArray(), _resData.ToArray());
+            var groundData = new GroundLayerData(fieldSize, _tileData.Values.ToArray(), _resData.ToArray());
             general.managers.saves.SaveSystem.testMap = groundData.ToJson();
         }
 
@@ -239,7 +239,7 @@ namespace world.land
         private void SpawnBlockers()
         {
             // Rocks go on tiles whose level is above 0, parented to the tile so they move with it.
-            var blockers = _tileDb2.Values.Where((v) => v.level > 0);
+            var blockers = _tileData.Values.Where((v) => v.level > 0);
             foreach (var blocker in blockers)
             {
                 var selTile = _tileDb[blocker.coord].Tf;
@@ -273,7 +273,7 @@ namespace world.land
         {
             var tile = _tileDb[resRunData.parentCoords].Tf;
             var selPos = math.float3(tile.position) + BaseTile.GetPhysCoord(resRunData.coords);
-            _tileDb2[resRunData.parentCoords].BlockCoord(resRunData.coords, true);
+            _tileData[resRunData.parentCoords].BlockCoord(resRunData.coords, true);
 
             var resNode = Instantiate(resourceNode, selPos, tile.rotation, tile);
             resNode.SetType(resRunData.resType);
@@ -298,7 +298,7 @@ namespace world.land
                 for (var y = -fieldSize.y; y < fieldSize.y; y++)
                 {
                     var coord = new int2(x, y);
-                    _tileDb2[coord] = new world.land.data.BaseTileData(coord);
+                    _tileData[coord] = new world.land.data.BaseTileData(coord);
                 }
             }
         }
@@ -336,7 +336,7 @@ namespace world.land
                     var hey = Mathf.Clamp((int)(center.x + xxi), -limit, limit - 1);
                     var yhe = Mathf.Clamp((int)(center.y + zi), -limit, limit - 1);
                     var key = new int2(hey, yhe);
-                    _tileDb2[key] = _tileDb2[key].Level(0);
+                    _tileData[key] = _tileData[key].Level(0);
                 }
             }
         }
@@ -349,14 +349,14 @@ namespace world.land
             // that blocks the entire tile.
             if (!nodeCoord.Equals(new int2(0, 0)))
             {
-                var ground = _tileDb2[tileCoord];
+                var ground = _tileData[tileCoord];
                 ground.BlockCoord(nodeCoord, true);
             }
             else
             {
                 // The data is copied with blocked set because BaseTileData may be a value type;
                 // the stored entry must be replaced.
-                _tileDb2[tileCoord] = new world.land.data.BaseTileData(_tileDb2[tileCoord]) {
+                _tileData[tileCoord] = new world.land.data.BaseTileData(_tileData[tileCoord]) {
                     blocked = true
                 };
             }
