@@ -333,9 +333,9 @@ namespace world.land
 
                 for (var xxi = -xi; xxi <  xi; xxi++)
                 {
-                    var hey = Mathf.Clamp((int)(center.x + xxi), -limit, limit - 1);
-                    var yhe = Mathf.Clamp((int)(center.y + zi), -limit, limit - 1);
-                    var key = new int2(hey, yhe);
+                    var keyX = Mathf.Clamp((int)(center.x + xxi), -limit, limit - 1);
+                    var keyY = Mathf.Clamp((int)(center.y + zi), -limit, limit - 1);
+                    var key = new int2(keyX, keyY);
                     _tileData[key] = _tileData[key].Level(0);
                 }
             }
