@@ -42,9 +42,7 @@ namespace world.land.environment
                            "Generic objects are only for testing");
 
             // Returns an empty array, so callers can loop over it without a null check.
-            VirtualBackpackBase[] vps = new VirtualBackpack[0];
-
-            return vps;
+            return new VirtualBackpack[0];
         }
 
         public override string GetObjName()

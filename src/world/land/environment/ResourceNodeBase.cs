@@ -153,9 +153,7 @@ namespace world.land.environment
         public override VirtualBackpackBase[] GetBackpackStorages()
         {
             Debug.LogError("Something tried to reach ResourceNode's Backpack. ResourceNode has no backpack");
-            VirtualBackpackBase[] vps = new VirtualBackpack[0];
-
-            return vps;
+            return new VirtualBackpack[0];
         }
 
         public override string GetObjName()

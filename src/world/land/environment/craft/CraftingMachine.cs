@@ -169,8 +169,7 @@ namespace world.land.environment.craft
 
         public CraftMachineState GetState()
         {
-            var state = new CraftMachineState(this);
-            return state;
+            return new CraftMachineState(this);
         }
 
         public void SetCurrentRecipe(CraftingRecipe craftingRecipe)
