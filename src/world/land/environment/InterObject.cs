@@ -3,7 +3,7 @@ using ui.trackers.nodes;
 using UnityEngine;
 using UnityEngine.Events;
 using world.data;
-using Random = Utilities.random.RandId;
+using Utilities.random;
 
 
 
@@ -25,7 +25,7 @@ namespace world.land.environment
             tf = transform;
             // A 12-character random key is assigned in Awake, so a new one is made every session
             // and MatchKey only matches within that session.
-            RuntimeKey = Random.G(12);
+            RuntimeKey = RandId.G(12);
             // Subclasses are set up in Init, which runs after tf is assigned, so they can use tf
             // there.
             Init();
