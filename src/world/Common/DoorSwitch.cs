@@ -98,11 +98,11 @@ namespace world.Common
             OnLockedState?.Invoke(false);
         }
 
-        private void LightBlink(float obj)
+        private void LightBlink(float t)
         {
             // sin(3πt) is mapped into 0..1, giving three half-waves over the blink. For example, t
             // = 1/6 gives 1 and t = 0.5 gives 0.
-            _airlockLight.color = _yellow.Darker(Mathf.Sin(3f * obj * Mathf.PI) * 0.5f + 0.5f);
+            _airlockLight.color = _yellow.Darker(Mathf.Sin(3f * t * Mathf.PI) * 0.5f + 0.5f);
         }
 
         private void CloseInner(float t)
@@ -135,9 +135,9 @@ namespace world.Common
             Init();
         }
 
-        public void DisableDoor(float obj)
+        public void DisableDoor(float radiation)
         {
-            _tooMuchRad = obj > 0.625f;
+            _tooMuchRad = radiation > 0.625f;
         }
     }
 }
