@@ -109,16 +109,16 @@ namespace world.land
         private void SetStartMaterials(List<ResourceNodeRunData> resourceNodeDatas,
             Dictionary<int2, BaseTileData> tileDb, WorldLayerDatasheet layerDatasheet)
         {
-            var resCount = layerDatasheet.resourcesDistribution.Select(v => v.resType).ToArray();
+            var resTypes = layerDatasheet.resourcesDistribution.Select(v => v.resType).ToArray();
 
             var randomPositions = tileDb.Keys
                 .Where(v => !v.Equals(int2.zero) && Mathf.Abs(v.x) < 2 && Mathf.Abs(v.y) < 2)
-                .GetRandomElements(resCount.Length).ToArray();
+                .GetRandomElements(resTypes.Length).ToArray();
 
 
-            for (var i = 0; i < resCount.Length; i++)
+            for (var i = 0; i < resTypes.Length; i++)
             {
-                resourceNodeDatas.Add(new ResourceNodeRunData(resCount[i], randomPositions[i],
+                resourceNodeDatas.Add(new ResourceNodeRunData(resTypes[i], randomPositions[i],
                     BaseTile.NodeCoords.GetRandomElement()));
             }
         }
@@ -145,7 +145,7 @@ namespace world.land
                 var ptMax = dat.Last().Value;
 
                 //dictionary for the angle factor of the resources
-                var files = new Dictionary<ResourceNodeRunData, float>();
+                var angleFactors = new Dictionary<ResourceNodeRunData, float>();
 
                 //setting up the angles of the resource fields
                 foreach (var d in dat)
@@ -157,12 +157,12 @@ namespace world.land
 
                     // Weights run from 1.5 near the centre up to 6.5 where the sine peaks, then
                     // fall back toward about 5 at the lerp end of 135 degrees.
-                    files[d.Key] = angleFactor;
+                    angleFactors[d.Key] = angleFactor;
                 }
 
-                var sum = files.Values.Sum();
+                var sum = angleFactors.Values.Sum();
 
-                foreach (var f in files)
+                foreach (var f in angleFactors)
                 {
                     // Rounding up means the node totals can be slightly more than the sheet's
                     // start amount for this type.
@@ -192,7 +192,7 @@ namespace world.land
                     first.SetAmount(addAmt, addAmt);
                 }
 
-                var lts = files.Sum(v => v.Key.currAmount);
+                var lts = angleFactors.Sum(v => v.Key.currAmount);
             }
         }
     }
