@@ -150,9 +150,8 @@ namespace world.land
                 //setting up the angles of the resource fields
                 foreach (var d in dat)
                 {
-                    //0.017453292f is 1 degree written in radians
                     var angleFactor = 1.5f +
-                                      Mathf.Sin(0.017453292f * Mathf.Lerp(0, 135,
+                                      Mathf.Sin(Mathf.Deg2Rad * Mathf.Lerp(0, 135,
                                           (d.Value / (ptMax - ptMin)))) * 5;
 
                     // Weights run from 1.5 near the centre up to 6.5 where the sine peaks, then
