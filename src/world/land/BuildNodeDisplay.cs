@@ -127,7 +127,7 @@ namespace world.land
 
         private static BaseTile[] GetClosestTile(BaseTile[] tiles)
         {
-            var pos = player.PlayerController.main;
+            var mainPlayer = player.PlayerController.main;
 
             // A tile counts as close when its centre is less than 8 units from the player on both
             // x and z.
@@ -135,7 +135,7 @@ namespace world.land
             for (var index = 0; index < tiles.Length; index++)
             {
                 var tile = tiles[index];
-                var diff = tile.GetWorldPosition() - pos.transform.position;
+                var diff = tile.GetWorldPosition() - mainPlayer.transform.position;
                 if (diff.x < sideLength && diff.z < sideLength &&
                     diff.x > -sideLength && diff.z > -sideLength)
                 {
@@ -176,9 +176,9 @@ namespace world.land
 
                     // One selector per unblocked node, placed at the node position inside the
                     // tile.
-                    var all = t1.GetPhysSquareCoord(sqc);
+                    var nodePos = t1.GetPhysSquareCoord(sqc);
                     var sel = Object.Instantiate(PrefabManager.I.tileSelectCube);
-                    sel.transform.position = all;
+                    sel.transform.position = nodePos;
                     // The lambda captures this loop's tile and node, so each selector reports its
                     // own spot.
                     sel.SetPointerUp(() => { HandlerSmall(world.land.environment.build.data.BuildingSize.Small, t1.CoordKey, sqc); });
