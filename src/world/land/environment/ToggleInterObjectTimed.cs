@@ -21,7 +21,7 @@ namespace world.land.environment
     {
         
         private CancellationTokenSource _source;
-        private event Action<float> OnTempChange;
+        private event Action<float> OnProgressChange;
         
         [SerializeField]
         private float _workTimeSec = 5;
@@ -80,7 +80,7 @@ namespace world.land.environment
         {
             await AniTool.AnimateAsync(_workTimeSec, i =>
             {
-                OnTempChange?.Invoke(i);
+                OnProgressChange?.Invoke(i);
             }, sourceToken);
             
             OnToggle?.Invoke();
@@ -106,7 +106,7 @@ namespace world.land.environment
             if (_progNode != null)
             {
                 // Removes only the latest node, so any node subscribed earlier stays attached.
-                OnTempChange -= _progNode.ChangeValue;
+                OnProgressChange -= _progNode.ChangeValue;
             }
         }
 
@@ -123,7 +123,7 @@ namespace world.land.environment
         public void SubProgress(IValueChange<float> progNode)
         {
             _progNode = progNode;
-            OnTempChange += _progNode.ChangeValue;
+            OnProgressChange += _progNode.ChangeValue;
         }
     }
 }
