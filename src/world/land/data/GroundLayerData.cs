@@ -85,7 +85,7 @@ namespace world.land.data
                 blockedCoords.TryRemove(nodeCoord);
         }
 
-        public bool NodeBlocked(int2 c1) => blockedCoords.Contains(c1);
+        public bool NodeBlocked(int2 nodeCoord) => blockedCoords.Contains(nodeCoord);
     }
 
     [Serializable]
