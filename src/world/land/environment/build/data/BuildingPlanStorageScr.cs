@@ -105,10 +105,10 @@ namespace world.land.environment.build.data
                 {
                     if (intake[index].matType == exceptComponents[i].matType)
                     {
-                        var l = intake[index].amount;
+                        var amountBefore = intake[index].amount;
                         intake[index] = 
                             new RecipeComponent(intake[index].matType, Mathf.Max(0, intake[index].amount - exceptComponents[i].amount));
-                        Debug.Log($"[{"START BUILD".Col(Color.Orange)}] Subtracted component amount: {l}, except component amount: {exceptComponents[i].amount}, end amount: {intake[index]}");
+                        Debug.Log($"[{"START BUILD".Col(Color.Orange)}] Subtracted component amount: {amountBefore}, except component amount: {exceptComponents[i].amount}, end amount: {intake[index]}");
                     }
 
                     i++;
