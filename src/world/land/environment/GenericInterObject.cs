@@ -36,15 +36,13 @@ namespace world.land.environment
             };
         }
 
-        public override VirtualBackpackBase[] GetBackpacsStorages()
+        public override VirtualBackpackBase[] GetBackpackStorages()
         {
             Debug.LogError("Tried to access to backpack of Generic Object. " +
                            "Generic objects are only for testing");
 
             // Returns an empty array, so callers can loop over it without a null check.
-            VirtualBackpackBase[] vps = new VirtualBackpack[0];
-
-            return vps;
+            return new VirtualBackpack[0];
         }
 
         public override string GetObjName()
